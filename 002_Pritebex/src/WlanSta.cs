@@ -1,0 +1,17 @@
+using System;
+using System.Net.NetworkInformation;
+
+/// <summary>
+/// A MAC address with a name and a type attached, both empty at first.
+/// </summary>
+class WlanSta : PhysicalAddress
+{
+    public string _name;
+    public string _type;
+ 
+    public WlanSta(Byte[] a) : base(a)
+    {
+        _name = "";
+        _type = "";
+    }
+}

@@ -1,0 +1,158 @@
+using System;
+using System.Linq;
+
+namespace DMIoComm
+{
+    public enum DisplayStatus
+    {
+        NotRunning,
+        Opened,
+        Playing,
+        Stopped,
+        Closed,
+        Error,
+        Timeout
+    };
+
+    // Server Status is saved in a string formatted as follwing:
+    // TimeStamp (separated by '\t') Status (separated by '\t')
+    // example: 635213452902953713<tab>Playing<tab>00-00-00-00-00-01<tab>LG15UB99 <tab>0
+    // the recipiant might need to append time stamp
+
+    /*
+     * index 0, time stamp
+     * index 1,  NotRunning, Stopped, Playing, Error, Closed
+     * index 2,  displayName
+     * index 3,  interfaceAddress
+     */
+    public class DeskServerStatus
+    {
+        /// <summary>
+        /// Builds "&lt;ticks&gt;\tStatus\tMAC\tName\tErr". With no sink, or a status not in the
+        /// switch, a fixed NotRunning record with a zero MAC is sent.
+        /// </summary>
+        public static string FormatServerStatusString(SinkDevice sink,DisplayStatus s)
+        {
+            string ServerStr = "NotRunning";
+            if (sink != null)
+            {
+                switch (s)
+                {
+                    case DisplayStatus.Closed:
+                        ServerStr = IOComm.statusClosed;
+                        break;
+                    case DisplayStatus.Error:
+                        ServerStr = IOComm.statusError;
+                        break;
+                    case DisplayStatus.Opened:
+                        ServerStr = IOComm.statusOpened;
+                        break;
+                    case DisplayStatus.Playing:
+                        ServerStr = IOComm.statusPlaying;
+                        break;
+                    case DisplayStatus.Stopped:
+                        ServerStr = IOComm.statusStopped;
+                        break;
+                }
+                // Timeout and NotRunning fall through the switch unchanged and end up in the
+                // placeholder branch.
+                if (ServerStr != IOComm.statusNotRunning)
+                {
+                    ServerStr = ServerStr + "\t"
+                        + sink.sinkMACStr + "\t" 
+                        + sink.sinkName + "\t"
+                        + sink.errCode;
+                }
+                else
+                {
+                    ServerStr = "NotRunning\t00-00-00-00-00-00\tDummy\t0";
+                }
+            }
+            else
+            {
+                ServerStr = "NotRunning\t00-00-00-00-00-00\tDummy\t0";
+            }
+            string msg = DateTime.Now.Ticks.ToString() + "\t";
+            return msg + ServerStr;
+        }
+
+        /// <summary>
+        /// Returns the first tab field; Split always yields at least one element, so the empty
+        /// fallback is not reached for non-null input.
+        /// </summary>
+        public static string GetTimeStamp(string serverString)
+        {
+
+
+            string[] strArray = serverString.Split(new char[] { '\t' });
+            if (strArray.Length > 0)
+            {
+                return strArray[0];
+            }
+            return "";
+        }
+
+        /*
+         * index 0, NotRunning, Stopped, Playing, Error, Closed
+         */
+        public static DisplayStatus GetDisplayStatus(string serverString)
+        {
+            DisplayStatus ret = DisplayStatus.NotRunning;
+            if (serverString.Contains(IOComm.statusPlaying))
+            {
+                ret = DisplayStatus.Playing;
+            }
+            else if (serverString.Contains(IOComm.statusError))
+            {
+                ret = DisplayStatus.Error;
+            }
+            else if (serverString.Contains(IOComm.statusClosed))
+            {
+                ret = DisplayStatus.Closed;
+            }
+            else if (serverString.Contains(IOComm.statusOpened))
+            {
+                ret = DisplayStatus.Opened;
+            }
+            else if (serverString.Contains(IOComm.statusNotRunning))
+            {
+                ret = DisplayStatus.NotRunning;
+            }
+            else
+            {
+                ret = DisplayStatus.Stopped;
+            }
+            return ret;
+        }
+        
+        /*
+         * index 1, NotRunning, Stopped, Playing, Error, Closed
+         * index 2, Sink MAC address
+         * index 3, Sink friendly name
+         */
+        public static SinkDevice ParsingServerStatus(string serverString)
+        {
+            if (!string.IsNullOrEmpty(serverString))
+            {
+                string[] strArray = serverString.Split(new char[] { '\t' });
+                if (strArray.Count() >= 4)
+                {
+                    int err = 0;
+                    if (strArray.Count() > 4)
+                    {
+                        try
+                        {
+                            err = Int32.Parse(strArray[4]);
+                        }
+                        catch
+                        { 
+                            //do nothing
+                        }
+                    }
+                    return new SinkDevice(strArray[2], strArray[3],err);
+                }
+            }
+            return null;
+        }
+    }
+}

@@ -1,0 +1,148 @@
+using System;
+
+namespace DMIoComm
+{
+    public enum UserCommand
+    {
+        Play = 0,
+        Stop,
+        StartSession,
+        StopSession,        
+        GetStatus,
+        ProximitySession
+    };
+
+    /// <summary>
+    /// One parsed command from the companion app; sinkMAC is set only for StartSession and
+    /// ProximitySession.
+    /// </summary>
+    public class MetroCmd
+    {
+        public UserCommand cmd;
+        public string sinkMAC;
+
+        public MetroCmd(UserCommand c)
+        {
+            cmd = c;
+            sinkMAC = null;
+        }
+
+        public MetroCmd(string s)
+        {
+            sinkMAC = s;
+            cmd = UserCommand.StartSession;
+        }
+
+        public MetroCmd( UserCommand c,string s)
+        {
+            sinkMAC = s;
+            cmd = c;
+        }
+
+        /// <summary>
+        /// Shared across all connections, so a repeated stamp from any client suppresses the next
+        /// command with that stamp.
+        /// </summary>
+        static long lastCmdTimeStamp = 0;
+        /*
+         * 0
+         * 1 'Command'
+         * 2 optional mac address if command is StartSession or ProximitySession
+         */
+        public static MetroCmd ParsingMetroCmd(string cmdStr)
+        {
+            MetroCmd metroCmd = null;
+            
+            // Expected form is "<ticks> <Command> [mac]", split on single spaces; extra spaces
+            // produce empty fields and shift the indexes.
+            string[] subStr = cmdStr.Split(' ');
+            if (subStr.Length < 2)
+            {
+                return null;
+            }
+            string cmdStr2 = subStr[1];
+            long cmdTimeStamp = 0;
+            // A stamp that fails to parse stays 0, which disables the duplicate check for that
+            // command.
+            try
+            {
+                cmdTimeStamp = Int64.Parse(subStr[0]);
+            }
+            catch (Exception)
+            {
+            }            
+            if (cmdTimeStamp != 0 && cmdTimeStamp == lastCmdTimeStamp)
+            {
+                //duplicated command caused by metro bug
+                return null;
+            }
+            // Recorded before the command word is checked, so even an unknown command updates the
+            // last stamp.
+            lastCmdTimeStamp = cmdTimeStamp;
+            if (String.Compare(cmdStr2,IOComm.cmdStop) == 0)
+            {
+                return new MetroCmd(UserCommand.Stop);
+            }
+            else if (String.Compare(cmdStr2,IOComm.cmdPlay) == 0)
+            {
+                return new MetroCmd(UserCommand.Play);
+            }
+            else if (String.Compare(cmdStr2,IOComm.startSession) == 0)
+            {
+                // StartSession and ProximitySession need a third field; without it the whole
+                // command is dropped.
+                if (subStr.Length < 3)
+                {
+                    return null;
+                }
+                metroCmd = new MetroCmd(subStr[2]);
+            }
+            else if (String.Compare(cmdStr2,IOComm.cmdProximitySession) == 0)
+            {
+                if (subStr.Length < 3)
+                {
+                    return null;
+                }
+                metroCmd = new MetroCmd(UserCommand.ProximitySession,subStr[2]);
+            }
+            else if (String.Compare(cmdStr2,IOComm.stopSession) == 0)
+            {
+                return new MetroCmd(UserCommand.StopSession);
+            }
+            else if (String.Compare(cmdStr2,IOComm.cmdGetStatus) == 0)
+            {
+                return new MetroCmd(UserCommand.GetStatus);
+            }
+            // Reached only for session commands or unknown words; unknown words return null.
+            return metroCmd;
+        }
+
+        /// <summary>
+        /// Builds "&lt;ticks&gt; &lt;Command&gt;\r\n", the same layout ParsingMetroCmd reads; the
+        /// enum name must match the IOComm command words.
+        /// </summary>
+        public static string FormatMetroCmd(UserCommand c)
+        {
+            string Cmdstr = DateTime.Now.Ticks.ToString() + " ";
+            Cmdstr += c.ToString();
+            return Cmdstr+"\r\n";
+        }
+
+        public static string FormatMetroCmd(UserCommand c, string displayName)
+        {
+            string Cmdstr = DateTime.Now.Ticks.ToString() + " ";
+            Cmdstr += c.ToString() + " " + displayName;
+            return Cmdstr+"\r\n";
+        }
+
+        /*for start session*/
+        public static string FormatMetroCmd(string deviceId)
+        {
+            string Cmdstr = DateTime.Now.Ticks.ToString() + " ";
+            Cmdstr += "StartSession" + " " + deviceId;
+            return Cmdstr+"\r\n";
+        }
+    }
+
+
+}

@@ -1,0 +1,32 @@
+using System;
+using System.Windows;
+using Pritebex.DCWiFiDisplay;
+
+namespace DirectConnect
+{
+    public partial class SettingsBox : Window
+    {
+        public SettingsBox()
+        {
+            InitializeComponent();
+
+            Activated += new EventHandler(TrayView_Activated);
+        }
+
+        /// <summary>
+        /// DataContext is read at activation rather than in the constructor, where it may still be
+        /// unset.
+        /// </summary>
+        private void TrayView_Activated(object sender, EventArgs e)
+        {
+            var vm = this.DataContext as SettingsBoxModel;
+            if (vm != null)
+            {
+                vm.RequestClose += (source, args) =>
+                    {
+                        Close();
+                    };
+            }
+        }
+    }
+}
