@@ -78,6 +78,10 @@ namespace DCWpaSupplicantLib
         /// </summary>
         [DispId(1), MethodImpl(MethodImplOptions.InternalCall)]
         public virtual extern uint EnableTrace([In, MarshalAs(UnmanagedType.BStr)] string traceFilepath);
+
+        public virtual extern event _IDCWpaCtlMsgEvents_WpaCtlEventEventHandler WpaCtlEvent;
+
+        public virtual extern event _IDCWpaCtlMsgEvents_WpaTraceEventEventHandler WpaTraceEvent;
     }
 
     /// <summary>

@@ -267,6 +267,7 @@ namespace DirectDisplayServerLib
 		public virtual extern void CreateFilterGraphView();
 		[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime), DispId(10)]
 		public virtual extern void DeleteFilterGraphView();
+		public virtual extern event _IDirectDisplaySourceEvents_DirectDisplayEventEventHandler DirectDisplayEvent;
 	}
 
 	[ComImport]
@@ -298,6 +299,7 @@ namespace DirectDisplayServerLib
 		public virtual extern void GetUIBCSetting(out Int32 pUIBCSetting);
 		[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime), DispId(9)]
 		public virtual extern void ChangeUIBCSetting([In] Int32 UIBCSetting);
+		public virtual extern event _IDirectDisplaySinkEvents_DirectDisplayEventEventHandler DirectDisplayEvent;
 	}
 
 	[ComImport, Guid("AC9D8922-9855-4AFF-B132-F51AA82A5FA5"), TypeLibType(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable)]
