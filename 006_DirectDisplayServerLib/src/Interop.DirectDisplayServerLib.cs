@@ -118,6 +118,22 @@ namespace DirectDisplayServerLib
 		DDS_EVENT_TEARDOWN_NOTIFICATION = 15,
 		DDS_EVENT_CLOSE_NOTIFICATION = 16,
 		DDS_EVENT_MAX = 17,
+		// The events of the newer server, which numbers them apart from the ones above.
+		DDS_EVENT_OPEN = 100,
+		DDS_EVENT_CLOSE = 101,
+		DDS_EVENT_PLAY = 102,
+		DDS_EVENT_REPLAY = 103,
+		DDS_EVENT_STOP = 104,
+		DDS_EVENT_PAUSE = 105,
+		DDS_EVENT_TIMEOUT = 106,
+		DDS_EVENT_UIBC_PACKET_DROP = 107,
+		DDS_EVENT_TEARDOWN = 108,
+		DDS_EVENT_INIT_COMPLETE = 109,
+		DDS_EVENT_PAUSE_COMPLETE = 110,
+		DDS_EVENT_RESTART_PLAYBACK_REQUEST = 111,
+		DDS_EVENT_PIN_CODE_REQUEST = 112,
+		DDS_EVENT_BUFFER_UNDERRUN = 113,
+		DDS_EVENT_SESSION_TERMINATE = 114,
 	}
 
 	public enum tag_dds_videoDisplay
@@ -156,6 +172,30 @@ namespace DirectDisplayServerLib
 
 		[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime), DispId(9)]
 		void ChangeUIBCSetting([In] Int32 UIBCSetting);
+
+		[DispId(10)]
+		int UIBCFeatureEnable { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+
+		[DispId(11)]
+		int UseExternalRenderer { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+
+		[DispId(12)]
+		uint RtpPort { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+
+		[DispId(13)]
+		tag_dds_session_mgmt_type SessionManagementType { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+
+		[DispId(14)]
+		tag_dds_transport_type TransportType { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+
+		[DispId(15)]
+		tag_dds_rtsp_mode RtspMode { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+
+		[DispId(16)]
+		uint RtspPort { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+
+		[DispId(17)]
+		string SourceIpAddress { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] [param: MarshalAs(UnmanagedType.BStr)] set; }
 	}
 
 	/// <summary>
@@ -167,6 +207,7 @@ namespace DirectDisplayServerLib
 		DDS_TRANSPORT_UDP = 0,
 		DDS_TRANSPORT_RTP = 1,
 		DDS_TRANSPORT_MAX = 2,
+		DDS_TRANSPORT_LAST = DDS_TRANSPORT_MAX,
 	}
 
 	[ComVisible(false)]
@@ -184,6 +225,8 @@ namespace DirectDisplayServerLib
 		DDS_VIDEO_ENCODER_MPEG2 = 0,
 		DDS_VIDEO_ENCODER_AVC = 1,
 		DDS_VIDEO_ENCODER_MAX = 2,
+		DDS_VIDEO_ENCODER_X264 = DDS_VIDEO_ENCODER_AVC,
+		DDS_VIDEO_ENCODER_LAST = DDS_VIDEO_ENCODER_MAX,
 	}
 
 	public enum tag_dds_audio_encoder_type
@@ -193,6 +236,7 @@ namespace DirectDisplayServerLib
 		DDS_AUDIO_ENCODER_LPCM = 2,
 		DDS_AUDIO_ENCODER_AUTO = 3,
 		DDS_AUDIO_ENCODER_MAX = 4,
+		DDS_AUDIO_ENCODER_LAST = DDS_AUDIO_ENCODER_MAX,
 	}
 
 	/// <summary>
@@ -236,72 +280,6 @@ namespace DirectDisplayServerLib
 		DDS_hh_848x480p60 = 11,
 	}
 
-	[ComImport]
-	[ClassInterface(ClassInterfaceType.None)]
-	[TypeLibType(TypeLibTypeFlags.FCanCreate)]
-	[Guid("3EEEE389-0065-4158-9A00-CC42D70F6A91")]
-	[ComSourceInterfaces("DirectDisplayServerLib._IDirectDisplaySourceEvents\0\0")]
-	public class DirectDisplaySourceClass : IDirectDisplaySource, DirectDisplaySource, _IDirectDisplaySourceEvents_Event
-	{
-		/// <summary>
-		/// Each dispatch ID here must equal the one on the same method in IDirectDisplaySource,
-		/// because calls are routed by ID and not by name.
-		/// </summary>
-		[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime), DispId(1)]
-		public virtual extern void StartSession();
-		[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime), DispId(2)]
-		public virtual extern void StopSession();
-		[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime), DispId(3)]
-		public virtual extern void Play();
-		[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime), DispId(4)]
-		public virtual extern void Stop();
-		[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime), DispId(5)]
-		public virtual extern void ChangeVideoMode([In] tag_dds_videoDisplay displayType, [In] Int32 videoMode);
-		[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime), DispId(6)]
-		public virtual extern void GetUIBCCapable(out Int32 pUIBCCapable);
-		[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime), DispId(7)]
-		public virtual extern void GetUIBCSetting(out Int32 pUIBCSetting);
-		[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime), DispId(8)]
-		public virtual extern void ChangeUIBCSetting([In] Int32 UIBCSetting);
-		[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime), DispId(9)]
-		public virtual extern void CreateFilterGraphView();
-		[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime), DispId(10)]
-		public virtual extern void DeleteFilterGraphView();
-		public virtual extern event _IDirectDisplaySourceEvents_DirectDisplayEventEventHandler DirectDisplayEvent;
-	}
-
-	[ComImport]
-	[Guid("5E3ABCEE-6CDC-43FA-AD30-F98470842BF7")]
-	[TypeLibType(TypeLibTypeFlags.FCanCreate)]
-	[ComSourceInterfaces("DirectDisplayServerLib._IDirectDisplaySinkEvents\0\0")]
-	[ClassInterface(ClassInterfaceType.None)]
-	public class DirectDisplaySinkClass : IDirectDisplaySink, DirectDisplaySink, _IDirectDisplaySinkEvents_Event
-	{
-		/// <summary>
-		/// Each dispatch ID here must equal the one on the same method in IDirectDisplaySink. This
-		/// order differs from DirectDisplaySourceClass.
-		/// </summary>
-		[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime), DispId(1)]
-		public virtual extern void StartSession();
-		[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime), DispId(2)]
-		public virtual extern void StopSession();
-		[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime), DispId(3)]
-		public virtual extern void CreateFilterGraphView();
-		[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime), DispId(4)]
-		public virtual extern void DeleteFilterGraphView();
-		[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime), DispId(5)]
-		public virtual extern void Play();
-		[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime), DispId(6)]
-		public virtual extern void Stop();
-		[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime), DispId(7)]
-		public virtual extern void GetUIBCCapable(out Int32 pUIBCCapable);
-		[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime), DispId(8)]
-		public virtual extern void GetUIBCSetting(out Int32 pUIBCSetting);
-		[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime), DispId(9)]
-		public virtual extern void ChangeUIBCSetting([In] Int32 UIBCSetting);
-		public virtual extern event _IDirectDisplaySinkEvents_DirectDisplayEventEventHandler DirectDisplayEvent;
-	}
-
 	[ComImport, Guid("AC9D8922-9855-4AFF-B132-F51AA82A5FA5"), TypeLibType(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable)]
 	public interface IDirectDisplaySource
 	{
@@ -334,6 +312,54 @@ namespace DirectDisplayServerLib
 
 		[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime), DispId(10)]
 		void DeleteFilterGraphView();
+
+		[DispId(11)]
+		string ConfigFilePath { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] [param: MarshalAs(UnmanagedType.BStr)] set; }
+
+		[DispId(12)]
+		int UIBCFeatureEnable { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+
+		[DispId(13)]
+		string SourceIpAddress { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] [param: MarshalAs(UnmanagedType.BStr)] set; }
+
+		[DispId(14)]
+		string DestIpAddress { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] [return: MarshalAs(UnmanagedType.BStr)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] [param: MarshalAs(UnmanagedType.BStr)] set; }
+
+		[DispId(15)]
+		string DestIpAddress2 { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] [param: MarshalAs(UnmanagedType.BStr)] set; }
+
+		[DispId(16)]
+		uint RtspPort { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+
+		[DispId(17)]
+		tag_dds_session_mgmt_type SessionManagementType { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+
+		[DispId(18)]
+		tag_dds_video_encoder_type VideoEncoderType { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+
+		[DispId(19)]
+		int VideoEncoderHwAccelEnable { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+
+		[DispId(20)]
+		tag_dds_audio_encoder_type AudioEncoderType { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+
+		[DispId(21)]
+		tag_dds_transport_type TransportType { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+
+		[DispId(22)]
+		tag_dds_rect CaptureRect { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+
+		[DispId(23)]
+		int CoupledSinkEnable { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+
+		[DispId(24)]
+		int VideoModeAutoSelect { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+
+		[DispId(25)]
+		tag_dds_videoDisplay VideoModeType { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
+
+		[DispId(26)]
+		uint VideoModeIndex { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
 	}
 
 	/// <summary>
@@ -347,6 +373,8 @@ namespace DirectDisplayServerLib
 		DDS_RTSP_MODE_COUPLED_PRIMARY_SINK = 2,
 		DDS_RTSP_MODE_COUPLED_SECONDARY_SINK = 3,
 		DDS_RTSP_MODE_MAX = 4,
+		// The sink connects out to the source's RTSP port.
+		DDS_MODE_PULL = 5,
 	}
 
 	public enum tag_dds_session_mgmt_type
@@ -354,6 +382,9 @@ namespace DirectDisplayServerLib
 		DDS_SESSION_MGMT_SDP = 0,
 		DDS_SESSION_MGMT_RTSP = 1,
 		DDS_SESSION_MGMT_MAX = 2,
+		DDS_SESSION_MGMT_RTSP_SERVER = DDS_SESSION_MGMT_RTSP,
+		DDS_SESSION_MGMT_WFD_14_RTSP_CLIENT = 3,
+		DDS_SESSION_MGMT_LAST = 4,
 	}
 
 	/// <summary>
