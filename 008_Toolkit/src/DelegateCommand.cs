@@ -18,10 +18,6 @@ namespace Pritebex.Toolkit
 
         public DelegateCommand(Action<T> execute, Func<T, bool> canExecute)
         {
-            if (execute == null)
-            {
-                throw new ArgumentNullException("execute");
-            }
             _execute = execute;
             _canExecute = canExecute;
         }

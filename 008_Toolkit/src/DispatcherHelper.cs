@@ -56,6 +56,12 @@ namespace Pritebex.Toolkit
 
         private void Timer_Tick(object sender, EventArgs e)
         {
+            // A tick queued before Stop may still arrive.
+            if (!_timer.IsEnabled)
+            {
+                return;
+            }
+
             _tries++;
             if (_attempt() || _tries >= _count)
             {
