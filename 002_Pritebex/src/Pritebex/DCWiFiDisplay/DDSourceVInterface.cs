@@ -60,6 +60,56 @@ namespace Pritebex.DCWiFiDisplay
         private DispatcherTimer _timeoutTimer;
         private _IDirectDisplaySourceEvents_DirectDisplayEventEventHandler _displayEventHandler;
         private EventHandler _timeoutEventHandler;
+
+        /// <summary>
+        /// Binds to the creating thread's dispatcher (none on a thread without one) and creates
+        /// the display server; the server state stays not-inited when it cannot be created.
+        /// </summary>
+        private DDSourceVInterface()
+        {
+            _dispatcher = Dispatcher.FromThread(System.Threading.Thread.CurrentThread);
+            handlers = new Dictionary<DDEventArgs, DDEventHandler>();
+            _state = DDState.NotInited;
+            _previouslyState = DDState.NotInited;
+            _serverState = DDServerState.DD_ServerState_NotInited;
+            _timeoutTimer = _dispatcher != null
+                ? new DispatcherTimer(DispatcherPriority.Normal, _dispatcher)
+                : new DispatcherTimer(DispatcherPriority.Normal);
+            _timeoutTimer.Interval = TimeSpan.FromSeconds(3);
+            _timeoutEventHandler = new EventHandler(TimeoutTimer_Tick);
+            _timeoutTimer.Tick += _timeoutEventHandler;
+            try
+            {
+                _displayServer = new DirectDisplaySourceClass();
+                _IDirectDisplaySourceEvents_DirectDisplayEventEventHandler handler = new _IDirectDisplaySourceEvents_DirectDisplayEventEventHandler(DirectDisplayEventHandler);
+                _displayServer.DirectDisplayEvent += handler;
+                _displayEventHandler = handler;
+                _serverState = DDServerState.DD_ServerState_ServerInited;
+            }
+            catch (Exception exp)
+            {
+                NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, "DirectDisplayServer not available: " + exp.Message);
+            }
+        }
+
+        /// <summary>
+        /// Creates the sink server on first use; false when it cannot be created.
+        /// </summary>
+        internal bool CreateSinkServer()
+        {
+            if (_sink == null)
+            {
+                try
+                {
+                    _sink = new DirectDisplaySinkClass();
+                }
+                catch (Exception exp)
+                {
+                    NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, "DirectDisplay sink not available: " + exp.Message);
+                }
+            }
+            return _sink != null;
+        }
         // accesor to instances
         public static DDSourceVInterface Instance
         {
@@ -135,28 +185,28 @@ namespace Pritebex.DCWiFiDisplay
                     _displayServer.RtspPort = config.Port;
                     // Out-of-range enum values are ignored and the server keeps its previous
                     // setting. The same applies to the encoder, audio and transport checks below.
-                    if (config.SessionMgmtType >= tag_dds_session_mgmt_type.DDS_SESSION_MGMT_RTSP_SERVER && 
-                        config.SessionMgmtType < tag_dds_session_mgmt_type.DDS_SESSION_MGMT_LAST)
+                    if ((tag_dds_session_mgmt_type)config.SessionMgmtType >= tag_dds_session_mgmt_type.DDS_SESSION_MGMT_RTSP_SERVER && 
+                        (tag_dds_session_mgmt_type)config.SessionMgmtType < tag_dds_session_mgmt_type.DDS_SESSION_MGMT_LAST)
                     {
-                        _displayServer.SessionManagementType = config.SessionMgmtType;
+                        _displayServer.SessionManagementType = (tag_dds_session_mgmt_type)config.SessionMgmtType;
                     }
-                    if (config.VideoEncoderType >= tag_dds_video_encoder_type.DDS_VIDEO_ENCODER_X264 && config.VideoEncoderType < tag_dds_video_encoder_type.DDS_VIDEO_ENCODER_LAST)
+                    if ((tag_dds_video_encoder_type)config.VideoEncoderType >= tag_dds_video_encoder_type.DDS_VIDEO_ENCODER_X264 && (tag_dds_video_encoder_type)config.VideoEncoderType < tag_dds_video_encoder_type.DDS_VIDEO_ENCODER_LAST)
                     {
-                        _displayServer.VideoEncoderType = config.VideoEncoderType;
+                        _displayServer.VideoEncoderType = (tag_dds_video_encoder_type)config.VideoEncoderType;
                     }
                     if (config.VideoEncoderHwAccelEnable == bValue)
                         _displayServer.VideoEncoderHwAccelEnable = 1;
                     else
                         _displayServer.VideoEncoderHwAccelEnable = 0;
-                    if (config.AudioEncoderType >= tag_dds_audio_encoder_type.DDS_AUDIO_ENCODER_AAC && config.AudioEncoderType < tag_dds_audio_encoder_type.DDS_AUDIO_ENCODER_LAST)
+                    if ((tag_dds_audio_encoder_type)config.AudioEncoderType >= tag_dds_audio_encoder_type.DDS_AUDIO_ENCODER_AAC && (tag_dds_audio_encoder_type)config.AudioEncoderType < tag_dds_audio_encoder_type.DDS_AUDIO_ENCODER_LAST)
                     {
-                        _displayServer.AudioEncoderType = config.AudioEncoderType;
+                        _displayServer.AudioEncoderType = (tag_dds_audio_encoder_type)config.AudioEncoderType;
                     }
                     // Transport accepts anything from 0 upward, rather than starting at a named
                     // first member.
-                    if (config.TransportType >= 0 && config.TransportType < tag_dds_transport_type.DDS_TRANSPORT_LAST)
+                    if (config.TransportType >= 0 && (tag_dds_transport_type)config.TransportType < tag_dds_transport_type.DDS_TRANSPORT_LAST)
                     {
-                        _displayServer.TransportType = config.TransportType;
+                        _displayServer.TransportType = (tag_dds_transport_type)config.TransportType;
                     }
                     tag_dds_rect captureRect = new tag_dds_rect();
                     captureRect.top = config.DisplayCaptureRect.Top;

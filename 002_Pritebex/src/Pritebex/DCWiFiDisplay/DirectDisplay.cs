@@ -128,13 +128,13 @@ namespace Pritebex.DCWiFiDisplay
         /// </summary>
         public static void RegisterDisplayEventHandler(DDEventHandler hdl)
         {
-            if (DirectDisplayAdapter.DDSourceVInterface.Instance != null)
-                DirectDisplayAdapter.DDSourceVInterface.Instance.ProcessDDEvent += hdl;
+            if (DDSourceVInterface.Instance != null)
+                DDSourceVInterface.Instance.ProcessDDEvent += hdl;
         }
         public static void UnRegisterDisplayEventHandler(DDEventHandler hdl)
         {
-            if (DirectDisplayAdapter.DDSourceVInterface.Instance != null)
-                DirectDisplayAdapter.DDSourceVInterface.Instance.ProcessDDEvent -= hdl;
+            if (DDSourceVInterface.Instance != null)
+                DDSourceVInterface.Instance.ProcessDDEvent -= hdl;
         }
 
         /// <summary>
@@ -143,9 +143,9 @@ namespace Pritebex.DCWiFiDisplay
         /// </summary>
         public static void SetVideoMode(int AutoSelect, int type, UInt32 iResolution)
         {
-            if (DirectDisplayAdapter.DDSourceVInterface.Instance != null)
+            if (DDSourceVInterface.Instance != null)
             {
-                DirectDisplayAdapter.DDSourceVInterface.Instance.SetVideoMode(AutoSelect, (DirectDisplayServerLib.tag_dds_videoDisplay)(type), iResolution);
+                DDSourceVInterface.Instance.SetVideoMode(AutoSelect, (DirectDisplayServerLib.tag_dds_videoDisplay)(type), iResolution);
             }
         }
     }

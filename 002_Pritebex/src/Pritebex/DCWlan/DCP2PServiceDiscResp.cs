@@ -21,7 +21,7 @@ namespace Pritebex.DCWlan
      string[] separatingChars = {" "};
      // The reply must be exactly three space-separated tokens (address, counter, hex payload);
      // anything else is skipped without parsing.
-     string[] desc_list = desc.Split(separatingChars);
+     string[] desc_list = desc.Split(separatingChars, StringSplitOptions.None);
      if ( (desc_list != null) && (desc_list.Length == 3) )
      {
        string sResp = null;

@@ -1,0 +1,93 @@
+using System;
+using System.Collections.Generic;
+using System.Net.NetworkInformation;
+using Pritebex.DCWlan;
+
+namespace Pritebex.DCWiFiDisplay
+{
+    internal class DCWFDInterfaceImpl : DCWFDInterface
+    {
+        private DCP2PVInterface _p2p;
+        private DCWFDInfo _displayIEs = new DCWFDInfo();
+        private WFD_DISPLAY_OPERBAND _band = WFD_DISPLAY_OPERBAND.WFD_2G;
+
+        internal DCWFDInterfaceImpl(DCP2PVInterface p2p)
+        {
+            _p2p = p2p;
+        }
+
+        public DCWFDInfo displayIEs
+        {
+            get { return _displayIEs; }
+        }
+
+        /// <summary>
+        /// Pushes every local subelement to the supplicant, then has it rebuild the WFD IE.
+        /// </summary>
+        public bool UpdateDisplayIEs()
+        {
+            foreach (DCWFDInfoSubElement sub in _displayIEs.SubElements)
+            {
+                _p2p.supplicant.SetDisplayIEs(sub.SubElementId(), sub.ToByteArray());
+            }
+            return _p2p.supplicant.UpdateDisplayIEs() == 0;
+        }
+
+        /// <summary>
+        /// Peers that advertise a sink role.
+        /// </summary>
+        public List<DCRawDevice> GetDisplayDevices()
+        {
+            List<DCRawDevice> displays = new List<DCRawDevice>();
+            foreach (DCP2PDevice peer in _p2p.GetPeers())
+            {
+                if (peer.DCWFDInfo != null && peer.DCWFDInfo.DCWFDDeviceInfoSub.type != DCDisplayType.Source)
+                    displays.Add(peer);
+            }
+            return displays;
+        }
+
+        public bool ConnectDisplay(DCRawDevice device)
+        {
+            DCP2PDevice peer = device as DCP2PDevice ?? _p2p.GetPeerInfo(device.Address);
+            if (peer == null)
+                return false;
+            _p2p.Connect(new DCP2PConnectArgs(peer));
+            return true;
+        }
+
+        public bool ConnectProximityDisplay(string name, PhysicalAddress mac)
+        {
+            DCP2PDevice peer = _p2p.GetPeerInfo(mac);
+            return peer != null && ConnectDisplay(peer);
+        }
+
+        public void CancelConnectDisplay()
+        {
+            _p2p.CancelConnect();
+        }
+
+        public void ResetWfdBand()
+        {
+            SetWFDGOBand(WFD_DISPLAY_OPERBAND.WFD_2G);
+        }
+
+        /// <summary>
+        /// The supplicant offers no band-capability query, so 5 GHz is not reported.
+        /// </summary>
+        public bool IsSupport5GMode()
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// 5 GHz operation uses the supplicant's HT40 mode.
+        /// </summary>
+        public bool SetWFDGOBand(WFD_DISPLAY_OPERBAND band)
+        {
+            _p2p.supplicant.EnableHT40Mode(band == WFD_DISPLAY_OPERBAND.WFD_5G);
+            _band = band;
+            return true;
+        }
+    }
+}

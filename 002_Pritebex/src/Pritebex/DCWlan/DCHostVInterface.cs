@@ -1,0 +1,130 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Net.NetworkInformation;
+using DCWpaSupplicantLib;
+using Pritebex.DCWiFiDisplay;
+
+namespace Pritebex.DCWlan
+{
+    /// <summary>
+    /// The running P2P group (as owner or client) and its members.
+    /// </summary>
+    public interface DCHostVInterface
+    {
+        DCMode p2pMode { get; }
+        P2PProfile p2pProfile { get; }
+        ReadOnlyObservableCollection<DCDevice> neighbors { get; }
+        void DisconnectNetwork();
+        void StartWPSPushButtonMode();
+        void StartWPSPinMode(string pin);
+        string GetVirtualMacAddress();
+        bool SaveDeviceNetworkInfo(DCDevice device);
+    }
+
+    internal class DCHostVInterfaceImpl : DCHostVInterface
+    {
+        private DCP2PVInterface _p2p;
+        private P2PProfile _profile;
+        // One collection instance for the life of the group; bound by the UI.
+        private ObservableCollection<DCDevice> _neighbors = new ObservableCollection<DCDevice>();
+        private ReadOnlyObservableCollection<DCDevice> _readOnlyNeighbors;
+        internal string interfaceName;
+
+        internal DCHostVInterfaceImpl(DCP2PVInterface p2p, P2PProfile profile, string groupInterface)
+        {
+            _p2p = p2p;
+            _profile = profile;
+            interfaceName = groupInterface;
+            _readOnlyNeighbors = new ReadOnlyObservableCollection<DCDevice>(_neighbors);
+            DDSourceVInterface.CreateDisplayServer(this);
+        }
+
+        public DCMode p2pMode
+        {
+            get { return _profile == null ? DCMode.None : (_profile.goMode ? DCMode.P2P_GO : DCMode.P2P_CLIENT); }
+        }
+
+        public P2PProfile p2pProfile
+        {
+            get { return _profile; }
+        }
+
+        public ReadOnlyObservableCollection<DCDevice> neighbors
+        {
+            get { return _readOnlyNeighbors; }
+        }
+
+        internal void AddNeighbor(DCDevice device)
+        {
+            _neighbors.Add(device);
+        }
+
+        internal bool RemoveNeighbor(DCDevice device)
+        {
+            return _neighbors.Remove(device);
+        }
+
+        /// <summary>
+        /// Gives the member with this MAC address its IP address.
+        /// </summary>
+        internal void UpdateNeighborAddress(ConnectedIpAddress found)
+        {
+            if (found == null || found._mac == null)
+                return;
+            foreach (DCDevice device in _neighbors)
+            {
+                DCDeviceImpl impl = device as DCDeviceImpl;
+                if (impl != null && found._mac.Equals(impl.macAddress))
+                    impl.ipAddress = found._ip;
+            }
+        }
+
+        public void DisconnectNetwork()
+        {
+            _p2p.supplicant.Disconnect();
+        }
+
+        public void StartWPSPushButtonMode()
+        {
+            _p2p.supplicant.StartWPSPushButtonControl(null);
+        }
+
+        /// <summary>
+        /// An empty PIN lets the supplicant generate one.
+        /// </summary>
+        public void StartWPSPinMode(string pin)
+        {
+            _p2p.supplicant.StartWPSPinMethod(null, pin);
+        }
+
+        /// <summary>
+        /// MAC of the group interface as hex digits without separators, upper case.
+        /// </summary>
+        public string GetVirtualMacAddress()
+        {
+            NetworkInterface nic = GetNicInfo();
+            return nic != null ? nic.GetPhysicalAddress().ToString() : "";
+        }
+
+        public bool SaveDeviceNetworkInfo(DCDevice device)
+        {
+            if (device == null || _profile == null)
+                return false;
+            PhysicalAddress peer = device.p2pDevice != null ? device.p2pDevice.Address : device.Address;
+            _p2p.SavePersistentGroup(peer, _profile);
+            return true;
+        }
+
+        /// <summary>
+        /// The OS network interface of the group: by group interface name, else the adapter's.
+        /// </summary>
+        internal NetworkInterface GetNicInfo()
+        {
+            string adapterId = _p2p.owner.dcAdapterGuid.ToString("B");
+            NetworkInterface[] nics = NetworkInterface.GetAllNetworkInterfaces();
+            return nics.FirstOrDefault(n => interfaceName != null && (n.Name == interfaceName || n.Id == interfaceName))
+                ?? nics.FirstOrDefault(n => string.Equals(n.Id, adapterId, StringComparison.OrdinalIgnoreCase));
+        }
+    }
+}
