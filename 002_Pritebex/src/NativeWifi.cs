@@ -182,7 +182,7 @@ partial class NativeWifi : IDisposable
             intfFilter = intf;
         }
 
-        foreach (DCWlanVInterface dcDevIntf in m_interfaces)
+        foreach (DCWlanVInterface dcDevIntf in m_interfaces.ToArray())
         {
             if (dcDevIntf.dcAdapterGuid == intfFilter)
             {

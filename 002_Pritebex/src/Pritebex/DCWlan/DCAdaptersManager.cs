@@ -120,7 +120,7 @@ namespace Pritebex.DCWlan
         {
             get
             {
-                if (_wlanInterface == null)
+                if (_wlanInterface == null || _wlanInterface.IsDisposed)
                     _wlanInterface = new DCWlanVInterface(_guid);
                 return _wlanInterface;
             }

@@ -196,6 +196,11 @@ namespace Pritebex.DCWlan
             return _wfd;
         }
 
+        internal bool IsDisposed
+        {
+            get { return _disposed; }
+        }
+
         public void Dispose()
         {
             if (_disposed)
