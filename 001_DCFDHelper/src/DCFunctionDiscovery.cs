@@ -919,11 +919,15 @@ namespace DCFDHelper
                 }
                 value = new PhysicalAddress(array);
             }
-            else if (pv.variantType == 7 || pv.variantType==5 || pv.variantType == 9 || pv.variantType == 0x17)
+            else if (pv.variantType == 20 || pv.variantType == 21) //VT_I8, VT_UI8
             {
                 value = pv.longValue;
             }
-            else if (pv.variantType == 2)
+            else if (pv.variantType == 3 || pv.variantType == 0x13 || pv.variantType == 0x16 || pv.variantType == 0x17) //VT_I4, VT_UI4, VT_INT, VT_UINT: 4 bytes
+            {
+                value = pv.longValue & 0xFFFFFFFF;
+            }
+            else if (pv.variantType == 11 || pv.variantType == 0x11) //VT_BOOL, VT_UI1
             {
                 value = pv.byteValue;
             }
@@ -1079,7 +1083,7 @@ namespace DCFDHelper
                 {
                     // Only entries without a UDN are matched, which limits the lookup to devices
                     // found through NetBIOS; the name match ignores case.
-                    if (device.name != null && String.Compare(device.name, name, true) == 0 && device.uuid == null)
+                    if (device.name != null && String.Compare(device.name, name, true) == 0 && String.IsNullOrEmpty(device.uuid))
                     {
                         d = device;
                         break;
