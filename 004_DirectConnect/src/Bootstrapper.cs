@@ -200,6 +200,8 @@ namespace DirectConnect
             Services.Register<IOptionsService, OptionsService>();
 
             Services.Register<IExperienceTracker, ExperienceTracker>();
+            // ResourceManager registers the IResourceLoader in its static constructor.
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(ResourceManager).TypeHandle);
         }
 
         private void CreateMainView()

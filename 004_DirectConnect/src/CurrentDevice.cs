@@ -16,7 +16,7 @@ namespace DirectConnect
                 {
                     // Any lookup failure, including a missing export, returns null, so callers
                     // cannot tell an error from no device.
-                    return DCServices.Container.GetExportedValue<GlobalWfdDevice>() as DCRawDevice;
+                    return DCServices.Container.GetExportedValue<GlobalWfdDevice>().Device;
                 }
                 catch (Exception)
                 {
@@ -54,7 +54,7 @@ namespace DirectConnect
             {
                 try
                 {
-                    return DCServices.Container.GetExportedValue<GlobalDisplayProxy>() as IDCDisplayDeviceProxy;
+                    return DCServices.Container.GetExportedValue<GlobalDisplayProxy>().Proxy;
                 }
                 catch (Exception)
                 {

@@ -159,13 +159,22 @@ namespace DirectConnect
         {
             get
             {
-                // Idle is reported to callers as Ready. Every other state passes through
-                // unchanged.
+                // Idle is reported to callers as Ready. The other states map to their namesakes;
+                // a stopping stream reads as NotInited.
                 if (_device.CurrentState == DDState.Idle)
                 {
                     return DCDisplayDeviceState.Ready;
                 }
-                return _device.CurrentState;
+                switch (_device.CurrentState)
+                {
+                    case DDState.CommandPending:
+                        return DCDisplayDeviceState.CommandPending;
+                    case DDState.SessionStarted:
+                        return DCDisplayDeviceState.SessionStarted;
+                    case DDState.StreamStarted:
+                        return DCDisplayDeviceState.StreamStared;
+                }
+                return DCDisplayDeviceState.NotInited;
             }
         }
 

@@ -449,7 +449,7 @@ namespace DirectConnect
         {
             #region IDCDisplayConfiguration Implementation
 
-            public Pritebex.DCWiFiDisplay.DisplaySourceConfiguration SourceConfiguration { get; internal set; }
+            public DisplaySourceConfiguration SourceConfiguration { get; internal set; }
 
             public DCDisplayWFDDeviceInfo DisplayWFDDeviceInfo { get; internal set; }
             #endregion

@@ -88,6 +88,8 @@ namespace DirectConnect
         SessionStarted,
         StreamStared,
         Ready,
+        Unknonw = NotInited,
+        Invalid = NotInited,
     }
 
     /// <summary>
@@ -113,6 +115,7 @@ namespace DirectConnect
         Add,
         Remove,
         Ignore,
+        DeviceUpdated,
     }
 
     /// <summary>

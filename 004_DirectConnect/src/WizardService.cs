@@ -95,7 +95,7 @@ namespace DirectConnect
             IEnumerable<Registration> registrations = Registration.Scan<RegistrationAttribute>(thisAssembly);
             foreach (Registration registration in registrations)
             {
-                List<object> attributes = registration.Attributes;
+                object[] attributes = registration.Attributes;
                 foreach (object attribute in attributes)
                 {
                     if (attribute is IWizardRegistration)
