@@ -799,7 +799,11 @@ namespace Pritebex.Hardware
         Duplicate = 0x0002,
         Extend = 0x0004,
         Projector = 0x0008,
-        Unknow = -1
+        Unknow = -1,
+
+        // The names the desktop app uses: the primary desktop mirrored, or the desktop extended.
+        Primary = Duplicate,
+        Extended = Extend
     }
 
     /// <summary>

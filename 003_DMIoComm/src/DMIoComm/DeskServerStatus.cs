@@ -11,7 +11,16 @@ namespace DMIoComm
         Stopped,
         Closed,
         Error,
-        Timeout
+        Timeout,
+
+        // The names the desktop app uses; each goes out as the word of the status it aliases.
+        SESSION_CONNECTED = Opened,
+        SESSION_ESTABLISHED = Opened,
+        PLAY_STARTED = Playing,
+        SESSION_ERROR = Error,
+        ERR_OCCURRED = Error,
+        DSC = Closed,
+        DSF = Error
     };
 
     // Server Status is saved in a string formatted as follwing:

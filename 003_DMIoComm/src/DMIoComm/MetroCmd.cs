@@ -9,7 +9,15 @@ namespace DMIoComm
         StartSession,
         StopSession,        
         GetStatus,
-        ProximitySession
+        ProximitySession,
+
+        // The names the desktop app uses; they carry the same wire words.
+        CMD_DISPLAY_START = Play,
+        CMD_DISPLAY_STOP = Stop,
+        CMD_CONNECT_DEVICE = StartSession,
+        CMD_DISPLAY_STOP_GRACEFUL = StopSession,
+        CMD_DISPLAY_GET_STATUS = GetStatus,
+        CMD_CONNECT_PROXIMITY = ProximitySession
     };
 
     /// <summary>
@@ -118,21 +126,44 @@ namespace DMIoComm
         }
 
         /// <summary>
-        /// Builds "&lt;ticks&gt; &lt;Command&gt;\r\n", the same layout ParsingMetroCmd reads; the
-        /// enum name must match the IOComm command words.
+        /// Builds "&lt;ticks&gt; &lt;Command&gt;\r\n", the same layout ParsingMetroCmd reads, with the
+        /// IOComm command word of the value.
         /// </summary>
         public static string FormatMetroCmd(UserCommand c)
         {
             string Cmdstr = DateTime.Now.Ticks.ToString() + " ";
-            Cmdstr += c.ToString();
+            Cmdstr += CommandWord(c);
             return Cmdstr+"\r\n";
         }
 
         public static string FormatMetroCmd(UserCommand c, string displayName)
         {
             string Cmdstr = DateTime.Now.Ticks.ToString() + " ";
-            Cmdstr += c.ToString() + " " + displayName;
+            Cmdstr += CommandWord(c) + " " + displayName;
             return Cmdstr+"\r\n";
+        }
+
+        /// <summary>
+        /// The wire word of a command; aliased enum names make ToString ambiguous.
+        /// </summary>
+        static string CommandWord(UserCommand c)
+        {
+            switch (c)
+            {
+                case UserCommand.Play:
+                    return IOComm.cmdPlay;
+                case UserCommand.Stop:
+                    return IOComm.cmdStop;
+                case UserCommand.StartSession:
+                    return IOComm.startSession;
+                case UserCommand.StopSession:
+                    return IOComm.stopSession;
+                case UserCommand.GetStatus:
+                    return IOComm.cmdGetStatus;
+                case UserCommand.ProximitySession:
+                    return IOComm.cmdProximitySession;
+            }
+            return c.ToString();
         }
 
         /*for start session*/
