@@ -15,7 +15,7 @@ namespace DirectConnect
     {
 
         /// <summary>
-        /// The XAML declares no content, so this control is empty.
+        /// The XAML shows the device and its commands; DataContext is a HistoryDeviceViewModel.
         /// </summary>
         public HistoryDeviceView()
         {
