@@ -151,7 +151,7 @@ namespace DirectConnect.Options
         Dictionary<string /* propertyName */, object /* value */> _p2pOptions;
         Dictionary<string /* propertyName */, object /* value */> _displayOptions = new Dictionary<string, object>();
         Dictionary<string /* propertyName */, object /* value */> _dhcpOptions;
-        DCHostProfile HostProfile
+        internal DCHostProfile HostProfile
         {
             get { return _hostProfile; }
             set 

@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using Pritebex.Toolkit;
+using Pritebex.DCWlan;
 
 namespace DirectConnect.Options.Pages
 {
@@ -37,6 +38,18 @@ namespace DirectConnect.Options.Pages
                 throw new ArgumentNullException("optionsCache");
             }
             _optionsCache = optionsCache;
+        }
+
+        /// <summary>
+        /// The profile the options window edits, for the view's read-only device name and WPS PIN.
+        /// </summary>
+        public DCHostProfile HostProfile
+        {
+            get
+            {
+                var window = _optionsCache as OptionsWindowModel;
+                return window != null ? window.HostProfile : null;
+            }
         }
 
         public int GoIntent
@@ -145,6 +158,14 @@ namespace DirectConnect.Options.Pages
                     RaisePropertyChanged("DhcpGateway");
                 }
             }
+        }
+
+        /// <summary>
+        /// The host's own address in its group (the DHCP server address), shown read-only.
+        /// </summary>
+        public IPAddress DhcpSubnet
+        {
+            get { return _optionsCache.GetOption<IPAddress>("dhcp", "subnet", IPAddress.None); }
         }
 
         public IPAddress DhcpMask
