@@ -17,7 +17,7 @@ namespace DirectConnect
             IDCContext context = this.Context;
             context.GoTo(DCState.Initializing);
 
-            DCAdapter adapter = context.AdaptersManager.Adapters.FirstOrDefault();
+            DCAdapter adapter = context.AdaptersManager.adapters.FirstOrDefault();
             Logging.Info("DCInitializeEvent: adapter {0}.", adapter);
 
             // DCResetAdapterEvent is accepted from P2PDisabled on.

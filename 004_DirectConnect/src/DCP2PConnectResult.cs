@@ -30,6 +30,11 @@ namespace DirectConnect
             ResultState = resultState;
         }
 
+        public NewDCP2PConnectResult(DCDevice remoteDevice, DCP2PConnectResultState resultState)
+            : this((DCRawDevice)remoteDevice, resultState)
+        {
+        }
+
         public DCRawDevice RemoteDevice { get; private set; }
 
         public DCP2PConnectResultState ResultState { get; private set; }

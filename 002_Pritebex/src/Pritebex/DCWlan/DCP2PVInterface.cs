@@ -302,6 +302,14 @@ namespace Pritebex.DCWlan
         }
 
         /// <summary>
+        /// Starts a saved persistent group, once the peer has taken the invitation to it.
+        /// </summary>
+        public void StartPersistedGroup(P2PProfile profile)
+        {
+            _supplicant.P2PStartPersitedGroup(profile.ssid, profile.freq);
+        }
+
+        /// <summary>
         /// Accepts a peer's invitation to the persistent group saved for it.
         /// </summary>
         public void AcceptReconnect(DCP2PDevice device)
