@@ -131,9 +131,20 @@ namespace DirectConnect
         {
             while (true)
             {
+                NamedPipeServerStream server;
                 try
                 {
-                    using (NamedPipeServerStream server = new NamedPipeServerStream(PipeName, PipeDirection.In))
+                    server = new NamedPipeServerStream(PipeName, PipeDirection.In);
+                }
+                catch (Exception ex)
+                {
+                    Logging.Warn("CommandLineService: Unable to listen for other instances: {0}", ex.Message);
+                    return;
+                }
+
+                using (server)
+                {
+                    try
                     {
                         server.WaitForConnection();
                         List<string> args = new List<string>();
@@ -148,10 +159,10 @@ namespace DirectConnect
                         ICommandLineContext context = ServiceLocator.GetInstance<ICommandLineContext>();
                         context.Post(state => Process((string[])state), args.ToArray());
                     }
-                }
-                catch (IOException ex)
-                {
-                    Logging.Warn("CommandLineService: {0}", ex.Message);
+                    catch (IOException ex)
+                    {
+                        Logging.Warn("CommandLineService: {0}", ex.Message);
+                    }
                 }
             }
         }
