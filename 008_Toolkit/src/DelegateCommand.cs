@@ -22,7 +22,25 @@ namespace Pritebex.Toolkit
             _canExecute = canExecute;
         }
 
-        public event EventHandler CanExecuteChanged;
+        private EventHandler _canExecuteChanged;
+
+        /// <summary>
+        /// Raised by RaiseCanExecuteChanged, and whenever WPF suggests a requery (input, focus), so
+        /// bound controls follow state that no setter reports.
+        /// </summary>
+        public event EventHandler CanExecuteChanged
+        {
+            add
+            {
+                _canExecuteChanged += value;
+                CommandManager.RequerySuggested += value;
+            }
+            remove
+            {
+                _canExecuteChanged -= value;
+                CommandManager.RequerySuggested -= value;
+            }
+        }
 
         public bool CanExecute(T parameter)
         {
@@ -42,7 +60,7 @@ namespace Pritebex.Toolkit
         /// </summary>
         public void RaiseCanExecuteChanged()
         {
-            var handler = CanExecuteChanged;
+            var handler = _canExecuteChanged;
             if (handler != null)
             {
                 handler(this, EventArgs.Empty);

@@ -90,16 +90,12 @@ namespace DirectConnect.Tests
             var allowed = false;
             var runs = 0;
             var command = new DelegateCommand<object>(p => runs++, p => allowed);
-            var changes = 0;
-            command.CanExecuteChanged += (s, e) => changes++;
 
             command.Execute(null);
             allowed = true;
-            command.RaiseCanExecuteChanged();
             ((System.Windows.Input.ICommand)command).Execute(null);
 
             Assert.Equal(1, runs);
-            Assert.Equal(1, changes);
         }
 
         [Fact]

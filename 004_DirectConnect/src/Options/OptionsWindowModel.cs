@@ -53,8 +53,8 @@ namespace DirectConnect.Options
         }
 
         /// <summary>
-        /// Pending values are written into public instance fields by name, and unknown names are
-        /// skipped. Each dictionary is cleared as soon as it is applied.
+        /// Pending values are written into public instance properties (p2p) or fields (dhcp) by
+        /// name, and unknown names are skipped. Each dictionary is cleared as soon as it is applied.
         /// </summary>
         void UpdateOptions(object parameter)
         {
@@ -62,7 +62,7 @@ namespace DirectConnect.Options
             var p2pConfig = HostProfile.p2pSettings;
             foreach (var pair in _p2pOptions)
             {
-                var field = p2pType.GetField(pair.Key, BindingFlags.Public | BindingFlags.Instance);
+                var field = p2pType.GetProperty(pair.Key, BindingFlags.Public | BindingFlags.Instance);
                 if (field != null)
                 {
                     field.SetValue(p2pConfig, pair.Value);
@@ -187,7 +187,7 @@ namespace DirectConnect.Options
                 return (T)outputValue;
 
             var type = typeof(DCP2PConfig);
-            var field = type.GetField(propertyName, BindingFlags.Public | BindingFlags.Instance);
+            var field = type.GetProperty(propertyName, BindingFlags.Public | BindingFlags.Instance);
             if (field == null)
             {
                 Logging.Error("GetP2PConfig: the specified property {0} is not found.", propertyName);
@@ -204,7 +204,7 @@ namespace DirectConnect.Options
                 return false;
 
             var type = typeof(DCP2PConfig);
-            var field = type.GetField(propertyName, BindingFlags.Public | BindingFlags.Instance);
+            var field = type.GetProperty(propertyName, BindingFlags.Public | BindingFlags.Instance);
             if (field == null)
                 return false;
 
