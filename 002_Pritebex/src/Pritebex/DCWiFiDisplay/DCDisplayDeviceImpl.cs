@@ -140,6 +140,42 @@ namespace Pritebex.DCWiFiDisplay
 
         public DCDisplayDeviceImpl(PhysicalAddress a) : base(a)
         {}
+
+        /// <summary>
+        /// CurrentState as last announced through PropertyChanged.
+        /// </summary>
+        private DDState _shownState;
+
+        /// <summary>
+        /// Raises PropertyChanged("CurrentState") when the session state seen by this device changed.
+        /// </summary>
+        internal void RefreshCurrentState()
+        {
+            DDState state = CurrentState;
+            if (state != _shownState)
+            {
+                _shownState = state;
+                OnPropertyChanged("CurrentState");
+            }
+        }
+
+        /// <summary>
+        /// The group member for a peer: a display device when the peer advertises a sink role in
+        /// its WFD IE, otherwise a plain device.
+        /// </summary>
+        internal static DCDeviceImpl CreateGroupMember(PhysicalAddress interfaceAddress, DCP2PDevice peer)
+        {
+            bool sink = peer != null && peer.DCWFDInfo != null
+                && peer.DCWFDInfo.DCWFDDeviceInfoSub.type != DCDisplayType.Source;
+            DCDeviceImpl device = sink ? new DCDisplayDeviceImpl(interfaceAddress) : new DCDeviceImpl(interfaceAddress);
+            if (peer != null)
+            {
+                device.name = peer.Description;
+                device.type = peer.Category;
+                device.p2pDevice = peer;
+            }
+            return device;
+        }
     }
 
     public class DDEventArgs : EventArgs

@@ -58,7 +58,10 @@ namespace Pritebex.DCWiFiDisplay
 
         public bool ConnectProximityDisplay(string name, PhysicalAddress mac)
         {
+            // By MAC; by name when the MAC is unknown (the caller passes all zeros when it did not parse).
             DCP2PDevice peer = _p2p.GetPeerInfo(mac);
+            if (peer == null && !string.IsNullOrEmpty(name))
+                peer = _p2p.GetPeers().Find(p => p.Description == name);
             return peer != null && ConnectDisplay(peer);
         }
 

@@ -60,6 +60,11 @@ namespace Pritebex.DCWiFiDisplay
         private DispatcherTimer _timeoutTimer;
         private _IDirectDisplaySourceEvents_DirectDisplayEventEventHandler _displayEventHandler;
         private EventHandler _timeoutEventHandler;
+        /// <summary>
+        /// The device whose CurrentState was last made visible; it is told again when it loses
+        /// the session.
+        /// </summary>
+        private DCDisplayDeviceImpl _shownDevice;
 
         /// <summary>
         /// Binds to the creating thread's dispatcher (none on a thread without one) and creates
@@ -125,6 +130,42 @@ namespace Pritebex.DCWiFiDisplay
             if (_me == null) _me = new DDSourceVInterface();
             _host = host;
             return (_me != null);
+        }
+
+        /// <summary>
+        /// Gives a group's host to the display server, if one was created.
+        /// </summary>
+        internal static void SetHost(DCHostVInterfaceImpl host)
+        {
+            if (_me != null)
+                _host = host;
+        }
+
+        /// <summary>
+        /// Disposes the display server when display is turned off; the next CreateDisplayServer
+        /// creates a new one.
+        /// </summary>
+        internal static void ReleaseDisplayServer()
+        {
+            DDSourceVInterface me = _me;
+            _me = null;
+            _host = null;
+            if (me != null)
+                me.Dispose();
+        }
+
+        /// <summary>
+        /// Lets the device that had the session and the current one raise CurrentState when it
+        /// changed. Runs on the dispatcher thread, or the caller's when there is no dispatcher.
+        /// </summary>
+        private void NotifyStateChanged()
+        {
+            DCDisplayDeviceImpl previous = _shownDevice;
+            _shownDevice = _currentDevice as DCDisplayDeviceImpl;
+            if (previous != null && previous != _shownDevice)
+                previous.RefreshCurrentState();
+            if (_shownDevice != null)
+                _shownDevice.RefreshCurrentState();
         }
 
         // Int.
@@ -302,6 +343,7 @@ namespace Pritebex.DCWiFiDisplay
                     _currentDevice = null;
                 }
 
+                NotifyStateChanged();
                 return status;
             }
 
@@ -343,6 +385,7 @@ namespace Pritebex.DCWiFiDisplay
                     NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, ex.Message);
                 }
 
+                NotifyStateChanged();
                 return ddStatus;
             }
 
@@ -378,6 +421,7 @@ namespace Pritebex.DCWiFiDisplay
                     NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, ex.Message);
                 }
 
+                NotifyStateChanged();
                 return ddStatus;
             }
             
@@ -413,6 +457,7 @@ namespace Pritebex.DCWiFiDisplay
                     _state = historyState;
                 }
 
+                NotifyStateChanged();
                 return ddStatus;
             }
 
@@ -734,6 +779,7 @@ namespace Pritebex.DCWiFiDisplay
 
                 // With no dispatcher, the callback runs synchronously on the thread that raised
                 // the COM event.
+                NotifyStateChanged();
                 if (_ddEventCallback != null)
                     _ddEventCallback(eventArgs);
             }
@@ -748,6 +794,7 @@ namespace Pritebex.DCWiFiDisplay
             }
 
             // Raised after removal, so the queue entry is gone even if a subscriber throws.
+            NotifyStateChanged();
             if (_ddEventCallback != null)
                 _ddEventCallback(args);
         }
@@ -794,6 +841,7 @@ namespace Pritebex.DCWiFiDisplay
             if (_state == DDState.CommandPending)
             {
                 _state = _previouslyState;
+                NotifyStateChanged();
                 DDEventHandler handle;
                 DDEventArgs eventArgs = new DDEventArgs(DDEventType.DD_Event_Unknown, 0u);
                 handle = _ddEventCallback;

@@ -37,7 +37,8 @@ namespace Pritebex.DCWlan
             _profile = profile;
             interfaceName = groupInterface;
             _readOnlyNeighbors = new ReadOnlyObservableCollection<DCDevice>(_neighbors);
-            DDSourceVInterface.CreateDisplayServer(this);
+            // The display server is created on the UI thread by EnableDisplay; the group only gives it its host.
+            DDSourceVInterface.SetHost(this);
         }
 
         public DCMode p2pMode

@@ -188,11 +188,14 @@ namespace Pritebex.DCWlan
             if (!enable)
             {
                 _wfd = null;
+                DDSourceVInterface.ReleaseDisplayServer();
                 return null;
             }
             if (_wfd == null)
                 _wfd = new DCWFDInterfaceImpl(_p2p);
             DDSourceVInterface.CreateDisplayServer(_host);
+            // The display server reports a sink's address with an empty interface GUID.
+            NativeWifi.RegisterAdapterHostedNetworkEvents(this);
             return _wfd;
         }
 
