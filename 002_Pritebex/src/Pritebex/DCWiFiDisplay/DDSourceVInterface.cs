@@ -80,7 +80,8 @@ namespace Pritebex.DCWiFiDisplay
             _timeoutTimer = _dispatcher != null
                 ? new DispatcherTimer(DispatcherPriority.Normal, _dispatcher)
                 : new DispatcherTimer(DispatcherPriority.Normal);
-            _timeoutTimer.Interval = TimeSpan.FromSeconds(3);
+            // Shorter than the 3 s in which the application polls a start or stop, so it sees a rollback.
+            _timeoutTimer.Interval = TimeSpan.FromSeconds(1);
             _timeoutEventHandler = new EventHandler(TimeoutTimer_Tick);
             _timeoutTimer.Tick += _timeoutEventHandler;
             try
@@ -191,9 +192,10 @@ namespace Pritebex.DCWiFiDisplay
                         localIP = IPAddress.Loopback;
                         
                         nics = NetworkInterface.GetAllNetworkInterfaces();
+                        NetworkInterface hostNic = _host.GetNicInfo();
                         foreach (NetworkInterface adapter in nics)
                         {
-                            if (adapter.Id.Equals(_host.GetNicInfo().Id))
+                            if (hostNic != null && adapter.Id.Equals(hostNic.Id))
                             {
                                 IPInterfaceProperties adapterProperties = adapter.GetIPProperties();
 
