@@ -52,7 +52,7 @@ namespace Pritebex.DCWiFiDisplay
             DCP2PDevice peer = device as DCP2PDevice ?? _p2p.GetPeerInfo(device.Address);
             if (peer == null)
                 return false;
-            _p2p.Connect(new DCP2PConnectArgs(peer));
+            _p2p.Connect(new DCP2PConnectArgs(peer), true);
             return true;
         }
 

@@ -66,6 +66,21 @@ namespace Pritebex.DCWlan
             return _neighbors.Remove(device);
         }
 
+        internal void RemoveNeighbor(PhysicalAddress mac)
+        {
+            DCDevice device = _neighbors.FirstOrDefault(d => mac.Equals(d.macAddress));
+            if (device != null)
+                _neighbors.Remove(device);
+        }
+
+        /// <summary>
+        /// Empties the collection when the group ends; the instance stays the same.
+        /// </summary>
+        internal void ClearNeighbors()
+        {
+            _neighbors.Clear();
+        }
+
         /// <summary>
         /// Gives the member with this MAC address its IP address.
         /// </summary>
@@ -114,6 +129,7 @@ namespace Pritebex.DCWlan
                 return false;
             PhysicalAddress peer = device.p2pDevice != null ? device.p2pDevice.Address : device.Address;
             _p2p.SavePersistentGroup(peer, _profile);
+            _p2p.supplicant.P2PConfigPersistedGroup(_profile.ssid, _profile.psk ?? _profile.passphrase, _profile.goMode, peer.GetAddressBytes());
             return true;
         }
 

@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Net.NetworkInformation;
+using System.Text.RegularExpressions;
 using DCWpaSupplicantLib;
+using Pritebex.DCWiFiDisplay;
 
 namespace Pritebex.DCWlan
 {
@@ -46,6 +48,12 @@ namespace Pritebex.DCWlan
         // Persistent groups keyed by peer device address.
         private Dictionary<PhysicalAddress, P2PProfile> _persistentGroups = new Dictionary<PhysicalAddress, P2PProfile>();
         private bool _started;
+        // The connect under way: its peer, whether ConnectDisplay started it (its outcome is then
+        // reported as a reconnect), and the failure a WPS-FAIL before the group failure names.
+        private object _connectLock = new object();
+        private PhysicalAddress _connectPeer;
+        private bool _displayConnect;
+        private P2PConnectionResult _connectFailure;
 
         internal DCP2PVInterface(DCWlanVInterface owner, IWpaAdapter supplicant, _IDCWpaCtlMsgEvents_Event messages)
         {
@@ -93,6 +101,207 @@ namespace Pritebex.DCWlan
         private void OnWpaCtlEvent(uint level, string msg)
         {
             NativeWifi.traceSrcSupplicant.TraceWpaMessage(level, msg);
+            // Handled on the thread of the interface's dispatcher, as COM events reach their STA.
+            _owner.Post(() => OnControlMessage(msg));
+        }
+
+        private static readonly Regex ValuePattern = new Regex(@"(\w+)=(""[^""]*""|'[^']*'|\S+)");
+
+        /// <summary>
+        /// Turns one wpa_supplicant control message into the peer table, the group and DCEventType
+        /// events. Events without a payload carry the message text.
+        /// </summary>
+        internal void OnControlMessage(string msg)
+        {
+            if (!_started)
+                return;
+            string[] words = msg.Split(' ');
+            Dictionary<string, string> v = new Dictionary<string, string>();
+            foreach (Match m in ValuePattern.Matches(msg))
+                v[m.Groups[1].Value] = m.Groups[2].Value.Trim('"', '\'');
+            DCHostVInterfaceImpl host = _owner.hostInterfaceImpl;
+            switch (words[0])
+            {
+                case "P2P-DEVICE-FOUND":
+                    {
+                        PhysicalAddress addr = ToAddress(words[1]);
+                        GetPeers();
+                        DCP2PDevice device = GetPeerInfo(addr);
+                        if (device == null)
+                        {
+                            device = new DCP2PDevice(addr, v["name"], DCP2PDevice.DecodeDeviceType(v["pri_dev_type"]), Convert.ToUInt16(v["config_methods"], 16));
+                            lock (_peers) _peers[addr] = device;
+                        }
+                        _owner.RaiseDCEvent(DCEventType.DCE_P2P_DEVICE_DISCOVERED, device);
+                        break;
+                    }
+                case "P2P-DEVICE-LOST":
+                    lock (_peers) _peers.Remove(ToAddress(v["p2p_dev_addr"]));
+                    break;
+                case "P2P-GO-NEG-REQUEST":
+                    _owner.RaiseDCEvent(DCEventType.DCE_P2P_CONNECTION_REQUEST,
+                        new DCP2PConnectionRequest(ToAddress(words[1]), (DCP2PDevicePasswordType)int.Parse(v["dev_passwd_id"])));
+                    break;
+                case "P2P-PROV-DISC-PBC-REQ":
+                case "P2P-PROV-DISC-SHOW-PIN":
+                case "P2P-PROV-DISC-ENTER-PIN":
+                    {
+                        // A peer asking to join the group we own, or to connect.
+                        DCP2PDevicePasswordType type = words[0] == "P2P-PROV-DISC-PBC-REQ" ? DCP2PDevicePasswordType.P2P_DEVICE_PASSWORDTYPE_PBC
+                            : words[0] == "P2P-PROV-DISC-SHOW-PIN" ? DCP2PDevicePasswordType.P2P_DEVICE_PASSWORDTYPE_DISPLAY
+                            : DCP2PDevicePasswordType.P2P_DEVICE_PASSWORDTYPE_KEYPAD;
+                        bool owner = host != null && host.p2pMode == DCMode.P2P_GO;
+                        _owner.RaiseDCEvent(owner ? DCEventType.DCE_P2P_INVITATION_RECEIVED : DCEventType.DCE_P2P_CONNECTION_REQUEST,
+                            new DCP2PConnectionRequest(ToAddress(words[1]), type));
+                        break;
+                    }
+                case "P2P-INVITATION-RECEIVED":
+                    {
+                        PhysicalAddress sa = ToAddress(v["sa"]);
+                        GetPeers();
+                        DCP2PDevice peer = GetPeerInfo(sa);
+                        DCP2PConnectionRequest request = new DCP2PConnectionRequest(sa,
+                            peer == null || peer.configMethodSupportPBC ? DCP2PDevicePasswordType.P2P_DEVICE_PASSWORDTYPE_PBC : DCP2PDevicePasswordType.P2P_DEVICE_PASSWORDTYPE_DEFAULT);
+                        if (v.ContainsKey("persistent"))
+                        {
+                            request.persistentGroup = v["persistent"];
+                            _owner.RaiseDCEvent(DCEventType.DCE_P2P_PERSISTED_GROUP_INVITATION_RESULT, request);
+                        }
+                        else
+                        {
+                            // A group owner invites us into its running group: a connect that joins it.
+                            request.goDeviceAddress = v.ContainsKey("go_dev_addr") ? ToAddress(v["go_dev_addr"]) : null;
+                            _owner.RaiseDCEvent(DCEventType.DCE_P2P_CONNECTION_REQUEST, request);
+                        }
+                        break;
+                    }
+                case "P2P-INVITATION-RESULT":
+                    _owner.RaiseDCEvent(DCEventType.DCE_P2P_INVITATION_RESULT_NEW,
+                        v["status"] == "0" ? P2PInvitationResult.P2P_INVITATION_LINK_ESTABLISHED : P2PInvitationResult.P2P_INVITATION_LINK_FAILED);
+                    break;
+                case "P2P-GO-NEG-SUCCESS":
+                    if (!IsDisplayConnect(null))
+                        _owner.RaiseDCEvent(DCEventType.DCE_P2P_CONNECT_SUCCESS, msg);
+                    break;
+                case "WPS-FAIL":
+                    lock (_connectLock) _connectFailure = P2PConnectionResult.P2P_WPS_CONNECT_FAILED;
+                    break;
+                case "P2P-GO-NEG-FAILURE":
+                case "P2P-GROUP-FORMATION-FAILURE":
+                    ConnectFailed(words[0] == "P2P-GO-NEG-FAILURE" ? P2PConnectionResult.P2P_GO_NEGOTIATION_FAILED : P2PConnectionResult.P2P_GROUP_FORMATION_FAILED, msg);
+                    break;
+                case "P2P-GROUP-STARTED":
+                    GroupStarted(words, v, msg);
+                    break;
+                case "P2P-GROUP-REMOVED":
+                    _owner.hostInterfaceImpl = null;
+                    if (host != null)
+                        host.ClearNeighbors();
+                    _owner.RaiseDCEvent(DCEventType.DCE_P2P_GROUP_REMOVED, msg);
+                    break;
+                case "AP-STA-CONNECTED":
+                    if (host != null)
+                        StationJoined(host, ToAddress(words[1]), ToAddress(v["p2p_dev_addr"]), msg);
+                    break;
+                case "AP-STA-DISCONNECTED":
+                    if (host != null)
+                    {
+                        host.RemoveNeighbor(ToAddress(words[1]));
+                        // 004 takes this event as the station having left.
+                        _owner.RaiseDCEvent(DCEventType.DCE_HOST_STATION_MAC_JOINED, words[1]);
+                    }
+                    break;
+            }
+        }
+
+        private void GroupStarted(string[] words, Dictionary<string, string> v, string msg)
+        {
+            P2PProfile profile = new P2PProfile(v["ssid"], words[2] == "GO");
+            profile.interfaceName = words[1];
+            profile.freq = int.Parse(v["freq"]);
+            if (v.ContainsKey("passphrase"))
+                profile.passphrase = v["passphrase"];
+            if (v.ContainsKey("psk"))
+                profile.psk = v["psk"];
+            profile.goDeviceAddress = ToAddress(v["go_dev_addr"]);
+            profile.persistent = msg.EndsWith("[PERSISTENT]");
+            DCHostVInterfaceImpl host = new DCHostVInterfaceImpl(this, profile, profile.interfaceName);
+            _owner.hostInterfaceImpl = host;
+            if (!profile.goMode)
+            {
+                // As a client our one neighbour is the group owner.
+                DCP2PDevice go = GetPeerInfo(profile.goDeviceAddress);
+                host.AddNeighbor(DCDisplayDeviceImpl.CreateGroupMember(go != null ? go.interfaceAddress : profile.goDeviceAddress, go));
+                if (profile.persistent)
+                    SavePersistentGroup(profile.goDeviceAddress, profile);
+            }
+            if (IsDisplayConnect(null))
+            {
+                // A display connect succeeds once the sink is in the group.
+                if (!profile.goMode)
+                    ConnectDone(DCEventType.DCE_P2P_RECONNNECT_SUCCESS, msg);
+                return;
+            }
+            ClearConnect();
+            _owner.RaiseDCEvent(DCEventType.DCE_P2P_GROUP_STARTED, profile);
+        }
+
+        private void StationJoined(DCHostVInterfaceImpl host, PhysicalAddress iface, PhysicalAddress device, string msg)
+        {
+            host.AddNeighbor(DCDisplayDeviceImpl.CreateGroupMember(iface, GetPeerInfo(device)));
+            if (host.p2pProfile.persistent)
+                SavePersistentGroup(device, host.p2pProfile);
+            if (IsDisplayConnect(device))
+                ConnectDone(DCEventType.DCE_P2P_RECONNNECT_SUCCESS, msg);
+            _owner.RaiseDCEvent(DCEventType.DCE_HOST_STATION_MAC_AUTHORIZED, iface.ToString());
+        }
+
+        private void ConnectFailed(P2PConnectionResult result, string msg)
+        {
+            lock (_connectLock)
+            {
+                if (_connectFailure != P2PConnectionResult.Success)
+                    result = _connectFailure;
+            }
+            if (IsDisplayConnect(null))
+                ConnectDone(DCEventType.DCE_P2P_RECONNNECT_FAILED, msg);
+            else
+                ConnectDone(DCEventType.DCE_P2P_CONNECT_FAILED, result);
+        }
+
+        private void ConnectDone(DCEventType e, object desc)
+        {
+            ClearConnect();
+            _owner.RaiseDCEvent(e, desc);
+        }
+
+        private void ClearConnect()
+        {
+            lock (_connectLock)
+            {
+                _connectPeer = null;
+                _displayConnect = false;
+                _connectFailure = P2PConnectionResult.Success;
+            }
+        }
+
+        /// <summary>
+        /// Whether a display connect is under way (to this peer, unless null).
+        /// </summary>
+        private bool IsDisplayConnect(PhysicalAddress peer)
+        {
+            lock (_connectLock)
+            {
+                return _displayConnect && (peer == null || peer.Equals(_connectPeer));
+            }
+        }
+
+        /// <summary>
+        /// A control message's "aa:bb:cc:dd:ee:ff" address.
+        /// </summary>
+        internal static PhysicalAddress ToAddress(string text)
+        {
+            return PhysicalAddress.Parse(text.ToUpperInvariant().Replace(':', '-'));
         }
 
         private void OnWpaTraceEvent(uint level, string msg)
@@ -217,7 +426,22 @@ namespace Pritebex.DCWlan
         /// </summary>
         public string Connect(DCP2PConnectArgs args)
         {
+            return Connect(args, false);
+        }
+
+        /// <summary>
+        /// A display connect (DCWFDInterface.ConnectDisplay) reports DCE_P2P_RECONNNECT_SUCCESS or
+        /// _FAILED; any other reports DCE_P2P_GROUP_STARTED or DCE_P2P_CONNECT_FAILED.
+        /// </summary>
+        internal string Connect(DCP2PConnectArgs args, bool display)
+        {
             DCP2PDevice device = args.Device;
+            lock (_connectLock)
+            {
+                _connectPeer = device.Address;
+                _displayConnect = display;
+                _connectFailure = P2PConnectionResult.Success;
+            }
             tag_p2p_wps_method method;
             if (args.Pin == null)
                 method = tag_p2p_wps_method.DC_WPS_PBC;
@@ -233,6 +457,7 @@ namespace Pritebex.DCWlan
 
         public void CancelConnect()
         {
+            ClearConnect();
             _supplicant.P2PCancelConnecting();
         }
 
@@ -279,6 +504,11 @@ namespace Pritebex.DCWlan
         {
             if (device == null)
                 return false;
+            P2PProfile profile = FindPersistentGroup(device.Address);
+            if (profile == null)
+                return false;
+            // Without credentials the supplicant forgets the group.
+            _supplicant.P2PConfigPersistedGroup(profile.ssid, "", profile.goMode, device.Address.GetAddressBytes());
             lock (_persistentGroups)
             {
                 return _persistentGroups.Remove(device.Address);
@@ -306,6 +536,12 @@ namespace Pritebex.DCWlan
         /// </summary>
         public void StartPersistedGroup(P2PProfile profile)
         {
+            // The supplicant may have started it already when the invitation went through.
+            string ssid;
+            byte[] goDevAddr;
+            _supplicant.P2PGetGOState(out ssid, out goDevAddr);
+            if (ssid == profile.ssid)
+                return;
             _supplicant.P2PStartPersitedGroup(profile.ssid, profile.freq);
         }
 

@@ -5,6 +5,7 @@ using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 using System.Windows.Threading;
+using DCFDHelper;
 using DCWpaSupplicantLib;
 using Pritebex.DCWiFiDisplay;
 
@@ -24,6 +25,8 @@ namespace Pritebex.DCWlan
         private DCHostVInterfaceImpl _host;
         private DCWFDInterfaceImpl _wfd;
         private bool _disposed;
+        // Plug-and-play arrivals of Wi-Fi Direct displays, while display mode is on.
+        private DCFunctionDiscovery _fd;
 
         public event EventHandler<DCEventArgs> ProcessEvent;
 
@@ -81,6 +84,51 @@ namespace Pritebex.DCWlan
             {
                 OnProcessEvent(args);
             }
+        }
+
+        /// <summary>
+        /// Runs the action on the creating thread's dispatcher (queued in order), or at once.
+        /// </summary>
+        internal void Post(Action action)
+        {
+            if (_dispatcher != null && !_dispatcher.CheckAccess())
+                _dispatcher.BeginInvoke(DispatcherPriority.Normal, action);
+            else
+                action();
+        }
+
+        /// <summary>
+        /// Listens for Wi-Fi Direct devices arriving through plug and play. The group's WPS is the
+        /// supplicant's, so Function Discovery runs without WCN. One handler only: Function
+        /// Discovery raises with BeginInvoke.
+        /// </summary>
+        private void StartPnpDiscovery()
+        {
+            if (_fd != null)
+                return;
+            _fd = new DCFunctionDiscovery(_adapterGuid.ToString(), false);
+            _fd.fdEventHandler += OnFunctionDiscoveryEvent;
+            _fd.RegisterPNPEvent();
+        }
+
+        private void StopPnpDiscovery()
+        {
+            if (_fd == null)
+                return;
+            _fd.UnRegisterPNPEvent();
+            _fd.fdEventHandler -= OnFunctionDiscoveryEvent;
+            _fd = null;
+        }
+
+        private void OnFunctionDiscoveryEvent(object sender, DCFDEventArgs e)
+        {
+            if (e.type != DCFDEventType.EVENT_PNP_WFD_DEVICE_ADDED)
+                return;
+            DCFD_WFDDevice found = (DCFD_WFDDevice)e.event_obj;
+            DCDeviceImpl device = new DCDeviceImpl(found.mac);
+            device.name = found.name;
+            device.friendlyName = found.friendlyName;
+            RaiseDCEvent(DCEventType.DCE_PNP_DEVICE_ADDED, device);
         }
 
         private void OnProcessEvent(DCEventArgs args)
@@ -188,6 +236,7 @@ namespace Pritebex.DCWlan
             if (!enable)
             {
                 _wfd = null;
+                StopPnpDiscovery();
                 DDSourceVInterface.ReleaseDisplayServer();
                 return null;
             }
@@ -196,6 +245,7 @@ namespace Pritebex.DCWlan
             DDSourceVInterface.CreateDisplayServer(_host);
             // The display server reports a sink's address with an empty interface GUID.
             NativeWifi.RegisterAdapterHostedNetworkEvents(this);
+            StartPnpDiscovery();
             return _wfd;
         }
 
@@ -210,6 +260,7 @@ namespace Pritebex.DCWlan
                 return;
             _disposed = true;
             NativeWifi.UnRegisterAdapterEvents(this);
+            StopPnpDiscovery();
             if (_p2p != null)
             {
                 _p2p.Stop();

@@ -1,0 +1,80 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace Wlan
+{
+    /// <summary>
+    /// wlanapi.dll entry points.
+    /// </summary>
+    internal static class NativeMethods
+    {
+        internal const uint WLAN_CLIENT_VERSION_VISTA = 2;
+        internal const uint WLAN_NOTIFICATION_SOURCE_NONE = 0;
+        internal const uint WLAN_NOTIFICATION_SOURCE_ACM = 0x08;
+        internal const uint WLAN_NOTIFICATION_SOURCE_ALL = 0xFFFF;
+        internal const uint wlan_notification_acm_autoconf_enabled = 1;
+        internal const uint wlan_notification_acm_autoconf_disabled = 2;
+        internal const uint wlan_notification_acm_scan_fail = 8;
+        internal const uint wlan_notification_acm_interface_arrival = 13;
+        internal const uint wlan_notification_acm_interface_removal = 14;
+
+        [StructLayout(LayoutKind.Sequential)]
+        internal struct WLAN_NOTIFICATION_DATA
+        {
+            public uint NotificationSource;
+            public uint NotificationCode;
+            public Guid InterfaceGuid;
+            public uint dwDataSize;
+            public IntPtr pData;
+        }
+
+        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+        internal struct WLAN_INTERFACE_INFO
+        {
+            public Guid InterfaceGuid;
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 256)]
+            public string strInterfaceDescription;
+            public int isState;
+        }
+
+        [DllImport("wlanapi.dll")]
+        internal static extern uint WlanOpenHandle(uint dwClientVersion, IntPtr pReserved, out uint pdwNegotiatedVersion, out IntPtr phClientHandle);
+
+        [DllImport("wlanapi.dll")]
+        internal static extern uint WlanCloseHandle(IntPtr hClientHandle, IntPtr pReserved);
+
+        [DllImport("wlanapi.dll")]
+        internal static extern uint WlanRegisterNotification(IntPtr hClientHandle, uint dwNotifSource, bool bIgnoreDuplicate, NativeWlanEventHandler funcCallback, IntPtr pCallbackContext, IntPtr pReserved, out uint pdwPrevNotifSource);
+
+        [DllImport("wlanapi.dll")]
+        internal static extern uint WlanEnumInterfaces(IntPtr hClientHandle, IntPtr pReserved, out IntPtr ppInterfaceList);
+
+        [DllImport("wlanapi.dll")]
+        internal static extern void WlanFreeMemory(IntPtr pMemory);
+
+        /// <summary>
+        /// GUID and description of every WLAN interface (WLAN_INTERFACE_INFO_LIST).
+        /// </summary>
+        internal static WLAN_INTERFACE_INFO[] EnumInterfaces(IntPtr handle)
+        {
+            IntPtr list;
+            if (WlanEnumInterfaces(handle, IntPtr.Zero, out list) != 0)
+                return new WLAN_INTERFACE_INFO[0];
+            try
+            {
+                int count = Marshal.ReadInt32(list);
+                WLAN_INTERFACE_INFO[] result = new WLAN_INTERFACE_INFO[count];
+                int size = Marshal.SizeOf(typeof(WLAN_INTERFACE_INFO));
+                for (int i = 0; i < count; i++)
+                {
+                    result[i] = (WLAN_INTERFACE_INFO)Marshal.PtrToStructure(new IntPtr(list.ToInt64() + 8 + i * size), typeof(WLAN_INTERFACE_INFO));
+                }
+                return result;
+            }
+            finally
+            {
+                WlanFreeMemory(list);
+            }
+        }
+    }
+}

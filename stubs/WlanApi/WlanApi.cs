@@ -1,0 +1,96 @@
+// Stand-in for wlanapi.dll (off Windows): the WLAN client handle, its notification registration and the interface list; one simulated Wi-Fi adapter.
+using System;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+
+namespace Wlan
+{
+    /// <summary>
+    /// The wlanapi calls of NativeWifi and DCAdaptersManager, answered from the interfaces below.
+    /// </summary>
+    internal static class NativeMethods
+    {
+        internal const uint WLAN_CLIENT_VERSION_VISTA = 2;
+        internal const uint WLAN_NOTIFICATION_SOURCE_NONE = 0;
+        internal const uint WLAN_NOTIFICATION_SOURCE_ACM = 0x08;
+        internal const uint WLAN_NOTIFICATION_SOURCE_ALL = 0xFFFF;
+        internal const uint wlan_notification_acm_autoconf_enabled = 1;
+        internal const uint wlan_notification_acm_autoconf_disabled = 2;
+        internal const uint wlan_notification_acm_scan_fail = 8;
+        internal const uint wlan_notification_acm_interface_arrival = 13;
+        internal const uint wlan_notification_acm_interface_removal = 14;
+
+        [StructLayout(LayoutKind.Sequential)]
+        internal struct WLAN_NOTIFICATION_DATA
+        {
+            public uint NotificationSource;
+            public uint NotificationCode;
+            public Guid InterfaceGuid;
+            public uint dwDataSize;
+            public IntPtr pData;
+        }
+
+        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+        internal struct WLAN_INTERFACE_INFO
+        {
+            public Guid InterfaceGuid;
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 256)]
+            public string strInterfaceDescription;
+            public int isState;
+        }
+
+        private static readonly object sync = new object();
+        private static readonly List<WLAN_INTERFACE_INFO> interfaces = new List<WLAN_INTERFACE_INFO>
+        {
+            new WLAN_INTERFACE_INFO { InterfaceGuid = new Guid("6f1c5a3e-2b7d-4c1e-9a0f-5d3b8e7c2a10"), strInterfaceDescription = "Simulated Wi-Fi adapter", isState = 1 }
+        };
+        private static readonly Dictionary<IntPtr, NativeWlanEventHandler> clients = new Dictionary<IntPtr, NativeWlanEventHandler>();
+        private static int nextHandle;
+
+        internal static uint WlanOpenHandle(uint dwClientVersion, IntPtr pReserved, out uint pdwNegotiatedVersion, out IntPtr phClientHandle)
+        {
+            lock (sync)
+            {
+                pdwNegotiatedVersion = WLAN_CLIENT_VERSION_VISTA;
+                phClientHandle = new IntPtr(++nextHandle);
+                clients[phClientHandle] = null;
+                return 0;
+            }
+        }
+
+        internal static uint WlanCloseHandle(IntPtr hClientHandle, IntPtr pReserved)
+        {
+            lock (sync)
+            {
+                return clients.Remove(hClientHandle) ? 0u : 6u; // ERROR_INVALID_HANDLE
+            }
+        }
+
+        internal static uint WlanRegisterNotification(IntPtr hClientHandle, uint dwNotifSource, bool bIgnoreDuplicate, NativeWlanEventHandler funcCallback, IntPtr pCallbackContext, IntPtr pReserved, out uint pdwPrevNotifSource)
+        {
+            lock (sync)
+            {
+                NativeWlanEventHandler previous;
+                if (!clients.TryGetValue(hClientHandle, out previous))
+                {
+                    pdwPrevNotifSource = WLAN_NOTIFICATION_SOURCE_NONE;
+                    return 6;
+                }
+                pdwPrevNotifSource = previous == null ? WLAN_NOTIFICATION_SOURCE_NONE : WLAN_NOTIFICATION_SOURCE_ALL;
+                clients[hClientHandle] = dwNotifSource == WLAN_NOTIFICATION_SOURCE_NONE ? null : funcCallback;
+                return 0;
+            }
+        }
+
+        /// <summary>
+        /// GUID and description of every WLAN interface.
+        /// </summary>
+        internal static WLAN_INTERFACE_INFO[] EnumInterfaces(IntPtr handle)
+        {
+            lock (sync)
+            {
+                return clients.ContainsKey(handle) ? interfaces.ToArray() : new WLAN_INTERFACE_INFO[0];
+            }
+        }
+    }
+}
