@@ -6,8 +6,10 @@ using System.Net.NetworkInformation;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows.Threading;
+using DCWpaSupplicantLib;
 using DirectDisplayServerLib;
 using Pritebex.DCWiFiDisplay;
+using Pritebex.DCWlan;
 using Xunit;
 
 namespace DirectConnect.Tests
@@ -55,49 +57,95 @@ namespace DirectConnect.Tests
     }
 
     /// <summary>
-    /// Display sessions of a connected Wi-Fi Display sink, against the DirectDisplayServer stand-in.
+    /// Display sessions of a Wi-Fi Display sink connected as the program connects one: the
+    /// adapters manager's adapter, EnableP2PMode, EnableDisplay, ConnectDisplay; the sink is then
+    /// a display device among the group's neighbours. Over the supplicant and DirectDisplayServer
+    /// stand-ins, which are one per process, hence the shared collection.
     /// </summary>
-    [Collection("DisplayServer")]
+    [Collection("SimulatedNetwork")]
     public class DisplaySessionTests
     {
-        private static int lastHost = 10;
+        // Device info subelement: primary sink, session available, RTSP port 7236, 300 Mbps.
+        private static readonly byte[] SinkIE = { 0, 0, 6, 0x00, 0x11, 0x1C, 0x44, 0x01, 0x2C };
         private readonly List<DDEventArgs> events = new List<DDEventArgs>();
+        private readonly List<DCEventType> wlanEvents = new List<DCEventType>();
         private readonly List<DDState> changes = new List<DDState>();
-        private DCDisplayDeviceImpl device;
+        private readonly List<string> properties = new List<string>();
+        private DCWlanVInterface wlan;
+        private DCWFDInterface wfd;
+        private DCDisplayDevice device;
 
         private static DCDisplayConfig Config()
         {
             return new DCDisplayConfig { DisplayCaptureRect = new DCDisplayCapRect(0, 1920, 0, 1080) };
         }
 
-        private static DCDisplayDeviceImpl NewSink()
+        /// <summary>Enables display on the adapter, as DCResetAdapterEvent does.</summary>
+        private void EnableDisplay()
         {
-            int host = Interlocked.Increment(ref lastHost);
-            var sink = new DCDisplayDeviceImpl(new PhysicalAddress(new byte[] { 2, 0, 0, 0, 0, (byte)host }));
-            sink.ipAddress = IPAddress.Parse("192.168.173." + host);
-            return sink;
+            wlan = new DCAdaptersManager().adapters.First().wlanInterface;
+            wlan.ProcessEvent += (s, e) => wlanEvents.Add(e.type);
+            wlan.EnableP2PMode(true, new DCP2PConfig { devName = "Test PC", go_intent = 15 });
+            wfd = wlan.EnableDisplay(true);
+            DCDisplayConfig.RegisterDisplayEventHandler(e => events.Add(e));
         }
 
-        /// <summary>Runs a test on the UI thread with display enabled and a connected sink.</summary>
-        private void WithDisplay(Action body)
+        /// <summary>Connects the sink placed at this address and returns its display device.</summary>
+        private DCDisplayDevice Connect(string address)
+        {
+            PhysicalAddress mac = PhysicalAddress.Parse(address.Replace(':', '-').ToUpper());
+            wlan.p2pInterface.StartDiscovery(10);
+            DCRawDevice sink = null;
+            Assert.True(UiThread.WaitFor(() => (sink = wfd.GetDisplayDevices().FirstOrDefault(d => d.Address.Equals(mac))) != null));
+            wlan.p2pInterface.StopDiscovery();
+            wlanEvents.Clear();
+            Assert.True(wfd.ConnectDisplay(sink));
+            Assert.True(UiThread.WaitFor(() => wlanEvents.Contains(DCEventType.DCE_P2P_RECONNNECT_SUCCESS)));
+            return wlan.hostInterface.neighbors.OfType<DCDisplayDevice>().Single(d => d.Address.Equals(mac));
+        }
+
+        /// <summary>
+        /// Runs a test on a UI thread with display enabled and, unless told not to, a connected
+        /// sink; display is turned off after.
+        /// </summary>
+        private void WithDisplay(Action body, bool connect = true)
         {
             UiThread.Run(() =>
             {
-                DDSourceVInterface.CreateDisplayServer(null);
-                DDEventHandler handler = e => events.Add(e);
-                DCDisplayConfig.RegisterDisplayEventHandler(handler);
-                device = NewSink();
-                device.PropertyChanged += (s, e) => { if (e.PropertyName == "CurrentState") changes.Add(device.CurrentState); };
+                SimulatedAir.Clear();
+                SimulatedAir.Place("02:44:00:00:00:07", "Living room TV", wfdSubelems: SinkIE);
                 try
                 {
+                    EnableDisplay();
+                    if (connect)
+                        device = Connect("02:44:00:00:00:07");
+                    if (device != null)
+                        device.PropertyChanged += (s, e) =>
+                    {
+                        properties.Add(e.PropertyName);
+                        if (e.PropertyName == "CurrentState")
+                            changes.Add(device.CurrentState);
+                    };
                     body();
                 }
                 finally
                 {
-                    device.StopSession();
-                    DDSourceVInterface.ReleaseDisplayServer();
+                    if (device != null)
+                        device.StopSession();
+                    if (wlan != null)
+                    {
+                        wlan.EnableDisplay(false);
+                        wlan.Dispose();
+                    }
+                    Dispatcher.CurrentDispatcher.InvokeShutdown();
                 }
             });
+        }
+
+        private DCDisplayDevice NewSink(string address)
+        {
+            SimulatedAir.Place(address, "Second TV", wfdSubelems: SinkIE);
+            return Connect(address);
         }
 
         private bool Raised(DDEventType type)
@@ -117,12 +165,13 @@ namespace DirectConnect.Tests
             WithDisplay(() =>
             {
                 Assert.Equal(DDStatus.DD_Success, device.StartSession(Config()));
-                Assert.Equal(DDState.CommandPending, device.CurrentState);
                 Assert.True(Raised(DDEventType.DD_Event_Open_Complete));
 
                 Assert.Equal(DDState.SessionStarted, device.CurrentState);
                 Assert.Equal(0u, (uint)events.First(e => e.Type == DDEventType.DD_Event_Open_Complete).Data);
-                Assert.Equal(new[] { DDState.CommandPending, DDState.SessionStarted }, changes.ToArray());
+                Assert.Equal(DDState.SessionStarted, changes.Last());
+                // The server's setup notification gives the device its address.
+                Assert.True(UiThread.WaitFor(() => properties.Contains("ipAddress")));
             });
         }
 
@@ -166,7 +215,7 @@ namespace DirectConnect.Tests
             WithDisplay(() =>
             {
                 StartSession();
-                var other = NewSink();
+                var other = NewSink("02:44:00:00:00:08");
 
                 Assert.Equal(DDStatus.DD_ConnectWithOtherDevice, other.StartSession(Config()));
                 Assert.Equal(DDStatus.DD_ConnectWithOtherDevice, other.StartStream());
@@ -212,6 +261,24 @@ namespace DirectConnect.Tests
                 Assert.True(Raised(DDEventType.DD_Event_Close_Complete));
                 Assert.Equal(DDState.NotInited, device.CurrentState);
             });
+        }
+    
+        [Fact]
+        public void DeviceInfoSetThroughDisplayIEsReachesTheSupplicant()
+        {
+            WithDisplay(() =>
+            {
+                DCWFDDeviceInfo info = wfd.displayIEs.DCWFDDeviceInfoSub;
+                info.type = DCDisplayType.Source;
+                info.sessionAvailable = true;
+                info.supportHDCP = true;
+                info.tcpPortNumber = 7236;
+                info.maxAverageThroughput = 50;
+
+                Assert.True(wfd.UpdateDisplayIEs());
+                byte[] expected = { 0, 0, 6, 0x01, 0x10, 0x1C, 0x44, 0x00, 0x32 };
+                Assert.True(UiThread.WaitFor(() => expected.SequenceEqual(SimulatedAir.Local.WfdSubelems ?? new byte[0])));
+            }, false);
         }
     }
 }

@@ -12,6 +12,7 @@ namespace DirectConnect.Tests
     /// NativeWifi.RaiseDCEvent routing to registered interfaces, the hosted-network interface
     /// and the adapters manager.
     /// </summary>
+    [Collection("SimulatedNetwork")]
     public class NativeWifiEventRoutingTests
     {
         [Fact]

@@ -738,7 +738,9 @@ namespace Pritebex.DCWiFiDisplay
                         object[] param = new object[]{ this, EventArgs.Empty };
                         // Runs on the dispatcher thread at Send priority, because the handler
                         // reads the current device and raises the IP-found event there.
-                        _dispatcher.BeginInvoke((EventHandler)_ddSetupEventHandler, DispatcherPriority.Send, param);
+                        // The (priority, delegate, arg) form: Mono's WindowsBase does not implement
+                        // BeginInvoke(Delegate, DispatcherPriority, object[]).
+                        _dispatcher.BeginInvoke(DispatcherPriority.Send, new Action<object[]>(p => _ddSetupEventHandler(p[0], (EventArgs)p[1])), param);
                     }
                     break;
                 case tag_dds_event.DDS_EVENT_RESTART_PLAYBACK_REQUEST:
