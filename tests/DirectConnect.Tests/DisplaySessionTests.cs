@@ -280,5 +280,21 @@ namespace DirectConnect.Tests
                 Assert.True(UiThread.WaitFor(() => expected.SequenceEqual(SimulatedAir.Local.WfdSubelems ?? new byte[0])));
             }, false);
         }
+    
+        [Fact]
+        public void ProximityConnectFindsTheSinkByNameWhenTheMacIsUnknown()
+        {
+            WithDisplay(() =>
+            {
+                wlan.p2pInterface.StartDiscovery(10);
+                Assert.True(UiThread.WaitFor(() => wfd.GetDisplayDevices().Count > 0));
+                wlanEvents.Clear();
+
+                Assert.False(wfd.ConnectProximityDisplay("Kitchen TV", PhysicalAddress.Parse("00-00-00-00-00-00")));
+                Assert.True(wfd.ConnectProximityDisplay("Living room TV", PhysicalAddress.Parse("00-00-00-00-00-00")));
+                Assert.True(UiThread.WaitFor(() => wlanEvents.Contains(DCEventType.DCE_P2P_RECONNNECT_SUCCESS)));
+                Assert.Single(wlan.hostInterface.neighbors.OfType<DCDisplayDevice>());
+            }, false);
+        }
     }
 }
