@@ -52,13 +52,16 @@ namespace Pritebex.DCWiFiDisplay
             DCP2PDevice peer = device as DCP2PDevice ?? _p2p.GetPeerInfo(device.Address);
             if (peer == null)
                 return false;
-            _p2p.Connect(new DCP2PConnectArgs(peer));
+            _p2p.Connect(new DCP2PConnectArgs(peer), true);
             return true;
         }
 
         public bool ConnectProximityDisplay(string name, PhysicalAddress mac)
         {
+            // By MAC; by name when the MAC is unknown (the caller passes all zeros when it did not parse).
             DCP2PDevice peer = _p2p.GetPeerInfo(mac);
+            if (peer == null && !string.IsNullOrEmpty(name))
+                peer = _p2p.GetPeers().Find(p => p.Description == name);
             return peer != null && ConnectDisplay(peer);
         }
 

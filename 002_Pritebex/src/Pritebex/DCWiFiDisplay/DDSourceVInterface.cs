@@ -60,6 +60,11 @@ namespace Pritebex.DCWiFiDisplay
         private DispatcherTimer _timeoutTimer;
         private _IDirectDisplaySourceEvents_DirectDisplayEventEventHandler _displayEventHandler;
         private EventHandler _timeoutEventHandler;
+        /// <summary>
+        /// The device whose CurrentState was last made visible; it is told again when it loses
+        /// the session.
+        /// </summary>
+        private DCDisplayDeviceImpl _shownDevice;
 
         /// <summary>
         /// Binds to the creating thread's dispatcher (none on a thread without one) and creates
@@ -75,7 +80,8 @@ namespace Pritebex.DCWiFiDisplay
             _timeoutTimer = _dispatcher != null
                 ? new DispatcherTimer(DispatcherPriority.Normal, _dispatcher)
                 : new DispatcherTimer(DispatcherPriority.Normal);
-            _timeoutTimer.Interval = TimeSpan.FromSeconds(3);
+            // Shorter than the 3 s in which the application polls a start or stop, so it sees a rollback.
+            _timeoutTimer.Interval = TimeSpan.FromSeconds(1);
             _timeoutEventHandler = new EventHandler(TimeoutTimer_Tick);
             _timeoutTimer.Tick += _timeoutEventHandler;
             try
@@ -127,6 +133,42 @@ namespace Pritebex.DCWiFiDisplay
             return (_me != null);
         }
 
+        /// <summary>
+        /// Gives a group's host to the display server, if one was created.
+        /// </summary>
+        internal static void SetHost(DCHostVInterfaceImpl host)
+        {
+            if (_me != null)
+                _host = host;
+        }
+
+        /// <summary>
+        /// Disposes the display server when display is turned off; the next CreateDisplayServer
+        /// creates a new one.
+        /// </summary>
+        internal static void ReleaseDisplayServer()
+        {
+            DDSourceVInterface me = _me;
+            _me = null;
+            _host = null;
+            if (me != null)
+                me.Dispose();
+        }
+
+        /// <summary>
+        /// Lets the device that had the session and the current one raise CurrentState when it
+        /// changed. Runs on the dispatcher thread, or the caller's when there is no dispatcher.
+        /// </summary>
+        private void NotifyStateChanged()
+        {
+            DCDisplayDeviceImpl previous = _shownDevice;
+            _shownDevice = _currentDevice as DCDisplayDeviceImpl;
+            if (previous != null && previous != _shownDevice)
+                previous.RefreshCurrentState();
+            if (_shownDevice != null)
+                _shownDevice.RefreshCurrentState();
+        }
+
         // Int.
         public DDStatus SetSessionConfig(DCDisplayConfig config)
         {
@@ -150,9 +192,10 @@ namespace Pritebex.DCWiFiDisplay
                         localIP = IPAddress.Loopback;
                         
                         nics = NetworkInterface.GetAllNetworkInterfaces();
+                        NetworkInterface hostNic = _host.GetNicInfo();
                         foreach (NetworkInterface adapter in nics)
                         {
-                            if (adapter.Id.Equals(_host.GetNicInfo().Id))
+                            if (hostNic != null && adapter.Id.Equals(hostNic.Id))
                             {
                                 IPInterfaceProperties adapterProperties = adapter.GetIPProperties();
 
@@ -302,6 +345,7 @@ namespace Pritebex.DCWiFiDisplay
                     _currentDevice = null;
                 }
 
+                NotifyStateChanged();
                 return status;
             }
 
@@ -343,6 +387,7 @@ namespace Pritebex.DCWiFiDisplay
                     NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, ex.Message);
                 }
 
+                NotifyStateChanged();
                 return ddStatus;
             }
 
@@ -378,6 +423,7 @@ namespace Pritebex.DCWiFiDisplay
                     NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, ex.Message);
                 }
 
+                NotifyStateChanged();
                 return ddStatus;
             }
             
@@ -413,6 +459,7 @@ namespace Pritebex.DCWiFiDisplay
                     _state = historyState;
                 }
 
+                NotifyStateChanged();
                 return ddStatus;
             }
 
@@ -691,7 +738,9 @@ namespace Pritebex.DCWiFiDisplay
                         object[] param = new object[]{ this, EventArgs.Empty };
                         // Runs on the dispatcher thread at Send priority, because the handler
                         // reads the current device and raises the IP-found event there.
-                        _dispatcher.BeginInvoke((EventHandler)_ddSetupEventHandler, DispatcherPriority.Send, param);
+                        // The (priority, delegate, arg) form: Mono's WindowsBase does not implement
+                        // BeginInvoke(Delegate, DispatcherPriority, object[]).
+                        _dispatcher.BeginInvoke(DispatcherPriority.Send, new Action<object[]>(p => _ddSetupEventHandler(p[0], (EventArgs)p[1])), param);
                     }
                     break;
                 case tag_dds_event.DDS_EVENT_RESTART_PLAYBACK_REQUEST:
@@ -734,6 +783,7 @@ namespace Pritebex.DCWiFiDisplay
 
                 // With no dispatcher, the callback runs synchronously on the thread that raised
                 // the COM event.
+                NotifyStateChanged();
                 if (_ddEventCallback != null)
                     _ddEventCallback(eventArgs);
             }
@@ -748,6 +798,7 @@ namespace Pritebex.DCWiFiDisplay
             }
 
             // Raised after removal, so the queue entry is gone even if a subscriber throws.
+            NotifyStateChanged();
             if (_ddEventCallback != null)
                 _ddEventCallback(args);
         }
@@ -794,6 +845,7 @@ namespace Pritebex.DCWiFiDisplay
             if (_state == DDState.CommandPending)
             {
                 _state = _previouslyState;
+                NotifyStateChanged();
                 DDEventHandler handle;
                 DDEventArgs eventArgs = new DDEventArgs(DDEventType.DD_Event_Unknown, 0u);
                 handle = _ddEventCallback;
