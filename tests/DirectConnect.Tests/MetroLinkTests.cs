@@ -15,6 +15,7 @@ namespace DirectConnect.Tests
     /// The Metro link as the program runs it: the helper is built on a thread with a dispatcher,
     /// listens on a worker thread, and hands each parsed command to the registered handler there.
     /// </summary>
+    [Collection("MetroCmd")]
     public class MetroLinkTests
     {
         [Fact]

@@ -7,6 +7,7 @@ namespace DirectConnect.Tests
     /// The command and status names the desktop app uses go over the Metro link as the words 003
     /// has always written.
     /// </summary>
+    [Collection("MetroCmd")]
     public class MetroNamesTests
     {
         [Fact]
