@@ -10,8 +10,9 @@ namespace DirectConnect.Tests
 {
     /// <summary>
     /// NativeWifi.RaiseDCEvent routing to registered interfaces, the hosted-network interface
-    /// and the adapters manager.
+    /// and the adapters manager. It shares the hosted-network slot with WifiDirectTests.
     /// </summary>
+    [Collection("SimulatedNetwork")]
     public class NativeWifiEventRoutingTests
     {
         [Fact]
@@ -23,9 +24,10 @@ namespace DirectConnect.Tests
             var secondEvents = new List<DCEventType>();
             first.ProcessEvent += (s, e) => { Assert.Same(first, s); firstEvents.Add(e.type); };
             second.ProcessEvent += (s, e) => secondEvents.Add(e.type);
-            var manager = new DCAdaptersManager();
+            var manager = TestAdapters.Manager;
             var managerEvents = new List<DCEventType>();
-            manager.AdapterEvent += (s, e) => managerEvents.Add(e.type);
+            EventHandler<DCAdapterEventArgs> onAdapterEvent = (s, e) => managerEvents.Add(e.type);
+            manager.AdapterEvent += onAdapterEvent;
             try
             {
                 NativeWifi.RaiseDCEvent(first.dcAdapterGuid, DCEventType.DCE_P2P_GROUP_REMOVED, "group");
@@ -42,6 +44,7 @@ namespace DirectConnect.Tests
             }
             finally
             {
+                manager.AdapterEvent -= onAdapterEvent;
                 first.Dispose();
                 second.Dispose();
             }

@@ -78,7 +78,7 @@ namespace Pritebex.DCWlan
             DCEventArgs args = new DCEventArgs(e, desc);
             if (_dispatcher != null && !_dispatcher.CheckAccess())
             {
-                _dispatcher.BeginInvoke(new Action<DCEventArgs>(OnProcessEvent), DispatcherPriority.Normal, args);
+                _dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action<DCEventArgs>(OnProcessEvent), args);
             }
             else
             {
