@@ -80,7 +80,8 @@ namespace Pritebex.DCWiFiDisplay
             _timeoutTimer = _dispatcher != null
                 ? new DispatcherTimer(DispatcherPriority.Normal, _dispatcher)
                 : new DispatcherTimer(DispatcherPriority.Normal);
-            _timeoutTimer.Interval = TimeSpan.FromSeconds(3);
+            // Shorter than the 3 s in which the application polls a start or stop, so it sees a rollback.
+            _timeoutTimer.Interval = TimeSpan.FromSeconds(1);
             _timeoutEventHandler = new EventHandler(TimeoutTimer_Tick);
             _timeoutTimer.Tick += _timeoutEventHandler;
             try
@@ -191,9 +192,10 @@ namespace Pritebex.DCWiFiDisplay
                         localIP = IPAddress.Loopback;
                         
                         nics = NetworkInterface.GetAllNetworkInterfaces();
+                        NetworkInterface hostNic = _host.GetNicInfo();
                         foreach (NetworkInterface adapter in nics)
                         {
-                            if (adapter.Id.Equals(_host.GetNicInfo().Id))
+                            if (hostNic != null && adapter.Id.Equals(hostNic.Id))
                             {
                                 IPInterfaceProperties adapterProperties = adapter.GetIPProperties();
 
@@ -736,7 +738,9 @@ namespace Pritebex.DCWiFiDisplay
                         object[] param = new object[]{ this, EventArgs.Empty };
                         // Runs on the dispatcher thread at Send priority, because the handler
                         // reads the current device and raises the IP-found event there.
-                        _dispatcher.BeginInvoke((EventHandler)_ddSetupEventHandler, DispatcherPriority.Send, param);
+                        // The (priority, delegate, arg) form: Mono's WindowsBase does not implement
+                        // BeginInvoke(Delegate, DispatcherPriority, object[]).
+                        _dispatcher.BeginInvoke(DispatcherPriority.Send, new Action<object[]>(p => _ddSetupEventHandler(p[0], (EventArgs)p[1])), param);
                     }
                     break;
                 case tag_dds_event.DDS_EVENT_RESTART_PLAYBACK_REQUEST:
