@@ -83,7 +83,7 @@ namespace DirectConnect.Tests
         /// <summary>Enables display on the adapter, as DCResetAdapterEvent does.</summary>
         private void EnableDisplay()
         {
-            wlan = new DCAdaptersManager().adapters.First().wlanInterface;
+            wlan = TestAdapters.Manager.adapters.First().wlanInterface;
             wlan.ProcessEvent += (s, e) => wlanEvents.Add(e.type);
             wlan.EnableP2PMode(true, new DCP2PConfig { devName = "Test PC", go_intent = 15 });
             wfd = wlan.EnableDisplay(true);

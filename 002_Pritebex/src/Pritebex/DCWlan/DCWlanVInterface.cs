@@ -261,6 +261,9 @@ namespace Pritebex.DCWlan
             _disposed = true;
             NativeWifi.UnRegisterAdapterEvents(this);
             StopPnpDiscovery();
+            // The display server belongs to this interface's dispatcher and group.
+            if (_wfd != null)
+                EnableDisplay(false);
             if (_p2p != null)
             {
                 _p2p.Stop();
