@@ -78,7 +78,7 @@ namespace Pritebex.DCWlan
             DCEventArgs args = new DCEventArgs(e, desc);
             if (_dispatcher != null && !_dispatcher.CheckAccess())
             {
-                _dispatcher.BeginInvoke(new Action<DCEventArgs>(OnProcessEvent), DispatcherPriority.Normal, args);
+                _dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action<DCEventArgs>(OnProcessEvent), args);
             }
             else
             {
@@ -261,6 +261,9 @@ namespace Pritebex.DCWlan
             _disposed = true;
             NativeWifi.UnRegisterAdapterEvents(this);
             StopPnpDiscovery();
+            // The display server belongs to this interface's dispatcher and group.
+            if (_wfd != null)
+                EnableDisplay(false);
             if (_p2p != null)
             {
                 _p2p.Stop();
