@@ -6,37 +6,8 @@ namespace Wlan
     /// <summary>
     /// wlanapi.dll entry points.
     /// </summary>
-    internal static class NativeMethods
+    internal static partial class NativeMethods
     {
-        internal const uint WLAN_CLIENT_VERSION_VISTA = 2;
-        internal const uint WLAN_NOTIFICATION_SOURCE_NONE = 0;
-        internal const uint WLAN_NOTIFICATION_SOURCE_ACM = 0x08;
-        internal const uint WLAN_NOTIFICATION_SOURCE_ALL = 0xFFFF;
-        internal const uint wlan_notification_acm_autoconf_enabled = 1;
-        internal const uint wlan_notification_acm_autoconf_disabled = 2;
-        internal const uint wlan_notification_acm_scan_fail = 8;
-        internal const uint wlan_notification_acm_interface_arrival = 13;
-        internal const uint wlan_notification_acm_interface_removal = 14;
-
-        [StructLayout(LayoutKind.Sequential)]
-        internal struct WLAN_NOTIFICATION_DATA
-        {
-            public uint NotificationSource;
-            public uint NotificationCode;
-            public Guid InterfaceGuid;
-            public uint dwDataSize;
-            public IntPtr pData;
-        }
-
-        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
-        internal struct WLAN_INTERFACE_INFO
-        {
-            public Guid InterfaceGuid;
-            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 256)]
-            public string strInterfaceDescription;
-            public int isState;
-        }
-
         [DllImport("wlanapi.dll")]
         internal static extern uint WlanOpenHandle(uint dwClientVersion, IntPtr pReserved, out uint pdwNegotiatedVersion, out IntPtr phClientHandle);
 
