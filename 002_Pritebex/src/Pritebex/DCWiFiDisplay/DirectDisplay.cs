@@ -5,6 +5,7 @@ using Pritebex.DCWlan;
 using DirectDisplayServerLib;
 using Pritebex.DCWlan.Diagnostics;
 using Microsoft.Win32;
+using DirectDisplayAdapter = Pritebex.DCWiFiDisplay;
 
 namespace Pritebex.DCWiFiDisplay
 {
@@ -128,13 +129,13 @@ namespace Pritebex.DCWiFiDisplay
         /// </summary>
         public static void RegisterDisplayEventHandler(DDEventHandler hdl)
         {
-            if (DDSourceVInterface.Instance != null)
-                DDSourceVInterface.Instance.ProcessDDEvent += hdl;
+            if (DirectDisplayAdapter.DDSourceVInterface.Instance != null)
+                DirectDisplayAdapter.DDSourceVInterface.Instance.ProcessDDEvent += hdl;
         }
         public static void UnRegisterDisplayEventHandler(DDEventHandler hdl)
         {
-            if (DDSourceVInterface.Instance != null)
-                DDSourceVInterface.Instance.ProcessDDEvent -= hdl;
+            if (DirectDisplayAdapter.DDSourceVInterface.Instance != null)
+                DirectDisplayAdapter.DDSourceVInterface.Instance.ProcessDDEvent -= hdl;
         }
 
         /// <summary>
@@ -143,9 +144,9 @@ namespace Pritebex.DCWiFiDisplay
         /// </summary>
         public static void SetVideoMode(int AutoSelect, int type, UInt32 iResolution)
         {
-            if (DDSourceVInterface.Instance != null)
+            if (DirectDisplayAdapter.DDSourceVInterface.Instance != null)
             {
-                DDSourceVInterface.Instance.SetVideoMode(AutoSelect, (DirectDisplayServerLib.tag_dds_videoDisplay)(type), iResolution);
+                DirectDisplayAdapter.DDSourceVInterface.Instance.SetVideoMode(AutoSelect, (DirectDisplayServerLib.tag_dds_videoDisplay)(type), iResolution);
             }
         }
     }
