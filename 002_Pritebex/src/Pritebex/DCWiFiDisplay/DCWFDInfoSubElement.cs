@@ -30,11 +30,7 @@ namespace Pritebex.DCWiFiDisplay
             switch (SubElementId())
             {
                 case 0: return 6;   // device information
-                case 1: return 6;   // associated BSSID
-                case 2: return 15;  // audio formats
                 case 3: return 21;  // video formats
-                case 6: return 7;   // coupled sink information
-                case 7: return 2;   // extended capability
                 default: return 0;
             }
         }
@@ -46,20 +42,6 @@ namespace Pritebex.DCWiFiDisplay
         internal static byte GetByteOf(uint value, int index)
         {
             return (byte)(value >> ((3 - index) * 8));
-        }
-
-        /// <summary>
-        /// Header plus value, as carried in the WFD IE.
-        /// </summary>
-        internal byte[] ToSubElement()
-        {
-            byte[] value = ToByteArray();
-            byte[] buffer = new byte[HeaderSize + value.Length];
-            buffer[0] = SubElementId();
-            buffer[1] = (byte)(value.Length >> 8);
-            buffer[2] = (byte)value.Length;
-            Array.Copy(value, 0, buffer, HeaderSize, value.Length);
-            return buffer;
         }
 
         /// <summary>
@@ -240,7 +222,6 @@ namespace Pritebex.DCWiFiDisplay
         public DCWFDVideoFormats DCWFDVideoFormatsSub
         {
             get { return _videoFormats; }
-            set { _videoFormats = value; }
         }
 
         internal IEnumerable<DCWFDInfoSubElement> SubElements

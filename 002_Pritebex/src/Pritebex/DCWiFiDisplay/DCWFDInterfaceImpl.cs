@@ -9,7 +9,6 @@ namespace Pritebex.DCWiFiDisplay
     {
         private DCP2PVInterface _p2p;
         private DCWFDInfo _displayIEs = new DCWFDInfo();
-        private WFD_DISPLAY_OPERBAND _band = WFD_DISPLAY_OPERBAND.WFD_2G;
 
         internal DCWFDInterfaceImpl(DCP2PVInterface p2p)
         {
@@ -89,7 +88,6 @@ namespace Pritebex.DCWiFiDisplay
         public bool SetWFDGOBand(WFD_DISPLAY_OPERBAND band)
         {
             _p2p.supplicant.EnableHT40Mode(band == WFD_DISPLAY_OPERBAND.WFD_5G);
-            _band = band;
             return true;
         }
     }

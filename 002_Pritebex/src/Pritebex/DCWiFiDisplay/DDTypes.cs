@@ -84,7 +84,6 @@ namespace Pritebex.DCWiFiDisplay
     // The values below match the tag_dds_* enums of DirectDisplayServerLib, to which they are cast.
     public enum DDSessionMgmtType
     {
-        DDSessionMgmtSDP = 0,
         DDSessionMgmtRTSP = 1
     }
 
@@ -118,7 +117,6 @@ namespace Pritebex.DCWiFiDisplay
     public interface DCDisplayDevice : DCDevice
     {
         DDStatus StartSession(DCDisplayConfig config);
-        DDStatus StartSessionWithCoupledSink(DCDisplayConfig config, DCDisplayDevice coupledSink);
         DDStatus StopSession();
         DDStatus StartStream();
         DDStatus StopStream();
@@ -126,9 +124,6 @@ namespace Pritebex.DCWiFiDisplay
         DDStatus OpenFilterGraphView();
         DDStatus CloseFilterGraphView();
         DDState CurrentState { get; }
-        DDStatus StartSinkRTSPSession(UInt32 rtpPort);
-        DDStatus StopSinkRTSPSession();
-        DCDisplayType displayType { get; }
     }
 
     /// <summary>
