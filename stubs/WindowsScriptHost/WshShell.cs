@@ -10,7 +10,6 @@ namespace IWshRuntimeLibrary
 
     public interface IWshShortcut
     {
-        string FullName { get; }
         string TargetPath { get; set; }
         string Arguments { get; set; }
         string WorkingDirectory { get; set; }
@@ -31,12 +30,13 @@ namespace IWshRuntimeLibrary
     /// </summary>
     public class WshShortcut : IWshShortcut
     {
+        private readonly string _fullName;
+
         public WshShortcut(string fullName)
         {
-            FullName = fullName;
+            _fullName = fullName;
         }
 
-        public string FullName { get; private set; }
         public string TargetPath { get; set; }
         public string Arguments { get; set; }
         public string WorkingDirectory { get; set; }
@@ -44,7 +44,7 @@ namespace IWshRuntimeLibrary
 
         public void Save()
         {
-            File.WriteAllLines(FullName, new[]
+            File.WriteAllLines(_fullName, new[]
             {
                 "TargetPath=" + TargetPath,
                 "Arguments=" + Arguments,

@@ -14,7 +14,7 @@ namespace Pritebex.Toolkit.Controls
     /// <summary>
     /// A window that lives in the notification area: its icon is shown from construction on,
     /// clicking the icon raises MouseClick (a right click opens TrayContextMenu when set), and
-    /// closing the window only hides it. The icon shows the program's icon and the window Title.
+    /// closing the window only hides it. The icon shows the program's icon.
     /// </summary>
     public class TrayableWindow : Window
     {
@@ -50,17 +50,6 @@ namespace Pritebex.Toolkit.Controls
         /// The menu a right click on the icon opens; it is not part of the window's tree.
         /// </summary>
         public ContextMenu TrayContextMenu { get; set; }
-
-        protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
-        {
-            base.OnPropertyChanged(e);
-            if (e.Property == TitleProperty && _notifyIcon != null)
-            {
-                // The notification area shows at most 63 characters.
-                var text = Title ?? string.Empty;
-                _notifyIcon.Text = text.Length > 63 ? text.Substring(0, 63) : text;
-            }
-        }
 
         protected override void OnClosing(CancelEventArgs e)
         {
