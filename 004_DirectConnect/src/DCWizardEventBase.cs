@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using System.Windows;
 using System.Windows.Threading;
 
@@ -9,8 +8,7 @@ namespace DirectConnect
     /// <summary>
     /// Base of the wizard events. Handlers run on the UI dispatcher in priority order (highest
     /// first, then in subscription order) until one returns true. A handler is dropped after it
-    /// has received repeat firings; without keepAlive it is held weakly and also dropped once its
-    /// target has been collected.
+    /// has received repeat firings, unless it was subscribed with keepAlive.
     /// </summary>
     public abstract class DCWizardEventBase : IDCWizardEvent
     {
@@ -18,53 +16,15 @@ namespace DirectConnect
         {
             public int Priority;
             public uint Remaining;
+            public bool KeepAlive;
             public DCWizardEventHandler Handler;
-            public WeakReference Target;
-            public MethodInfo Method;
-
-            public DCWizardEventHandler GetHandler()
-            {
-                if (Handler != null)
-                {
-                    return Handler;
-                }
-                object target = Target.Target;
-                if (target == null)
-                {
-                    return null;
-                }
-                return (DCWizardEventHandler)Delegate.CreateDelegate(typeof(DCWizardEventHandler), target, Method);
-            }
-
-            public bool Matches(DCWizardEventHandler action)
-            {
-                if (Handler != null)
-                {
-                    return Handler == action;
-                }
-                return Method == action.Method && ReferenceEquals(Target.Target, action.Target);
-            }
         }
 
         private readonly List<Subscription> _subscriptions = new List<Subscription>();
 
         public void Subscribe(DCWizardEventHandler action, int priority, uint repeat, bool keepAlive)
         {
-            if (action == null)
-            {
-                throw new ArgumentNullException("action");
-            }
-
-            Subscription subscription = new Subscription { Priority = priority, Remaining = repeat };
-            if (keepAlive || action.Target == null)
-            {
-                subscription.Handler = action;
-            }
-            else
-            {
-                subscription.Target = new WeakReference(action.Target);
-                subscription.Method = action.Method;
-            }
+            Subscription subscription = new Subscription { Priority = priority, Remaining = repeat, KeepAlive = keepAlive, Handler = action };
 
             lock (_subscriptions)
             {
@@ -84,7 +44,7 @@ namespace DirectConnect
         {
             lock (_subscriptions)
             {
-                _subscriptions.RemoveAll(s => s.Matches(action));
+                _subscriptions.RemoveAll(s => s.Handler == action);
             }
         }
 
@@ -122,22 +82,24 @@ namespace DirectConnect
 
             foreach (Subscription subscription in subscriptions)
             {
-                DCWizardEventHandler handler;
                 lock (_subscriptions)
                 {
-                    handler = subscription.GetHandler();
-                    if (handler == null || subscription.Remaining == 0 || !_subscriptions.Contains(subscription))
+                    if (!_subscriptions.Contains(subscription))
+                    {
+                        continue;
+                    }
+                    if (subscription.Remaining == 0 && !subscription.KeepAlive)
                     {
                         _subscriptions.Remove(subscription);
                         continue;
                     }
-                    if (--subscription.Remaining == 0)
+                    if (subscription.Remaining > 0 && --subscription.Remaining == 0 && !subscription.KeepAlive)
                     {
                         _subscriptions.Remove(subscription);
                     }
                 }
 
-                if (handler(sender, args))
+                if (subscription.Handler(sender, args))
                 {
                     break;
                 }
