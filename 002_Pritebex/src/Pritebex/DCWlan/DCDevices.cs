@@ -147,23 +147,12 @@ namespace Pritebex.DCWlan
         internal const ushort WPS_CONFIG_DISPLAY = 0x0008;
         internal const ushort WPS_CONFIG_PUSHBUTTON = 0x0080;
         internal const ushort WPS_CONFIG_KEYPAD = 0x0100;
-        internal const ushort WPS_CONFIG_VIRT_PUSHBUTTON = 0x0280;
-        internal const ushort WPS_CONFIG_PHY_PUSHBUTTON = 0x0480;
-        internal const ushort WPS_CONFIG_VIRT_DISPLAY = 0x2008;
-        internal const ushort WPS_CONFIG_PHY_DISPLAY = 0x4008;
 
         private ushort _configMethods;
         private DCWFDInfo _wfdInfo;
 
         internal PhysicalAddress interfaceAddress;
-        internal string primaryDeviceType;
         internal tag_p2p_go_state goState;
-        internal byte deviceCapability;
-        internal byte groupCapability;
-        internal string operSsid;
-        internal int operFreq;
-        internal string manufacturer;
-        internal string modelName;
 
         internal DCP2PDevice(PhysicalAddress address, string name, DCDeviceType category, ushort configMethods)
             : base(address)
@@ -181,14 +170,7 @@ namespace Pritebex.DCWlan
             : this(ToAddress(peer.p2p_device_addr), peer.device_name, DecodeDeviceType(peer.pri_dev_type), (ushort)peer.config_methods)
         {
             interfaceAddress = ToAddress(peer.interface_addr);
-            primaryDeviceType = peer.pri_dev_type;
             goState = peer.go_state;
-            deviceCapability = peer.dev_capab;
-            groupCapability = peer.group_capab;
-            operSsid = peer.oper_ssid;
-            operFreq = peer.oper_freq;
-            manufacturer = peer.manufacturer;
-            modelName = peer.model_name;
             if (peer.displayIEs != null && peer.displayIEs.Length > 0)
             {
                 _wfdInfo = DCWFDInfo.Parse(peer.displayIEs);
@@ -336,9 +318,6 @@ namespace Pritebex.DCWlan
     {
         private PhysicalAddress _deviceAddr;
         private DCP2PDevicePasswordType _connMethod;
-        internal PhysicalAddress goDeviceAddress;
-        internal PhysicalAddress bssid;
-        internal string persistentGroup;
 
         internal DCP2PConnectionRequest(PhysicalAddress deviceAddr, DCP2PDevicePasswordType connMethod)
         {

@@ -61,11 +61,6 @@ namespace Pritebex.DCWlan
             _neighbors.Add(device);
         }
 
-        internal bool RemoveNeighbor(DCDevice device)
-        {
-            return _neighbors.Remove(device);
-        }
-
         internal void RemoveNeighbor(PhysicalAddress mac)
         {
             DCDevice device = _neighbors.FirstOrDefault(d => mac.Equals(d.macAddress));

@@ -164,13 +164,11 @@ namespace Pritebex.DCWlan
                             peer == null || peer.configMethodSupportPBC ? DCP2PDevicePasswordType.P2P_DEVICE_PASSWORDTYPE_PBC : DCP2PDevicePasswordType.P2P_DEVICE_PASSWORDTYPE_DEFAULT);
                         if (v.ContainsKey("persistent"))
                         {
-                            request.persistentGroup = v["persistent"];
                             _owner.RaiseDCEvent(DCEventType.DCE_P2P_PERSISTED_GROUP_INVITATION_RESULT, request);
                         }
                         else
                         {
                             // A group owner invites us into its running group: a connect that joins it.
-                            request.goDeviceAddress = v.ContainsKey("go_dev_addr") ? ToAddress(v["go_dev_addr"]) : null;
                             _owner.RaiseDCEvent(DCEventType.DCE_P2P_CONNECTION_REQUEST, request);
                         }
                         break;
