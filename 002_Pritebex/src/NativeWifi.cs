@@ -182,7 +182,7 @@ partial class NativeWifi : IDisposable
             intfFilter = intf;
         }
 
-        foreach (DCWlanVInterface dcDevIntf in m_interfaces.ToArray())
+        foreach (DCWlanVInterface dcDevIntf in m_interfaces)
         {
             if (dcDevIntf.dcAdapterGuid == intfFilter)
             {
