@@ -179,7 +179,7 @@ namespace DirectConnect.Tests
         }
 
         [Fact]
-        public void PushButtonConnectStartsAGroupWithThePeerAsNeighbor()
+        public void PushButtonGroupHasThePeerAsNeighborUntilRemoved()
         {
             Run(11, s =>
             {
@@ -190,10 +190,19 @@ namespace DirectConnect.Tests
                 DCHostVInterface host = s.Wlan.hostInterface;
                 Assert.Equal(DCMode.P2PGroupOwner, host.p2pMode);
                 Assert.Same(profile, host.p2pProfile);
-                DCDevice member = host.neighbors.Single();
+                var neighbors = host.neighbors;
+                DCDevice member = neighbors.Single();
                 Assert.Equal(d.Address, member.Address);
                 Assert.Equal("Phone", member.name);
                 Assert.Equal(DCDeviceType.DC_Phone, member.type);
+                var changes = new List<NotifyCollectionChangedAction>();
+                ((INotifyCollectionChanged)neighbors).CollectionChanged += (o, e) => changes.Add(e.Action);
+
+                host.DisconnectNetwork();
+                s.Next(DCEventType.DCE_P2P_GROUP_REMOVED);
+                Assert.Null(s.Wlan.hostInterface);
+                Assert.Empty(neighbors);
+                Assert.NotEmpty(changes);
             });
         }
 
@@ -278,37 +287,13 @@ namespace DirectConnect.Tests
         }
 
         [Fact]
-        public void GroupRemovalRaisesGroupRemovedAndEmptiesTheSameNeighbors()
+        public void DisplayConnectToAnAbsentSinkReportsReconnectFailed()
         {
-            Run(11, s =>
-            {
-                s.Group(s.Discover(SimulatedAir.Place("02:11:00:00:00:08", "Console", "9-0050F204-1")));
-                DCHostVInterface host = s.Wlan.hostInterface;
-                var neighbors = host.neighbors;
-                var changes = new List<NotifyCollectionChangedAction>();
-                ((INotifyCollectionChanged)neighbors).CollectionChanged += (o, e) => changes.Add(e.Action);
-
-                host.DisconnectNetwork();
-                s.Next(DCEventType.DCE_P2P_GROUP_REMOVED);
-                Assert.Null(s.Wlan.hostInterface);
-                Assert.Empty(neighbors);
-                Assert.NotEmpty(changes);
-            });
-        }
-
-        [Fact]
-        public void DisplayConnectReportsAReconnect()
-        {
+            // The successful display connect is DisplaySessionTests' setup.
             Run(11, s =>
             {
                 DCWFDInterface wfd = s.Wlan.EnableDisplay(true);
                 DCP2PDevice sink = s.Discover(SimulatedAir.Place("02:11:00:00:00:09", "Projector", "7-0050F204-1", 0x0188, SinkIE));
-                Assert.True(wfd.ConnectDisplay(sink));
-                s.Next(DCEventType.DCE_P2P_RECONNNECT_SUCCESS);
-                Assert.Equal(sink.Address, s.Wlan.hostInterface.neighbors.FirstOrDefault().Address);
-
-                s.Wlan.hostInterface.DisconnectNetwork();
-                s.Next(DCEventType.DCE_P2P_GROUP_REMOVED);
                 SimulatedAir.Remove(sink.Address.ToString());
                 wfd.ConnectDisplay(sink);
                 s.Next(DCEventType.DCE_P2P_RECONNNECT_FAILED);
