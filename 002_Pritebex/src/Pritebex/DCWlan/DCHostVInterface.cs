@@ -122,7 +122,7 @@ namespace Pritebex.DCWlan
         {
             if (device == null || _profile == null)
                 return false;
-            PhysicalAddress peer = device.p2pDevice != null ? device.p2pDevice.Address : device.Address;
+            PhysicalAddress peer = device.Address;
             _p2p.SavePersistentGroup(peer, _profile);
             _p2p.supplicant.P2PConfigPersistedGroup(_profile.ssid, _profile.psk ?? _profile.passphrase, _profile.goMode, peer.GetAddressBytes());
             return true;

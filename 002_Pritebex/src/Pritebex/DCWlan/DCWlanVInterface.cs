@@ -76,14 +76,7 @@ namespace Pritebex.DCWlan
             }
 
             DCEventArgs args = new DCEventArgs(e, desc);
-            if (_dispatcher != null && !_dispatcher.CheckAccess())
-            {
-                _dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action<DCEventArgs>(OnProcessEvent), args);
-            }
-            else
-            {
-                OnProcessEvent(args);
-            }
+            Post(() => OnProcessEvent(args));
         }
 
         /// <summary>
