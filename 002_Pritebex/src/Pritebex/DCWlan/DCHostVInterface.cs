@@ -61,11 +61,6 @@ namespace Pritebex.DCWlan
             _neighbors.Add(device);
         }
 
-        internal bool RemoveNeighbor(DCDevice device)
-        {
-            return _neighbors.Remove(device);
-        }
-
         internal void RemoveNeighbor(PhysicalAddress mac)
         {
             DCDevice device = _neighbors.FirstOrDefault(d => mac.Equals(d.macAddress));
@@ -127,7 +122,7 @@ namespace Pritebex.DCWlan
         {
             if (device == null || _profile == null)
                 return false;
-            PhysicalAddress peer = device.p2pDevice != null ? device.p2pDevice.Address : device.Address;
+            PhysicalAddress peer = device.Address;
             _p2p.SavePersistentGroup(peer, _profile);
             _p2p.supplicant.P2PConfigPersistedGroup(_profile.ssid, _profile.psk ?? _profile.passphrase, _profile.goMode, peer.GetAddressBytes());
             return true;
