@@ -20,7 +20,7 @@ namespace DirectConnect
 
         public static bool GetIsP2PHosted(this IDCContext context)
         {
-            return context.WlanVInterface.hostInterface.p2pMode == DCMode.P2P_GO;
+            return context.WlanVInterface.hostInterface != null && context.WlanVInterface.hostInterface.p2pMode == DCMode.P2P_GO;
         }
 
         public static bool GetIsP2PClient(this IDCContext context)

@@ -264,6 +264,18 @@ namespace DirectConnect.Tests
         }
     
         [Fact]
+        public void DeviceOutlivingItsInterfaceIsNotInitedAndStopsWithoutAServer()
+        {
+            WithDisplay(() =>
+            {
+                StartSession();
+                wlan.Dispose();
+                Assert.Equal(DDState.NotInited, device.CurrentState);
+                Assert.Equal(DDStatus.DD_ServerNotFound, device.StopSession());
+            });
+        }
+
+        [Fact]
         public void DeviceInfoSetThroughDisplayIEsReachesTheSupplicant()
         {
             WithDisplay(() =>

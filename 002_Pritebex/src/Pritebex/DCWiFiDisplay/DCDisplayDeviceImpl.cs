@@ -11,12 +11,15 @@ namespace Pritebex.DCWiFiDisplay
 {
     /// <summary>
     /// Forwards every session, stream and sink call for this device to the shared
-    /// DDSourceVInterface instance.
+    /// DDSourceVInterface instance; without one (display off) the device is NotInited and its
+    /// calls return DD_ServerNotFound.
     /// </summary>
     internal class DCDisplayDeviceImpl : DCDeviceImpl, DCDisplayDevice
     {
         public virtual DDStatus StartSession(DCDisplayConfig config)
         {
+            if (DDSourceVInterface.Instance == null)
+                return DDStatus.DD_ServerNotFound;
             // The config is applied first, and the session starts only if that succeeds; otherwise
             // the config status is returned.
             DDStatus ret = DDSourceVInterface.Instance.SetSessionConfig(config);
@@ -28,6 +31,8 @@ namespace Pritebex.DCWiFiDisplay
         }
         public virtual DDStatus StartSessionWithCoupledSink(DCDisplayConfig config, DCDisplayDevice coupledSink)
         {
+            if (DDSourceVInterface.Instance == null)
+                return DDStatus.DD_ServerNotFound;
             // A coupled session needs a real address on both devices; null or Any fails before the
             // config is applied.
             if (this.ipAddress == null || this.ipAddress.Equals(IPAddress.Any))
@@ -50,43 +55,57 @@ namespace Pritebex.DCWiFiDisplay
 
         public virtual DDStatus StopSession()
         {
+            if (DDSourceVInterface.Instance == null)
+                return DDStatus.DD_ServerNotFound;
             return DDSourceVInterface.Instance.StopSession(this);
         }
 
         public virtual DDStatus StartStream()
         {
+            if (DDSourceVInterface.Instance == null)
+                return DDStatus.DD_ServerNotFound;
             return DDSourceVInterface.Instance.StartStream(this);
         }
 
         public virtual DDStatus StopStream()
         {
+            if (DDSourceVInterface.Instance == null)
+                return DDStatus.DD_ServerNotFound;
             return DDSourceVInterface.Instance.StopStream(this);
         }
 
 
         public virtual DDStatus SetCaptureRect(DCDisplayCapRect capRect)
         {
+            if (DDSourceVInterface.Instance == null)
+                return DDStatus.DD_ServerNotFound;
             return DDSourceVInterface.Instance.SetCapRect(capRect, this);
         }
 
         public virtual DDStatus OpenFilterGraphView()
         {
+            if (DDSourceVInterface.Instance == null)
+                return DDStatus.DD_ServerNotFound;
             return DDSourceVInterface.Instance.OpenFilterGraphView();
         }
 
         public virtual DDStatus CloseFilterGraphView()
         {
+            if (DDSourceVInterface.Instance == null)
+                return DDStatus.DD_ServerNotFound;
             return DDSourceVInterface.Instance.CloseFilterGraphView();
         }
 
         #region DDSink
         public virtual DDState CurrentState
         {
-            get { return DDSourceVInterface.Instance.CurrentState(this); }
+            get { return DDSourceVInterface.Instance == null ? DDState.NotInited : DDSourceVInterface.Instance.CurrentState(this); }
         }
 
         public virtual DDStatus StartSinkRTSPSession(UInt32 rtpPort)
         {
+            if (DDSourceVInterface.Instance == null)
+                return DDStatus.DD_ServerNotFound;
             // Sink sessions also reject None, which the coupled-sink checks do not.
             if (this.ipAddress == null
                 || this.ipAddress.Equals(IPAddress.Any)
@@ -108,6 +127,8 @@ namespace Pritebex.DCWiFiDisplay
 
         public virtual DDStatus StopSinkRTSPSession()
         {
+            if (DDSourceVInterface.Instance == null)
+                return DDStatus.DD_ServerNotFound;
             // The device is not passed, so this stops the sink session whatever device started it.
             return DDSourceVInterface.Instance.StopSinkSession();
         }
