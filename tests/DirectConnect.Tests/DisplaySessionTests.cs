@@ -299,7 +299,7 @@ namespace DirectConnect.Tests
             WithDisplay(() =>
             {
                 wlan.p2pInterface.StartDiscovery(10);
-                Assert.True(UiThread.WaitFor(() => wfd.GetDisplayDevices().Count > 0));
+                Assert.True(UiThread.WaitFor(() => wlan.p2pInterface.GetPeers().Count > 0));
                 wlanEvents.Clear();
 
                 Assert.False(wfd.ConnectProximityDisplay("Kitchen TV", PhysicalAddress.Parse("00-00-00-00-00-00")));

@@ -301,6 +301,43 @@ namespace DirectConnect.Tests
         }
 
         [Fact]
+        public void PairedSinkIsListedAndConnectedWithoutAScan()
+        {
+            Run(11, s =>
+            {
+                SimulatedNetwork.Reset();
+                DCWFDInterface wfd = s.Wlan.EnableDisplay(true);
+                SimulatedAir.Place("02:11:00:00:00:0b", "Hall TV", "7-0050F204-1", 0x0188, SinkIE);
+                string id = "SWD\\WIFIDIRECT\\02:11:00:00:00:0b";
+                SimulatedNetwork.Add(new FunctionInstance("Provider\\Microsoft.Base.PnP", id)
+                    .Set(PKEY.Device_InstanceId, id)
+                    .Set(PKEY.ItemNameDisplay, "Hall TV"));
+
+                DCRawDevice listed = wfd.GetDisplayDevices().Single();
+                Assert.IsAssignableFrom<DCDisplayDevice>(listed);
+                Assert.Equal("Hall TV", listed.Description);
+                Assert.True(wfd.ConnectDisplay(listed));
+                s.Next(DCEventType.DCE_P2P_RECONNNECT_SUCCESS);
+                DCDevice member = s.Wlan.hostInterface.neighbors.Single();
+                Assert.IsAssignableFrom<DCDisplayDevice>(member);
+                Assert.Equal(listed.Address, member.Address);
+                Assert.Equal(member.Address, member.macAddress);
+            });
+        }
+
+        [Fact]
+        public void CancellingADisplayConnectStillSearchingReportsReconnectFailed()
+        {
+            Run(11, s =>
+            {
+                DCWFDInterface wfd = s.Wlan.EnableDisplay(true);
+                Assert.True(wfd.ConnectProximityDisplay("Absent TV", PhysicalAddress.Parse("02-11-00-00-00-0C")));
+                wfd.CancelConnectDisplay();
+                s.Next(DCEventType.DCE_P2P_RECONNNECT_FAILED);
+            });
+        }
+
+        [Fact]
         public void PlugAndPlayWiFiDirectDisplayBecomesPnpDeviceAdded()
         {
             Run(11, s =>

@@ -181,14 +181,14 @@ namespace Pritebex.DCWiFiDisplay
         }
 
         /// <summary>
-        /// The group member for a peer: a display device when the peer advertises a sink role in
-        /// its WFD IE, otherwise a plain device.
+        /// The group member for a peer (by its P2P device address): a display device when the peer
+        /// advertises a sink role in its WFD IE, otherwise a plain device.
         /// </summary>
-        internal static DCDeviceImpl CreateGroupMember(PhysicalAddress interfaceAddress, DCP2PDevice peer)
+        internal static DCDeviceImpl CreateGroupMember(PhysicalAddress address, DCP2PDevice peer)
         {
             bool sink = peer != null && peer.DCWFDInfo != null
                 && peer.DCWFDInfo.DCWFDDeviceInfoSub.type != DCDisplayType.Source;
-            DCDeviceImpl device = sink ? new DCDisplayDeviceImpl(interfaceAddress) : new DCDeviceImpl(interfaceAddress);
+            DCDeviceImpl device = sink ? new DCDisplayDeviceImpl(address) : new DCDeviceImpl(address);
             if (peer != null)
             {
                 device.name = peer.Description;

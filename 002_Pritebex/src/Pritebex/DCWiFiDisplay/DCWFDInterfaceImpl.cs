@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net.NetworkInformation;
+using DCFDHelper;
 using Pritebex.DCWlan;
 
 namespace Pritebex.DCWiFiDisplay
@@ -33,7 +35,8 @@ namespace Pritebex.DCWiFiDisplay
         }
 
         /// <summary>
-        /// Peers that advertise a sink role.
+        /// The Wi-Fi Display sinks known to the system, as display devices by P2P device address:
+        /// peers the supplicant has seen that advertise a sink role, and those Windows has paired.
         /// </summary>
         public List<DCRawDevice> GetDisplayDevices()
         {
@@ -41,17 +44,26 @@ namespace Pritebex.DCWiFiDisplay
             foreach (DCP2PDevice peer in _p2p.GetPeers())
             {
                 if (peer.DCWFDInfo != null && peer.DCWFDInfo.DCWFDDeviceInfoSub.type != DCDisplayType.Source)
-                    displays.Add(peer);
+                    displays.Add(DCDisplayDeviceImpl.CreateGroupMember(peer.Address, peer));
+            }
+            foreach (DCFDDevice paired in _p2p.owner.GetPnpDevices())
+            {
+                if (!displays.Any(d => d.Address.Equals(paired.mac)))
+                    displays.Add(new DCDisplayDeviceImpl(paired.mac) { name = paired.name, friendlyName = paired.friendlyName });
             }
             return displays;
         }
 
+        /// <summary>
+        /// Connects a sink; one the supplicant has not seen is searched for first.
+        /// </summary>
         public bool ConnectDisplay(DCRawDevice device)
         {
             DCP2PDevice peer = device as DCP2PDevice ?? _p2p.GetPeerInfo(device.Address);
             if (peer == null)
-                return false;
-            _p2p.Connect(new DCP2PConnectArgs(peer), true);
+                _p2p.ConnectWhenFound(device.Address);
+            else
+                _p2p.Connect(new DCP2PConnectArgs(peer), true);
             return true;
         }
 
@@ -61,6 +73,8 @@ namespace Pritebex.DCWiFiDisplay
             DCP2PDevice peer = _p2p.GetPeerInfo(mac);
             if (peer == null && !string.IsNullOrEmpty(name))
                 peer = _p2p.GetPeers().Find(p => p.Description == name);
+            if (peer == null && mac.GetAddressBytes().Any(b => b != 0))
+                return ConnectDisplay(new DCDisplayDeviceImpl(mac));
             return peer != null && ConnectDisplay(peer);
         }
 

@@ -68,7 +68,8 @@ namespace Pritebex.DCWlan
         public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
-        /// The address is the interface (MAC) address of the group member.
+        /// The address is the P2P device address of the group member, as the display lookups
+        /// compare it.
         /// </summary>
         public DCDeviceImpl(PhysicalAddress mac) : base(mac)
         {

@@ -54,6 +54,13 @@ namespace Pritebex.DCWlan
         private PhysicalAddress _connectPeer;
         private bool _displayConnect;
         private P2PConnectionResult _connectFailure;
+        // A display connect to a peer the supplicant has not seen: it is searched for first.
+        private bool _connectSearching;
+
+        /// <summary>
+        /// Seconds a display connect searches for a sink the supplicant has not seen.
+        /// </summary>
+        internal const uint DisplaySearchTime = 30;
 
         internal DCP2PVInterface(DCWlanVInterface owner, IWpaAdapter supplicant, _IDCWpaCtlMsgEvents_Event messages)
         {
@@ -133,6 +140,17 @@ namespace Pritebex.DCWlan
                             lock (_peers) _peers[addr] = device;
                         }
                         _owner.RaiseDCEvent(DCEventType.DCE_P2P_DEVICE_DISCOVERED, device);
+                        if (EndSearch(addr))
+                        {
+                            StopDiscovery();
+                            Connect(new DCP2PConnectArgs(device), true);
+                        }
+                        break;
+                    }
+                case "P2P-FIND-STOPPED":
+                    {
+                        if (EndSearch(null))
+                            ConnectFailed(P2PConnectionResult.P2P_CONNECT_TIMEOUT, msg);
                         break;
                     }
                 case "P2P-DEVICE-LOST":
@@ -204,7 +222,7 @@ namespace Pritebex.DCWlan
                 case "AP-STA-DISCONNECTED":
                     if (host != null)
                     {
-                        host.RemoveNeighbor(ToAddress(words[1]));
+                        host.RemoveNeighbor(ToAddress(v["p2p_dev_addr"]));
                         // 004 takes this event as the station having left.
                         _owner.RaiseDCEvent(DCEventType.DCE_HOST_STATION_MAC_JOINED, words[1]);
                     }
@@ -229,7 +247,7 @@ namespace Pritebex.DCWlan
             {
                 // As a client our one neighbour is the group owner.
                 DCP2PDevice go = GetPeerInfo(profile.goDeviceAddress);
-                host.AddNeighbor(DCDisplayDeviceImpl.CreateGroupMember(go != null ? go.interfaceAddress : profile.goDeviceAddress, go));
+                host.AddNeighbor(DCDisplayDeviceImpl.CreateGroupMember(profile.goDeviceAddress, go));
                 if (profile.persistent)
                     SavePersistentGroup(profile.goDeviceAddress, profile);
             }
@@ -246,7 +264,7 @@ namespace Pritebex.DCWlan
 
         private void StationJoined(DCHostVInterfaceImpl host, PhysicalAddress iface, PhysicalAddress device, string msg)
         {
-            host.AddNeighbor(DCDisplayDeviceImpl.CreateGroupMember(iface, GetPeerInfo(device)));
+            host.AddNeighbor(DCDisplayDeviceImpl.CreateGroupMember(device, GetPeerInfo(device)));
             if (host.p2pProfile.persistent)
                 SavePersistentGroup(device, host.p2pProfile);
             if (IsDisplayConnect(device))
@@ -258,6 +276,9 @@ namespace Pritebex.DCWlan
         {
             lock (_connectLock)
             {
+                // Only a connect under way is reported, once: a cancelled one already was.
+                if (_connectPeer == null)
+                    return;
                 if (_connectFailure != P2PConnectionResult.Success)
                     result = _connectFailure;
             }
@@ -280,6 +301,21 @@ namespace Pritebex.DCWlan
                 _connectPeer = null;
                 _displayConnect = false;
                 _connectFailure = P2PConnectionResult.Success;
+                _connectSearching = false;
+            }
+        }
+
+        /// <summary>
+        /// Ends the search of a display connect, if one runs (for this peer, unless null).
+        /// </summary>
+        private bool EndSearch(PhysicalAddress found)
+        {
+            lock (_connectLock)
+            {
+                if (!_connectSearching || (found != null && !found.Equals(_connectPeer)))
+                    return false;
+                _connectSearching = false;
+                return true;
             }
         }
 
@@ -439,6 +475,7 @@ namespace Pritebex.DCWlan
                 _connectPeer = device.Address;
                 _displayConnect = display;
                 _connectFailure = P2PConnectionResult.Success;
+                _connectSearching = false;
             }
             tag_p2p_wps_method method;
             if (args.Pin == null)
@@ -453,10 +490,31 @@ namespace Pritebex.DCWlan
             return method == tag_p2p_wps_method.DC_WPS_PBC ? null : (string.IsNullOrEmpty(args.Pin) ? newPin : args.Pin);
         }
 
+        /// <summary>
+        /// A display connect to a peer the supplicant has not seen: the supplicant searches for it
+        /// for DisplaySearchTime seconds, and the connect starts once it is found.
+        /// </summary>
+        internal void ConnectWhenFound(PhysicalAddress address)
+        {
+            lock (_connectLock)
+            {
+                _connectPeer = address;
+                _displayConnect = true;
+                _connectFailure = P2PConnectionResult.Success;
+                _connectSearching = true;
+            }
+            StartDiscovery(DisplaySearchTime);
+        }
+
+        /// <summary>
+        /// Cancels the connect under way and reports its end as its failure.
+        /// </summary>
         public void CancelConnect()
         {
-            ClearConnect();
+            if (EndSearch(null))
+                StopDiscovery();
             _supplicant.P2PCancelConnecting();
+            ConnectFailed(P2PConnectionResult.P2P_GROUP_FORMATION_FAILED, "cancelled");
         }
 
         /// <summary>

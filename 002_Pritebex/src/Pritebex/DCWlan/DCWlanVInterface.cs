@@ -113,6 +113,15 @@ namespace Pritebex.DCWlan
             _fd = null;
         }
 
+        /// <summary>
+        /// The Wi-Fi Direct devices Windows has paired, while display mode is on.
+        /// </summary>
+        internal List<DCFDDevice> GetPnpDevices()
+        {
+            DCFunctionDiscovery fd = _fd;
+            return fd != null ? fd.GetPNPDevices() : new List<DCFDDevice>();
+        }
+
         private void OnFunctionDiscoveryEvent(object sender, DCFDEventArgs e)
         {
             if (e.type != DCFDEventType.EVENT_PNP_WFD_DEVICE_ADDED)
