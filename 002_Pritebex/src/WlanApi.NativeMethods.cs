@@ -21,6 +21,9 @@ namespace Wlan
         internal static extern uint WlanEnumInterfaces(IntPtr hClientHandle, IntPtr pReserved, out IntPtr ppInterfaceList);
 
         [DllImport("wlanapi.dll")]
+        internal static extern uint WlanGetInterfaceCapability(IntPtr hClientHandle, ref Guid pInterfaceGuid, IntPtr pReserved, out IntPtr ppCapability);
+
+        [DllImport("wlanapi.dll")]
         internal static extern void WlanFreeMemory(IntPtr pMemory);
 
         /// <summary>
@@ -45,6 +48,24 @@ namespace Wlan
             finally
             {
                 WlanFreeMemory(list);
+            }
+        }
+
+        /// <summary>
+        /// Capabilities of one WLAN interface, with its supported PHY types; none when wlanapi fails.
+        /// </summary>
+        internal static WLAN_INTERFACE_CAPABILITY GetInterfaceCapability(IntPtr handle, Guid interfaceGuid)
+        {
+            IntPtr capability;
+            if (WlanGetInterfaceCapability(handle, ref interfaceGuid, IntPtr.Zero, out capability) != 0)
+                return new WLAN_INTERFACE_CAPABILITY();
+            try
+            {
+                return (WLAN_INTERFACE_CAPABILITY)Marshal.PtrToStructure(capability, typeof(WLAN_INTERFACE_CAPABILITY));
+            }
+            finally
+            {
+                WlanFreeMemory(capability);
             }
         }
     }

@@ -17,6 +17,11 @@ namespace Wlan
         internal const uint wlan_notification_acm_scan_fail = 8;
         internal const uint wlan_notification_acm_interface_arrival = 13;
         internal const uint wlan_notification_acm_interface_removal = 14;
+        // DOT11_PHY_TYPE: 802.11a, g, n and ac.
+        internal const uint dot11_phy_type_ofdm = 4;
+        internal const uint dot11_phy_type_erp = 6;
+        internal const uint dot11_phy_type_ht = 7;
+        internal const uint dot11_phy_type_vht = 8;
 
         [StructLayout(LayoutKind.Sequential)]
         internal struct WLAN_NOTIFICATION_DATA
@@ -35,6 +40,18 @@ namespace Wlan
             [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 256)]
             public string strInterfaceDescription;
             public int isState;
+        }
+
+        [StructLayout(LayoutKind.Sequential)]
+        internal struct WLAN_INTERFACE_CAPABILITY
+        {
+            public int interfaceType;
+            public int bDot11DSupported;
+            public uint dwMaxDesiredSsidListSize;
+            public uint dwMaxDesiredBssidListSize;
+            public uint dwNumberOfSupportedPhys;
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 64)] // WLAN_MAX_PHY_INDEX
+            public uint[] dot11PhyTypes;
         }
     }
 }

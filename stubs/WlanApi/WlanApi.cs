@@ -1,4 +1,4 @@
-// Stand-in for wlanapi.dll (off Windows): the WLAN client handle, its notification registration and the interface list; one simulated Wi-Fi adapter.
+// Stand-in for wlanapi.dll (off Windows): the WLAN client handle, its notification registration, the interface list and interface capabilities; one simulated dual-band Wi-Fi adapter.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -6,7 +6,7 @@ using System.Runtime.InteropServices;
 namespace Wlan
 {
     /// <summary>
-    /// The wlanapi calls of NativeWifi and DCAdaptersManager, answered from the interfaces below.
+    /// The wlanapi calls of NativeWifi, DCAdaptersManager and DCWFDInterfaceImpl, answered from the interfaces below.
     /// </summary>
     internal static partial class NativeMethods
     {
@@ -15,6 +15,8 @@ namespace Wlan
         {
             new WLAN_INTERFACE_INFO { InterfaceGuid = new Guid("6f1c5a3e-2b7d-4c1e-9a0f-5d3b8e7c2a10"), strInterfaceDescription = "Simulated Wi-Fi adapter", isState = 1 }
         };
+        // The simulated adapter's PHY types: 802.11a and ac (5 GHz), g (2.4 GHz) and n (both).
+        private static readonly uint[] phyTypes = { dot11_phy_type_ofdm, dot11_phy_type_erp, dot11_phy_type_ht, dot11_phy_type_vht };
         private static readonly Dictionary<IntPtr, NativeWlanEventHandler> clients = new Dictionary<IntPtr, NativeWlanEventHandler>();
         private static int nextHandle;
 
@@ -61,6 +63,23 @@ namespace Wlan
             lock (sync)
             {
                 return clients.ContainsKey(handle) ? interfaces.ToArray() : new WLAN_INTERFACE_INFO[0];
+            }
+        }
+
+        /// <summary>
+        /// The PHY types of a listed interface; none for another one.
+        /// </summary>
+        internal static WLAN_INTERFACE_CAPABILITY GetInterfaceCapability(IntPtr handle, Guid interfaceGuid)
+        {
+            lock (sync)
+            {
+                WLAN_INTERFACE_CAPABILITY capability = new WLAN_INTERFACE_CAPABILITY();
+                if (clients.ContainsKey(handle) && interfaces.Exists(i => i.InterfaceGuid == interfaceGuid))
+                {
+                    capability.dwNumberOfSupportedPhys = (uint)phyTypes.Length;
+                    capability.dot11PhyTypes = (uint[])phyTypes.Clone();
+                }
+                return capability;
             }
         }
     }
