@@ -85,7 +85,7 @@ namespace DirectConnect.Tests
         {
             wlan = TestAdapters.Manager.adapters.First().wlanInterface;
             wlan.ProcessEvent += (s, e) => wlanEvents.Add(e.type);
-            wlan.EnableP2PMode(true, new DCP2PConfig { devName = "Test PC", go_intent = 15 });
+            wlan.EnableP2PMode(true, new DCP2PConfig { devName = "Test PC", go_intent = 15, op_channel = 6 });
             wfd = wlan.EnableDisplay(true);
             DCDisplayConfig.RegisterDisplayEventHandler(e => events.Add(e));
         }
@@ -294,6 +294,20 @@ namespace DirectConnect.Tests
                 Assert.True(wfd.ConnectProximityDisplay("Living room TV", PhysicalAddress.Parse("00-00-00-00-00-00")));
                 Assert.True(UiThread.WaitFor(() => wlanEvents.Contains(DCEventType.DCE_P2P_RECONNNECT_SUCCESS)));
                 Assert.Single(wlan.hostInterface.neighbors.OfType<DCDisplayDevice>());
+            }, false);
+        }
+
+        [Fact]
+        public void FiveGHzBandPutsTheGroupOwnerOnChannel149AndResetReturnsTo24GHz()
+        {
+            WithDisplay(() =>
+            {
+                Assert.True(wfd.IsSupport5GMode());
+                Assert.True(wfd.SetWFDGOBand(WFD_DISPLAY_OPERBAND.WFD_5G));
+                Assert.Equal(149, SimulatedAir.Local.OperChannel);
+
+                wfd.ResetWfdBand();
+                Assert.Equal(6, SimulatedAir.Local.OperChannel);
             }, false);
         }
     }

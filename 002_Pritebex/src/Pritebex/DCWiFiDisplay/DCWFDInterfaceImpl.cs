@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Net.NetworkInformation;
 using Pritebex.DCWlan;
+using WLAN = Wlan.NativeMethods;
 
 namespace Pritebex.DCWiFiDisplay
 {
@@ -9,6 +10,9 @@ namespace Pritebex.DCWiFiDisplay
     {
         private DCP2PVInterface _p2p;
         private DCWFDInfo _displayIEs = new DCWFDInfo();
+        // The settings box's 5 GHz channel (SettingsBoxModel.Channel5G) and its global operating class.
+        private const int Channel5G = 149;
+        private const int OperClass5G = 124;
 
         internal DCWFDInterfaceImpl(DCP2PVInterface p2p)
         {
@@ -75,19 +79,32 @@ namespace Pritebex.DCWiFiDisplay
         }
 
         /// <summary>
-        /// The supplicant offers no band-capability query, so 5 GHz is not reported.
+        /// Whether the adapter has a 5 GHz PHY: 802.11a (OFDM) or 802.11ac (VHT).
         /// </summary>
-        public bool IsSupport5GMode()
+        public unsafe bool IsSupport5GMode()
         {
+            WLAN.WLAN_INTERFACE_CAPABILITY capability = WLAN.GetInterfaceCapability((IntPtr)NativeWifi.GetWlanHandle(), _p2p.owner.dcAdapterGuid);
+            for (int i = 0; i < capability.dwNumberOfSupportedPhys; i++)
+            {
+                if (capability.dot11PhyTypes[i] == WLAN.dot11_phy_type_ofdm || capability.dot11PhyTypes[i] == WLAN.dot11_phy_type_vht)
+                    return true;
+            }
             return false;
         }
 
         /// <summary>
-        /// 5 GHz operation uses the supplicant's HT40 mode.
+        /// Sets the group owner's operating channel: 5 GHz on channel 149 with the supplicant's HT40
+        /// mode, 2.4 GHz back on the configured channel. False when the adapter has no 5 GHz PHY
+        /// (every Wi-Fi Direct adapter does 2.4 GHz, where discovery runs).
         /// </summary>
         public bool SetWFDGOBand(WFD_DISPLAY_OPERBAND band)
         {
-            _p2p.supplicant.EnableHT40Mode(band == WFD_DISPLAY_OPERBAND.WFD_5G);
+            bool is5G = band == WFD_DISPLAY_OPERBAND.WFD_5G;
+            if (is5G && !IsSupport5GMode())
+                return false;
+            DCP2PConfig cfg = _p2p.config;
+            _p2p.supplicant.EnableHT40Mode(is5G);
+            _p2p.supplicant.P2PConfigOperation(cfg.go_intent, cfg.listen_channel, is5G ? Channel5G : cfg.op_channel, cfg.listen_class, is5G ? OperClass5G : cfg.op_class);
             return true;
         }
     }

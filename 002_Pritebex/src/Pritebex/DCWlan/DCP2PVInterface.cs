@@ -44,6 +44,8 @@ namespace Pritebex.DCWlan
         private DCWlanVInterface _owner;
         private IWpaAdapter _supplicant;
         private _IDCWpaCtlMsgEvents_Event _messages;
+        // The settings last applied (P2PConfig, P2PConfigOperation).
+        private DCP2PConfig _config;
         private Dictionary<PhysicalAddress, DCP2PDevice> _peers = new Dictionary<PhysicalAddress, DCP2PDevice>();
         // Persistent groups keyed by peer device address.
         private Dictionary<PhysicalAddress, P2PProfile> _persistentGroups = new Dictionary<PhysicalAddress, P2PProfile>();
@@ -72,6 +74,11 @@ namespace Pritebex.DCWlan
         internal DCWlanVInterface owner
         {
             get { return _owner; }
+        }
+
+        internal DCP2PConfig config
+        {
+            get { return _config; }
         }
 
         internal void Start(DCP2PConfig cfg)
@@ -313,6 +320,7 @@ namespace Pritebex.DCWlan
             string[] a = ToP2PConfigArguments(cfg);
             _supplicant.P2PConfig(a[0], a[1], a[2], a[3], a[4], a[5], a[6], a[7]);
             _supplicant.P2PConfigOperation(cfg.go_intent, cfg.listen_channel, cfg.op_channel, cfg.listen_class, cfg.op_class);
+            _config = cfg;
         }
 
         /// <summary>
