@@ -108,14 +108,6 @@ namespace Pritebex.DCWlan
             get { return _address; }
         }
 
-        /// <summary>
-        /// The P2P device address when the P2P peer is known, else the interface address.
-        /// </summary>
-        public override PhysicalAddress Address
-        {
-            get { return _p2pDevice != null ? _p2pDevice.Address : _address; }
-        }
-
         public virtual IPAddress ipAddress
         {
             get { return _ipAddress; }
@@ -152,7 +144,6 @@ namespace Pritebex.DCWlan
         private ushort _configMethods;
         private DCWFDInfo _wfdInfo;
 
-        internal PhysicalAddress interfaceAddress;
         internal tag_p2p_go_state goState;
 
         internal DCP2PDevice(PhysicalAddress address, string name, DCDeviceType category, ushort configMethods)
@@ -170,7 +161,6 @@ namespace Pritebex.DCWlan
         internal DCP2PDevice(tag_p2p_device peer)
             : this(ToAddress(peer.p2p_device_addr), peer.device_name, DecodeDeviceType(peer.pri_dev_type), (ushort)peer.config_methods)
         {
-            interfaceAddress = ToAddress(peer.interface_addr);
             goState = peer.go_state;
             if (peer.displayIEs != null && peer.displayIEs.Length > 0)
             {
