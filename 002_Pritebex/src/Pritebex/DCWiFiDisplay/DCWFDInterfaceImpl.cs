@@ -77,9 +77,13 @@ namespace Pritebex.DCWiFiDisplay
             DCP2PDevice peer = _p2p.GetPeerInfo(mac);
             if (peer == null && !string.IsNullOrEmpty(name))
                 peer = _p2p.GetPeers().Find(p => p.Description == name);
-            if (peer == null && mac.GetAddressBytes().Any(b => b != 0))
-                return ConnectDisplay(new DCDisplayDeviceImpl(mac));
-            return peer != null && ConnectDisplay(peer);
+            if (peer != null)
+                return ConnectDisplay(peer);
+            if (mac.GetAddressBytes().All(b => b == 0))
+                return false;
+            // A MAC the supplicant has not seen is searched for.
+            _p2p.ConnectWhenFound(mac);
+            return true;
         }
 
         public void CancelConnectDisplay()
