@@ -311,9 +311,10 @@ namespace DirectConnect
                     DisplayDevice,
                     3000,
                     () => {
-                        // The callback reads DisplayDevice again, and it may be null by the time
-                        // it runs.
-                        if (DisplayDevice.State != DCDisplayDeviceState.SessionStarted &&
+                        // The callback reads DisplayDevice again; it is null by then when the
+                        // proxy was removed or the view model unloaded, and nothing is reported.
+                        if (DisplayDevice != null &&
+                            DisplayDevice.State != DCDisplayDeviceState.SessionStarted &&
                             DisplayDevice.State != DCDisplayDeviceState.StreamStared)
                             ShowMessage(MessageCode.UnableStartDisplay);
                     });
@@ -341,7 +342,7 @@ namespace DirectConnect
                     DisplayDevice,
                     3000,
                     () => { 
-                        if (DisplayDevice.State != DCDisplayDeviceState.Ready && DisplayDevice.State != DCDisplayDeviceState.Invalid)
+                        if (DisplayDevice != null && DisplayDevice.State != DCDisplayDeviceState.Ready && DisplayDevice.State != DCDisplayDeviceState.Invalid)
                             ShowMessage(MessageCode.UnableStopDisplay);
                     });
             }
