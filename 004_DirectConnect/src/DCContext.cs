@@ -206,16 +206,21 @@ namespace DirectConnect
         {
             if (_pendingActions.Count > 0)
             {
-                // A new list is built rather than removing in place, so the list is never changed
-                // while it is being enumerated.
+                // The queue is taken out and replaced by an empty list before any action runs, so
+                // an event queued by a handler, or a nested GoTo, uses that new list: the list being
+                // enumerated is never changed and no action runs twice. Events queued meanwhile are
+                // kept after the ones still waiting.
                 List<Func<bool>> keepingActions = new List<Func<bool>>();
-                foreach (Func<bool> action in _pendingActions)
+                List<Func<bool>> queuedActions = _pendingActions;
+                _pendingActions = new List<Func<bool>>();
+                foreach (Func<bool> action in queuedActions)
                 {
                     if (!action())
                     {
                         keepingActions.Add(action);
                     }
                 }
+                keepingActions.AddRange(_pendingActions);
                 _pendingActions = keepingActions;
             }
         }
