@@ -44,10 +44,10 @@ namespace DirectConnect
 
         void IndicatorService_OnSessionConnectJetioEventHandler(object sender, string jetio, string fileName)
         {
-            // The comparison uses the name with ".settings" appended, but the load uses the bare
-            // name, so the two paths differ unless the caller's file name already fits both.
+            // The name comes without its extension; both the comparison and the load append
+            // ".settings", so the file checked is the file loaded.
             if (System.IO.Path.Combine(DC.GetSupportPath(), fileName + ".settings") != AppDomain.CurrentDomain.SetupInformation.ConfigurationFile)
-                m_displayConfig = XElement.Load(System.IO.Path.Combine(DC.GetSupportPath(), fileName));
+                m_displayConfig = XElement.Load(System.IO.Path.Combine(DC.GetSupportPath(), fileName + ".settings"));
         }
         #region IDisplayCapabilitiesAssessor Members
 
