@@ -178,12 +178,14 @@ namespace DirectConnect
                 case DDEventType.SessionClosed:
                     {
                         // The stream is stopped before the session, and only if playback had
-                        // started, then P2P disconnect is fired.
+                        // started; the sink is then tracked as Disconnected and P2P disconnect is
+                        // fired.
                         if (m_currDisplayDeviceState == DDDeviceState.PlayStarted)
                         {
                             device.StopStream();
                         }
                         device.StopSession();
+                        m_currDisplayDeviceState = DDDeviceState.Disconnected;
                         context.FireEvent<DCP2PDisconnectEvent>();
                     }
                     break;
