@@ -287,14 +287,17 @@ namespace DirectConnect
                             return;
                         }
 
-                        // Connected starts a session, SessionStarted starts the stream. In any
-                        // other state the command does nothing.
+                        // Connected starts a session, SessionStarted starts the stream. P2P is
+                        // connected here, so a sink still tracked as Disconnected (a fresh connect)
+                        // becomes Connected and starts a session. During play the command does
+                        // nothing.
                         if (m_currDisplayDeviceState == DDDeviceState.SessionStarted)
                         {
                             deviceProxy.StartStream();
                         }
-                        else if (m_currDisplayDeviceState == DDDeviceState.Connected)
+                        else if (m_currDisplayDeviceState == DDDeviceState.Connected || m_currDisplayDeviceState == DDDeviceState.Disconnected)
                         {
+                            m_currDisplayDeviceState = DDDeviceState.Connected;
                             deviceProxy.StartSession();
                         }
                     }
