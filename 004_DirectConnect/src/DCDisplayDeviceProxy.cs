@@ -294,7 +294,7 @@ namespace DirectConnect
                 if (xml == null)
                     return string.Empty;
                 XElement top = xml.Element(root);
-                if (top.Element(itemsName) == null)
+                if (top == null || top.Element(itemsName) == null)
                     return string.Empty;
                 IEnumerable<XElement> _Items = xml.Element(root).Element(itemsName).Elements().Where(item => item.Name == itemName);
                 if (_Items.FirstOrDefault() != null)

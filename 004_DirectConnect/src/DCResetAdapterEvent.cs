@@ -163,7 +163,7 @@ namespace DirectConnect
                 }
 
                 XElement xElment = xml.Element(root);
-                if (xElment.Element(itemsName) == null)
+                if (xElment == null || xElment.Element(itemsName) == null)
                 {
                     return string.Empty;
                 }
