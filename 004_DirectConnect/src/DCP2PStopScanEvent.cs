@@ -9,14 +9,15 @@ namespace DirectConnect
     public class DCP2PStopScanEvent : DCEventBase<Nil>
     {
         /// <summary>
-        /// Leaving a scan returns to the state it was started from: connected, hosted, or otherwise
-        /// enabled.
+        /// The scan is stopped, then the state returns to the one it was started from: connected,
+        /// hosted, or otherwise enabled.
         /// </summary>
         public override void OnEnter(Nil payload)
         {
             var context = Context;
             var state = context.State;
             var innerState = context.GetStateContext<DCP2PScanningContext>();
+            context.P2PVInterface.StopDiscovery();
 
             if (state == DCState.P2PConnectedScanning)
             {
