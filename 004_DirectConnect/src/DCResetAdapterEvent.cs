@@ -129,11 +129,16 @@ namespace DirectConnect
             catch (Exception ex)
             {
                 Logging.Warn("Unable to enable P2P, Error: {0}.", ex);
+                // Not stored in the context, so no later reset would detach the handler.
+                if (dc.WlanVInterface != wlanInterface)
+                    wlanInterface.ProcessEvent -= DCWlanInterface_ProcessEvent;
             }
             finally
             {
-                dc.GoTo(DCState.P2PEnabled);
-                Logging.Info("display2012 go to P2PEnabled");
+                // P2P is enabled only once its interface is stored; a failure before that leaves
+                // P2P disabled.
+                dc.GoTo(dc.P2PVInterface != null ? DCState.P2PEnabled : DCState.P2PDisabled);
+                Logging.Info("display2012 go to {0}", dc.State);
             }
         }
 
