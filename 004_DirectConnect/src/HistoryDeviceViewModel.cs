@@ -213,7 +213,8 @@ namespace DirectConnect
         }
 
         /// <summary>
-        /// The desktop shortcut is named after the device. It targets this executable and passes
+        /// The desktop shortcut is named after the device, with characters not allowed in a file
+        /// name replaced by '_'. It targets this executable and passes
         /// the formatted MAC address as its argument.
         /// </summary>
         private void CreateShortcut(string linkName, string macAddr)
@@ -223,6 +224,7 @@ namespace DirectConnect
 
             string path = Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory);
 
+            linkName = string.Join("_", linkName.Split(Path.GetInvalidFileNameChars()));
             IWshShortcut sc = shell.CreateShortcut(path + "//" + linkName + ".lnk") as IWshShortcut;
             sc.TargetPath = Assembly.GetExecutingAssembly().Location;
             // This is the process's current directory at call time, which may differ from the
