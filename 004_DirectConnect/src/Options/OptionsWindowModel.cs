@@ -59,28 +59,32 @@ namespace DirectConnect.Options
         void UpdateOptions(object parameter)
         {
             var p2pType = typeof(DCP2PConfig);
-            var p2pConfig = HostProfile.p2pSettings;
-            foreach (var pair in _p2pOptions)
+            var p2pConfig = HostProfile != null ? HostProfile.p2pSettings : null;
+            // Without a host profile only display options are held, so only they are applied.
+            if (p2pConfig != null)
             {
-                var field = p2pType.GetProperty(pair.Key, BindingFlags.Public | BindingFlags.Instance);
-                if (field != null)
+                foreach (var pair in _p2pOptions)
                 {
-                    field.SetValue(p2pConfig, pair.Value);
+                    var field = p2pType.GetProperty(pair.Key, BindingFlags.Public | BindingFlags.Instance);
+                    if (field != null)
+                    {
+                        field.SetValue(p2pConfig, pair.Value);
+                    }
                 }
-            }
-            _p2pOptions.Clear();
+                _p2pOptions.Clear();
 
-            var dhcpType = typeof(DCDhcpConfig);
-            var dhcpConfig = HostProfile.dhcpSettings;
-            foreach (var pair in _dhcpOptions)
-            {
-                var field = dhcpType.GetField(pair.Key, BindingFlags.Public | BindingFlags.Instance);
-                if (field != null)
+                var dhcpType = typeof(DCDhcpConfig);
+                var dhcpConfig = HostProfile.dhcpSettings;
+                foreach (var pair in _dhcpOptions)
                 {
-                    field.SetValue(dhcpConfig, pair.Value);
+                    var field = dhcpType.GetField(pair.Key, BindingFlags.Public | BindingFlags.Instance);
+                    if (field != null)
+                    {
+                        field.SetValue(dhcpConfig, pair.Value);
+                    }
                 }
+                _dhcpOptions.Clear();
             }
-            _dhcpOptions.Clear();
 
             foreach (var pair in _displayOptions)
             {
@@ -92,7 +96,7 @@ namespace DirectConnect.Options
 
             var context = ServiceLocator.GetInstance<IDCContext>();
             // The host profile is saved only if the P2P config update succeeds.
-            if (context.UpdateP2PConfig(p2pConfig))
+            if (p2pConfig != null && context.UpdateP2PConfig(p2pConfig))
             {
                 context.SaveHostProfile(this.HostProfile);
             }
