@@ -288,9 +288,9 @@ namespace DirectConnect.Options
             {
                 int storeValue = (Int32)Convert.ToInt32(value);
 
-                // The new value is compared with the stored setting, using the new value as that
-                // lookup's fallback.
-                if (Settings.Get(propertyName, int.Parse(value.ToString())).Equals(value))
+                // The new value is compared with the stored setting's text. A key never stored
+                // matches nothing, so the edit is kept.
+                if (Settings.Get<string>(propertyName, null) == value.ToString())
                 {
                     _displayOptions.Remove(propertyName);
                 }
