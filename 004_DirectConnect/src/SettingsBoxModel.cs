@@ -278,8 +278,8 @@ namespace DirectConnect
 
             string userFolder = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
             _SettingPath = Path.Combine(userFolder, "Pritebex\\DirectConnect\\DirectDisplaySetting.xml");
-            // With no file the document stays empty. The XML helpers need a Source_Config root and
-            // throw without one.
+            // With no file the document stays empty. Reads then return empty and the first write
+            // adds the Source_Config root.
             if (File.Exists(_SettingPath)) {
                 _SettingXML = XDocument.Load(_SettingPath);
             }
@@ -684,9 +684,12 @@ namespace DirectConnect
         {
             try
             {
-                // xml must already have the root element; otherwise rootElement is null and the
-                // call throws.
+                // A document without the root element, such as one never saved, gets it here.
                 XElement rootElement = xml.Element(root);              
+                if (rootElement == null)
+                {
+                    xml.Add(rootElement = new XElement(root));
+                }
                 if (rootElement.Element(itemsName) == null)
                 {
                     rootElement.Add(new XElement(itemsName, new XElement(itemName, value)));
@@ -716,15 +719,15 @@ namespace DirectConnect
         }
 
         /// <summary>
-        /// Returns empty when the group or element is missing. If the name appears more than once,
-        /// the first value wins.
+        /// Returns empty when the root, group or element is missing. If the name appears more than
+        /// once, the first value wins.
         /// </summary>
         private string GetXmlValue(string root, string itemsName, string itemName, XDocument xml)
         {
             try
             {
                 XElement rootElement = xml.Element(root);
-                if (rootElement.Element(itemsName) == null)
+                if (rootElement == null || rootElement.Element(itemsName) == null)
                 {
                     return string.Empty;
                 }
