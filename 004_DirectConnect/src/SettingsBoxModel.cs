@@ -394,7 +394,7 @@ namespace DirectConnect
                             rtValue = context.WFDInterface.SetWFDGOBand(operBand);
                             if (rtValue)
                             {
-                                if (_is5G)
+                                if (Is5G)
                                 {
                                     SetXmlValue(Root, Setting, OperationChannel, "0", _SettingXML, _SettingPath);
                                 }
