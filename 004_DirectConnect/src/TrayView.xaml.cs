@@ -65,12 +65,12 @@ namespace DirectConnect
 
             EventHandler activated = null;
             // Both handlers remove themselves after running once so repeated clicks do not pile up
-            // handlers.
+            // handlers. Activation drops the size handler only once the window has been measured.
             activated = (s1, e1) =>
                             {
                                 Reposite(position);
                                 Activated -= activated;
-                                if (sizeChanged != null)
+                                if (sizeChanged != null && ActualWidth != 0 && ActualHeight != 0)
                                 {
                                     SizeChanged -= sizeChanged;
                                 }
