@@ -95,8 +95,8 @@ namespace DirectConnect
             var isChecked = WindowBehavior.GetIsAeroBorderEnabled(this);
             double posSpacing = isChecked ? 10 : 0;
             var bounds = SystemParameters.WorkArea;
-            var posY = bounds.Height - ActualHeight - posSpacing;
-            var posX = bounds.Width - ActualWidth - posSpacing;
+            var posY = bounds.Bottom - ActualHeight - posSpacing;
+            var posX = bounds.Right - ActualWidth - posSpacing;
 
             // E.g. a click at X 1800 with width 300 gives 1650, capped at posX.
             Left = Math.Min(position.X - ActualWidth / 2, posX);
