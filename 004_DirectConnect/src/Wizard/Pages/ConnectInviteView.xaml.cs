@@ -24,8 +24,8 @@ namespace DirectConnect.Wizard.Pages
         public DCP2PDevice RemoteDevice
         {
             get { return _device; }
-            // InviteCommand is refreshed here, so it must exist before the first set. The
-            // constructor creates it before OnWizardEnter can run.
+            // Both commands are refreshed here, so they must exist before the first set. The
+            // constructor creates them before OnWizardEnter can run.
             private set
             {
                 if (_device != value)
@@ -33,6 +33,7 @@ namespace DirectConnect.Wizard.Pages
                     _device = value;
                     RaisePropertyChanged("RemoteDevice");
                     InviteCommand.RaiseCanExecuteChanged();
+                    StartNewConnectionCommand.RaiseCanExecuteChanged();
                 }
             }
         }
