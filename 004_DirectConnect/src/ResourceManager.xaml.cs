@@ -62,9 +62,16 @@ namespace DirectConnect
             get { return (ResourceManager)ServiceLocator.GetInstance<IResourceLoader>(); }
         }
 
+        /// <summary>
+        /// Resolves against the calling assembly as GetImage does; calling GetImage from here would
+        /// make this assembly the caller.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static ImageSource GetCurrentImage(string path)
         {
-            return Current.GetImage(path);
+            var image = new BitmapImage(Assembly.GetCallingAssembly().GetFullPackUri(path));
+            image.Freeze();
+            return image;
         }
 
         #endregion
