@@ -91,14 +91,16 @@ namespace DirectConnect
         public ResourceDictionary GetLocalizationResource(string id)
         {
             WeakReference reference;
-            if (!_l10nResources.TryGetValue(id, out reference) || !reference.IsAlive)
+            // Target is read once, so a collection after the check cannot turn the result null.
+            object target = null;
+            if (!_l10nResources.TryGetValue(id, out reference) || (target = reference.Target) == null)
             {
                 var dictionary = LoadLocalizationResource(id);
                 _l10nResources[id] = new WeakReference(dictionary);
                 return dictionary;
             }
 
-            return (ResourceDictionary)reference.Target;
+            return (ResourceDictionary)target;
         }
 
         /// <summary>
