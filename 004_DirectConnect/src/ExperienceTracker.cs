@@ -16,6 +16,8 @@ namespace DirectConnect
     {
         private readonly ObservableCollection<HistoryDevice> _historyDevices;
         private readonly ReadOnlyObservableCollection<HistoryDevice> _readonlyHistoryDevices;
+        private readonly object _flushLock = new object();
+        private HistoryDevice[] _latestDevices;
 
         public ExperienceTracker()
         {
@@ -76,17 +78,23 @@ namespace DirectConnect
         private void FlushHistoryDevices()
         {
             // The snapshot is taken on the calling thread, so the background write never
-            // enumerates the live collection.
+            // enumerates the live collection. Writes take turns under the lock and each saves the
+            // newest snapshot, so an older one cannot finish last.
             var source = _historyDevices.ToArray();
+            lock (_flushLock)
+            {
+                _latestDevices = source;
+            }
             ThreadPool.QueueUserWorkItem((state) =>
             {
                 try
                 {
                     // FileMode.Create truncates the file, so each flush replaces the stored list.
+                    lock (_flushLock)
                     using (FileStream stream = new FileStream(HistoryDevicesFilePath, FileMode.Create, FileAccess.Write))
                     {
                         var serializer = new XmlSerializer(typeof(HistoryDevice[]));
-                        serializer.Serialize(stream, state);
+                        serializer.Serialize(stream, _latestDevices);
                     }
                 }
                 catch (Exception ex)
