@@ -97,8 +97,8 @@ namespace DirectConnect
         }
 
         /// <summary>
-        /// The params overload formats into the logger only and writes nothing to Trace, unlike the
-        /// fixed-arity overloads.
+        /// The params overload takes four or more arguments or an argument array, and writes to
+        /// Trace like the fixed-arity overloads.
         /// </summary>
         private static void Log(LogCategory category, string format, params object[] args)
         {
@@ -106,6 +106,12 @@ namespace DirectConnect
             {
                 _logger.Log(category, string.Format(format, args));
             }
+
+            // Trace works everywhere
+            var message = string.Format(format, args);
+            var message2 = string.Format("[{0}] {1}: {2}", DateTime.Now,
+                                         ToFlag(category), message);
+            Trace.WriteLine(message2);
         }
 
         /// <summary>
