@@ -15,13 +15,14 @@ namespace DirectConnect
 
         /// <summary>
         /// DataContext is read at activation rather than in the constructor, where it may still be
-        /// unset.
+        /// unset. The close handler is added once, at the first activation with a view model.
         /// </summary>
         private void TrayView_Activated(object sender, EventArgs e)
         {
             var vm = this.DataContext as SettingsBoxModel;
             if (vm != null)
             {
+                Activated -= TrayView_Activated;
                 vm.RequestClose += (source, args) =>
                     {
                         Close();
