@@ -115,9 +115,9 @@ namespace DCWPF
         private static string BackFileName()
         {
             DateTime now = DateTime.Now;
-            // "hh" is the 12-hour clock. If the target name already exists, MoveTo throws and the
-            // catch leaves the log unrenamed.
-            string strTime = now.ToString("yy-MM-dd-hh-mm");
+            // "HH" is the 24-hour clock, so morning and afternoon names differ. If the target name
+            // already exists, MoveTo throws and the catch leaves the log unrenamed.
+            string strTime = now.ToString("yy-MM-dd-HH-mm");
 
             return logFileName + "." + strTime;
         }
