@@ -62,9 +62,16 @@ namespace DirectConnect
             get { return (ResourceManager)ServiceLocator.GetInstance<IResourceLoader>(); }
         }
 
+        /// <summary>
+        /// Resolves against the calling assembly as GetImage does; calling GetImage from here would
+        /// make this assembly the caller.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static ImageSource GetCurrentImage(string path)
         {
-            return Current.GetImage(path);
+            var image = new BitmapImage(Assembly.GetCallingAssembly().GetFullPackUri(path));
+            image.Freeze();
+            return image;
         }
 
         #endregion
@@ -84,14 +91,16 @@ namespace DirectConnect
         public ResourceDictionary GetLocalizationResource(string id)
         {
             WeakReference reference;
-            if (!_l10nResources.TryGetValue(id, out reference) || !reference.IsAlive)
+            // Target is read once, so a collection after the check cannot turn the result null.
+            object target = null;
+            if (!_l10nResources.TryGetValue(id, out reference) || (target = reference.Target) == null)
             {
                 var dictionary = LoadLocalizationResource(id);
                 _l10nResources[id] = new WeakReference(dictionary);
                 return dictionary;
             }
 
-            return (ResourceDictionary)reference.Target;
+            return (ResourceDictionary)target;
         }
 
         /// <summary>
