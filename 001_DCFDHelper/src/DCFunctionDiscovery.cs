@@ -1136,9 +1136,10 @@ namespace DCFDHelper
 
             if (DCFDEvent != null)
             {
-              // BeginInvoke on a multicast delegate throws when more than one handler is
-              // subscribed, and EndInvoke is never called.
-              DCFDEvent.BeginInvoke(this, new DCFDEventArgs(t, desc), null,null);
+              // BeginInvoke takes a single target, so each handler is started on its own and
+              // ended, with what it threw traced, when it returns.
+              foreach (DCFDEventHandler h in DCFDEvent.GetInvocationList())
+                h.BeginInvoke(this, new DCFDEventArgs(t, desc), ar => { try { h.EndInvoke(ar); } catch (Exception e) { traceSrc.TraceInformation(e.ToString()); } }, null);
             }
         }
 

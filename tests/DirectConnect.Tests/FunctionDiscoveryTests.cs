@@ -107,6 +107,22 @@ namespace DirectConnect.Tests
             Assert.True(device.isConnected);
         }
 
+        [Fact]
+        public void EveryHandlerHearsAnAddedWiFiDirectDevice()
+        {
+            DCFunctionDiscovery fd = Start(null, false);
+            var second = new BlockingCollection<DCFDEventArgs>();
+            fd.fdEventHandler += (s, e) => second.Add(e);
+            fd.RegisterPNPEvent();
+            string id = "SWD\\WIFIDIRECT\\00:00:5e:00:53:22";
+            SimulatedNetwork.Add(new FunctionInstance("Provider\\Microsoft.Base.PnP", id).Set(PKEY.Device_InstanceId, id));
+
+            Next(DCFDEventType.EVENT_PNP_WFD_DEVICE_ADDED);
+            DCFDEventArgs e2;
+            Assert.True(second.TryTake(out e2, 5000));
+            Assert.Equal(DCFDEventType.EVENT_PNP_WFD_DEVICE_ADDED, e2.type);
+        }
+
         private static WCNDevice Enrollee()
         {
             var enrollee = new WCNDevice("Printer", "12345670");

@@ -92,8 +92,7 @@ namespace Pritebex.DCWlan
 
         /// <summary>
         /// Listens for Wi-Fi Direct devices arriving through plug and play. The group's WPS is the
-        /// supplicant's, so Function Discovery runs without WCN. One handler only: Function
-        /// Discovery raises with BeginInvoke.
+        /// supplicant's, so Function Discovery runs without WCN.
         /// </summary>
         private void StartPnpDiscovery()
         {
