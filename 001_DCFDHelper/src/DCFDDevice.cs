@@ -41,7 +41,7 @@ namespace DCFDHelper
 
         public override int GetHashCode()
         {
-            return mac.GetHashCode() ^ ipAddress.GetHashCode();
+            return uuid.GetHashCode() ^ ipAddress.GetHashCode();
         }
     }
 

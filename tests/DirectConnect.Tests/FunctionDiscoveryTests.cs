@@ -91,6 +91,15 @@ namespace DirectConnect.Tests
         }
 
         [Fact]
+        public void EqualDevicesWithOtherMacsAreOneInAHashSet()
+        {
+            var set = new HashSet<DCFDDevice> {
+                new DCFDDevice { uuid = "uuid:sink", ipAddress = "192.0.2.10", mac = PhysicalAddress.Parse("00-00-5E-00-53-01") },
+                new DCFDDevice { uuid = "uuid:sink", ipAddress = "192.0.2.10", mac = PhysicalAddress.Parse("00-00-5E-00-53-02") } };
+            Assert.Single(set);
+        }
+
+        [Fact]
         public void RegisterPNPEventReportsAddedWiFiDirectDevice()
         {
             DCFunctionDiscovery fd = Start(null, false);
