@@ -981,6 +981,7 @@ namespace DCFDHelper
                 else
                 {
                     retVal = wpsDevice.WPSSessionAbort();
+                    if (retVal) wpsTimer.Change(-1, 0);     // a cancelled session does not also time out
                 }            
             traceSrc.TraceInformation("WPS sesscion canceled = {0}",retVal);
             return retVal;
