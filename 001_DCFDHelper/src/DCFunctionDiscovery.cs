@@ -360,7 +360,10 @@ namespace DCFDHelper
                             for (uint i = 0; i < count; i++)
                             {
                                 IFunctionInstance inst = collection.Item(i);
-                                DCFDDevice d = QueryPNPDeviceProperties(inst);
+                                DCFDDevice d = null;
+                                // An instance whose ID or MAC cannot be read is skipped, not the rest.
+                                try { d = QueryPNPDeviceProperties(inst); }
+                                catch (Exception e) { traceSrc.TraceInformation(e.ToString()); }
                                 if (d != null)
                                 {
                                     devices.Add(d);                                   
@@ -388,8 +391,8 @@ namespace DCFDHelper
             pKey.fmtid = new Guid(0x78c34fc8, 0x104A, 0x4ACA, 0x9E, 0xA4, 0x52, 0x4D, 0x52, 0x99, 0x6E, 0x57);
             pKey.pid = 0x100;
             pStore.GetValue(ref pKey, out v);
-            // A missing provider ID returns null here and Contains would throw; the exception is
-            // caught by the caller or by the discovery callback wrapper.
+            // A missing provider ID returns null here and Contains would throw; GetPNPDevices
+            // catches it for that instance alone, OnUpdatePnP leaves it to the discovery callback.
             string providerid = (string)RetrieveVariantValue(ref v);
             
             if(providerid.Contains("SWD\\WIFIDIRECT"))
