@@ -30,6 +30,7 @@ namespace DCFDHelper
         private int searchRunningNetbios = 0;    //n/a
         private int wcnRunning = 0;         //wcn running
         private int searchRunningPNP = 0;
+        private const int E_PENDING = unchecked((int)0x8000000A);  //Execute of a query with a callback: results follow through it
         private object devicesLock = new object(); //used for deviceList, local_ips and local_macs - do not use for protecting other vars
         private FunctionDiscoveryClass fd = null;
         private IFunctionInstanceCollectionQuery fdQuerySSDP = null;
@@ -192,8 +193,8 @@ namespace DCFDHelper
             try
             {
                 // Each query runs at most once at a time: the counter is raised when the query
-                // exists and lowered only from OnEvent, so a query that never reports its end
-                // blocks restarts.
+                // exists and lowered from OnEvent, or in the catch when Execute fails with anything
+                // but E_PENDING; a query that never reports its end blocks restarts.
                 if (!IsSearchRunningSSDP())
                 {
                     unsafe
@@ -220,6 +221,7 @@ namespace DCFDHelper
             } 
             catch (Exception e)
             {
+                if (e.HResult != E_PENDING && IsSearchRunningSSDP()) SSDPStopped();   //no search complete follows a failed Execute
                 traceSrc.TraceInformation(e.ToString());
             }
 
@@ -248,6 +250,7 @@ namespace DCFDHelper
             }
             catch (Exception e)
             {
+                if (e.HResult != E_PENDING && IsSearchRunningWSD()) WSDStopped();   //no search complete follows a failed Execute
                 traceSrc.TraceInformation(e.ToString());
             }
 
@@ -282,6 +285,7 @@ namespace DCFDHelper
             }
             catch (Exception e)
             {
+                if (e.HResult != E_PENDING && IsSearchRunningNetbios()) NetbiosStopped();   //no search complete follows a failed Execute
                 traceSrc.TraceInformation(e.ToString());
             }
 
@@ -322,6 +326,7 @@ namespace DCFDHelper
             }
             catch (Exception e)
             {
+                if (e.HResult != E_PENDING && IsSearchRunningPNP()) PNPStopped();   //no search complete follows a failed Execute
                 traceSrc.TraceInformation(e.ToString());
             }
         }
@@ -1021,6 +1026,7 @@ namespace DCFDHelper
             }
             catch (Exception e)
             {
+                if (e.HResult != E_PENDING && IsWCNRunning()) WCNStopped();   //no search complete follows a failed Execute
                 traceSrc.TraceInformation(e.ToString());
             }
         }
