@@ -30,6 +30,7 @@ namespace DCFDHelper
         private int searchRunningNetbios = 0;    //n/a
         private int wcnRunning = 0;         //wcn running
         private int searchRunningPNP = 0;
+        private const int E_PENDING = unchecked((int)0x8000000A);  //Execute of a query with a callback: results follow through it
         private object devicesLock = new object(); //used for deviceList, local_ips and local_macs - do not use for protecting other vars
         private FunctionDiscoveryClass fd = null;
         private IFunctionInstanceCollectionQuery fdQuerySSDP = null;
@@ -192,8 +193,8 @@ namespace DCFDHelper
             try
             {
                 // Each query runs at most once at a time: the counter is raised when the query
-                // exists and lowered only from OnEvent, so a query that never reports its end
-                // blocks restarts.
+                // exists and lowered from OnEvent, or in the catch when Execute fails with anything
+                // but E_PENDING; a query that never reports its end blocks restarts.
                 if (!IsSearchRunningSSDP())
                 {
                     unsafe
@@ -220,6 +221,7 @@ namespace DCFDHelper
             } 
             catch (Exception e)
             {
+                if (e.HResult != E_PENDING && IsSearchRunningSSDP()) SSDPStopped();   //no search complete follows a failed Execute
                 traceSrc.TraceInformation(e.ToString());
             }
 
@@ -248,6 +250,7 @@ namespace DCFDHelper
             }
             catch (Exception e)
             {
+                if (e.HResult != E_PENDING && IsSearchRunningWSD()) WSDStopped();   //no search complete follows a failed Execute
                 traceSrc.TraceInformation(e.ToString());
             }
 
@@ -282,6 +285,7 @@ namespace DCFDHelper
             }
             catch (Exception e)
             {
+                if (e.HResult != E_PENDING && IsSearchRunningNetbios()) NetbiosStopped();   //no search complete follows a failed Execute
                 traceSrc.TraceInformation(e.ToString());
             }
 
@@ -322,6 +326,7 @@ namespace DCFDHelper
             }
             catch (Exception e)
             {
+                if (e.HResult != E_PENDING && IsSearchRunningPNP()) PNPStopped();   //no search complete follows a failed Execute
                 traceSrc.TraceInformation(e.ToString());
             }
         }
@@ -360,7 +365,10 @@ namespace DCFDHelper
                             for (uint i = 0; i < count; i++)
                             {
                                 IFunctionInstance inst = collection.Item(i);
-                                DCFDDevice d = QueryPNPDeviceProperties(inst);
+                                DCFDDevice d = null;
+                                // An instance whose ID or MAC cannot be read is skipped, not the rest.
+                                try { d = QueryPNPDeviceProperties(inst); }
+                                catch (Exception e) { traceSrc.TraceInformation(e.ToString()); }
                                 if (d != null)
                                 {
                                     devices.Add(d);                                   
@@ -388,8 +396,8 @@ namespace DCFDHelper
             pKey.fmtid = new Guid(0x78c34fc8, 0x104A, 0x4ACA, 0x9E, 0xA4, 0x52, 0x4D, 0x52, 0x99, 0x6E, 0x57);
             pKey.pid = 0x100;
             pStore.GetValue(ref pKey, out v);
-            // A missing provider ID returns null here and Contains would throw; the exception is
-            // caught by the caller or by the discovery callback wrapper.
+            // A missing provider ID returns null here and Contains would throw; GetPNPDevices
+            // catches it for that instance alone, OnUpdatePnP leaves it to the discovery callback.
             string providerid = (string)RetrieveVariantValue(ref v);
             
             if(providerid.Contains("SWD\\WIFIDIRECT"))
@@ -981,6 +989,7 @@ namespace DCFDHelper
                 else
                 {
                     retVal = wpsDevice.WPSSessionAbort();
+                    if (retVal) wpsTimer.Change(-1, 0);     // a cancelled session does not also time out
                 }            
             traceSrc.TraceInformation("WPS sesscion canceled = {0}",retVal);
             return retVal;
@@ -1017,6 +1026,7 @@ namespace DCFDHelper
             }
             catch (Exception e)
             {
+                if (e.HResult != E_PENDING && IsWCNRunning()) WCNStopped();   //no search complete follows a failed Execute
                 traceSrc.TraceInformation(e.ToString());
             }
         }
@@ -1136,9 +1146,10 @@ namespace DCFDHelper
 
             if (DCFDEvent != null)
             {
-              // BeginInvoke on a multicast delegate throws when more than one handler is
-              // subscribed, and EndInvoke is never called.
-              DCFDEvent.BeginInvoke(this, new DCFDEventArgs(t, desc), null,null);
+              // BeginInvoke takes a single target, so each handler is started on its own and
+              // ended, with what it threw traced, when it returns.
+              foreach (DCFDEventHandler h in DCFDEvent.GetInvocationList())
+                h.BeginInvoke(this, new DCFDEventArgs(t, desc), ar => { try { h.EndInvoke(ar); } catch (Exception e) { traceSrc.TraceInformation(e.ToString()); } }, null);
             }
         }
 

@@ -91,6 +91,15 @@ namespace DirectConnect.Tests
         }
 
         [Fact]
+        public void EqualDevicesWithOtherMacsAreOneInAHashSet()
+        {
+            var set = new HashSet<DCFDDevice> {
+                new DCFDDevice { uuid = "uuid:sink", ipAddress = "192.0.2.10", mac = PhysicalAddress.Parse("00-00-5E-00-53-01") },
+                new DCFDDevice { uuid = "uuid:sink", ipAddress = "192.0.2.10", mac = PhysicalAddress.Parse("00-00-5E-00-53-02") } };
+            Assert.Single(set);
+        }
+
+        [Fact]
         public void RegisterPNPEventReportsAddedWiFiDirectDevice()
         {
             DCFunctionDiscovery fd = Start(null, false);
@@ -105,6 +114,22 @@ namespace DirectConnect.Tests
             Assert.Equal(PhysicalAddress.Parse("00-00-5E-00-53-21"), device.mac);
             Assert.Equal("Living Room TV", device.name);
             Assert.True(device.isConnected);
+        }
+
+        [Fact]
+        public void EveryHandlerHearsAnAddedWiFiDirectDevice()
+        {
+            DCFunctionDiscovery fd = Start(null, false);
+            var second = new BlockingCollection<DCFDEventArgs>();
+            fd.fdEventHandler += (s, e) => second.Add(e);
+            fd.RegisterPNPEvent();
+            string id = "SWD\\WIFIDIRECT\\00:00:5e:00:53:22";
+            SimulatedNetwork.Add(new FunctionInstance("Provider\\Microsoft.Base.PnP", id).Set(PKEY.Device_InstanceId, id));
+
+            Next(DCFDEventType.EVENT_PNP_WFD_DEVICE_ADDED);
+            DCFDEventArgs e2;
+            Assert.True(second.TryTake(out e2, 5000));
+            Assert.Equal(DCFDEventType.EVENT_PNP_WFD_DEVICE_ADDED, e2.type);
         }
 
         private static WCNDevice Enrollee()
