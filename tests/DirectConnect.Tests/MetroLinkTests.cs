@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO;
+using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
@@ -56,6 +58,39 @@ namespace DirectConnect.Tests
                 Assert.Equal("LG15UB99", fields[3]);
             }
             Dispatcher.FromThread(uiThread).InvokeShutdown();
+        }
+
+        [Fact]
+        public void EachCommandInOneReadIsHandled()
+        {
+            var received = new BlockingCollection<MetroCmd>();
+            var listener = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+            listener.Bind(new IPEndPoint(IPAddress.Loopback, 0));
+            listener.Listen(1);
+            var uiThread = new Thread(() =>
+            {
+                Dispatcher uiDispatcher = Dispatcher.CurrentDispatcher;
+                var helper = new MetroAppHelper();
+                helper.RegisterForMetroCmd((sender, e) => received.Add(((MetroEventArgs)e).cmdObj));
+                listener.BeginAccept(helper.AcceptCallback, listener);
+                // A frame of its own: on Mono, Dispatcher.Run's frame does not run again once the
+                // other test has shut its dispatcher down.
+                Dispatcher.PushFrame(new DispatcherFrame());
+            }) { IsBackground = true };
+            uiThread.Start();
+
+            using (var client = new TcpClient("127.0.0.1", ((IPEndPoint)listener.LocalEndPoint).Port))
+            {
+                byte[] lines = Encoding.ASCII.GetBytes("635213452902953720 Play\r\n635213452902953721 StartSession 00-11-22-33-44-55\r\n");
+                client.GetStream().Write(lines, 0, lines.Length);
+
+                Assert.True(received.TryTake(out MetroCmd first, 5000));
+                Assert.Equal(UserCommand.Play, first.cmd);
+                Assert.True(received.TryTake(out MetroCmd second, 5000));
+                Assert.Equal("00-11-22-33-44-55", second.sinkMAC);
+            }
+            Dispatcher.FromThread(uiThread).InvokeShutdown();
+            listener.Close();
         }
 
         [Fact]

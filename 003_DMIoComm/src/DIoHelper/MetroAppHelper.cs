@@ -140,35 +140,38 @@ namespace DIoHelper
                     // Check for end-of-file tag. If it is not there, read 
                     // more data.
                     content = state.sb.ToString();
-                    // Everything up to the end of the buffered text is handled as one command;
-                    // several commands in one read are parsed as a single string.
+                    // Each command ends with "\r\n"; one read may hold several commands and the
+                    // start of the next, so every complete command is handled in turn.
                     if (content.IndexOf("\r\n") > -1)
                     {
                         // All the data has been read from the 
                         // client. Trace it.
                         _traceSrc.TraceInformation("Read {0} bytes from socket. \n Data : {1}", content.Length, content);
 
-                        // Strips the last two characters, which is the terminator only when the
-                        // text ends exactly with "\r\n".
-                        content = content.Substring(0, content.Length - 2);
-                        MetroCmd cmdObj = MetroCmd.ParsingMetroCmd(content);
-                        if (cmdObj != null)
+                        // The text after the last terminator is the start of a command still to come.
+                        string[] cmdStrs = content.Split(new string[] { "\r\n" }, StringSplitOptions.None);
+                        for (int n = 0; n < cmdStrs.Length - 1; n++)
                         {
-                            MetroEventArgs argsObj = new MetroEventArgs(cmdObj);
-                            // Copied to a local so a concurrent unregister cannot null it between
-                            // the check and the call.
-                            MetroCmdEventHandler handlers = metroCmdHandler;
-                            if (_dp != null
-                                && handlers != null)
+                            content = cmdStrs[n];
+                            MetroCmd cmdObj = MetroCmd.ParsingMetroCmd(content);
+                            if (cmdObj != null)
                             {
-                                // Handlers run on the dispatcher of the thread that built this
-                                // object; if that thread had no dispatcher, commands are dropped.
-                                _dp.BeginInvoke(DispatcherPriority.Normal, handlers, this, argsObj);
+                                MetroEventArgs argsObj = new MetroEventArgs(cmdObj);
+                                // Copied to a local so a concurrent unregister cannot null it between
+                                // the check and the call.
+                                MetroCmdEventHandler handlers = metroCmdHandler;
+                                if (_dp != null
+                                    && handlers != null)
+                                {
+                                    // Handlers run on the dispatcher of the thread that built this
+                                    // object; if that thread had no dispatcher, commands are dropped.
+                                    _dp.BeginInvoke(DispatcherPriority.Normal, handlers, this, argsObj);
+                                }
                             }
-                        }
-                        else
-                        {
-                            _traceSrc.TraceInformation("Duplicated Metro file changed event or invalid cmd string, ignore!");
+                            else
+                            {
+                                _traceSrc.TraceInformation("Duplicated Metro file changed event or invalid cmd string, ignore!");
+                            }
                         }
                     }
                     else
@@ -190,8 +193,8 @@ namespace DIoHelper
                     }
                     return;
                 }
-                // Cleared so the next command does not include the previous text.
-                state.sb.Clear();
+                // The handled commands are removed; a partly received command stays for the next read.
+                state.sb.Remove(0, state.sb.ToString().LastIndexOf("\r\n") + 2);
                 for (int i = 0; i < StateObject.BufferSize; i++)
                     state.buffer[i] = 0;
                 handler.BeginReceive(state.buffer, 0, StateObject.BufferSize, 0,
