@@ -269,7 +269,15 @@ namespace DIoHelper
                     {
                         foreach (Socket handler in _clientHandlers.ToList())
                         {
-                            handler.Shutdown(SocketShutdown.Both);
+                            // A client may already be disconnected, or its socket finalized first;
+                            // the rest are still closed.
+                            try
+                            {
+                                handler.Shutdown(SocketShutdown.Both);
+                            }
+                            catch (Exception)
+                            {
+                            }
                             handler.Close();
                             _clientHandlers.Remove(handler);
                         }
@@ -283,9 +291,12 @@ namespace DIoHelper
             _traceSrc.TraceInformation("posting event:"+s.ToString());
             string serverString = DeskServerStatus.FormatServerStatusString(sink,s);
             serverString = serverString + "\r\n";//add termination
-           // Iterated without the lock that the accept and read callbacks take, so a connect or
-           // disconnect during the loop can throw on the enumeration.
-           foreach (var socket in _clientHandlers)
+           // Copied under the lock that the accept and read callbacks take, so a connect or
+           // disconnect during the loop does not break the enumeration.
+           List<Socket> sockets;
+           lock (_clientHandlers)
+               sockets = _clientHandlers.ToList();
+           foreach (var socket in sockets)
             {
                 
                 try
