@@ -102,28 +102,31 @@ namespace DMIoComm
         }
 
         /*
-         * index 0, NotRunning, Stopped, Playing, Error, Closed
+         * index 1, NotRunning, Stopped, Playing, Error, Closed
          */
         public static DisplayStatus GetDisplayStatus(string serverString)
         {
             DisplayStatus ret = DisplayStatus.NotRunning;
-            if (serverString.Contains(IOComm.statusPlaying))
+            // Only the status field is matched, so a sink name holding a status word cannot decide it.
+            string[] strArray = serverString.Split(new char[] { '\t' });
+            string status = strArray.Length > 1 ? strArray[1] : serverString;
+            if (status.Contains(IOComm.statusPlaying))
             {
                 ret = DisplayStatus.Playing;
             }
-            else if (serverString.Contains(IOComm.statusError))
+            else if (status.Contains(IOComm.statusError))
             {
                 ret = DisplayStatus.Error;
             }
-            else if (serverString.Contains(IOComm.statusClosed))
+            else if (status.Contains(IOComm.statusClosed))
             {
                 ret = DisplayStatus.Closed;
             }
-            else if (serverString.Contains(IOComm.statusOpened))
+            else if (status.Contains(IOComm.statusOpened))
             {
                 ret = DisplayStatus.Opened;
             }
-            else if (serverString.Contains(IOComm.statusNotRunning))
+            else if (status.Contains(IOComm.statusNotRunning))
             {
                 ret = DisplayStatus.NotRunning;
             }
