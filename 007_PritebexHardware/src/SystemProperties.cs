@@ -526,7 +526,7 @@ namespace Pritebex.Hardware
             #region "get current display mode"
 
             [DllImport("user32.dll", EntryPoint = "GetDisplayConfigBufferSizes", CharSet = CharSet.Unicode)]
-            private static extern Int64 GetDisplayConfigBufferSizes(
+            private static extern Int32 GetDisplayConfigBufferSizes(
                 [In()] UInt32 flags,
                 out UInt32 numPathArrayElements,
                 out UInt32 numModeArrayElements);
@@ -534,7 +534,7 @@ namespace Pritebex.Hardware
 
             [DllImport("user32.dll", EntryPoint = "QueryDisplayConfig", CharSet = CharSet.Unicode)]
 
-            private static extern Int64 QueryDisplayConfig(
+            private static extern Int32 QueryDisplayConfig(
                 [In()] UInt32 flags,
                 ref UInt32 numPathArrayElements,
                 IntPtr pathArray,
@@ -547,7 +547,7 @@ namespace Pritebex.Hardware
 
             #region "set current display mode"
             [DllImport("user32.dll", EntryPoint = "SetDisplayConfig", CharSet = CharSet.Unicode)]
-            static extern Int64 SetDisplayConfig(
+            static extern Int32 SetDisplayConfig(
                UInt32 numPathArrayElements,
                IntPtr pathArray,
                UInt32 numModeArrayElements,
@@ -572,7 +572,7 @@ namespace Pritebex.Hardware
             public static DISPLAYCONFIG_TOPOLOGY_ID GetDisplayMode()
             {
 
-                Int64 result;
+                Int32 result;
                 UInt32 numPathArrayElements = 0;
                 UInt32 numModeArrayElements = 0;
                 IntPtr p_PathInfoArray = IntPtr.Zero;
