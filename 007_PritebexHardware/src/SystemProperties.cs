@@ -185,10 +185,9 @@ namespace Pritebex.Hardware
             {
                 List<VideoAdapterInfo> videoAdapterInfos = GetVideoAdapterInfoList();
 
-                // This reads index 0 without checking, so it throws ArgumentOutOfRangeException
-                // when the WMI query returns no adapters or fails, since that yields an empty
-                // list.
-                return videoAdapterInfos[0];
+                // The first adapter, or null when the WMI query returns no adapters or fails,
+                // since that yields an empty list.
+                return videoAdapterInfos.Count > 0 ? videoAdapterInfos[0] : null;
             }
         }
 
