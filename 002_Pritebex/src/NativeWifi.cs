@@ -167,8 +167,10 @@ partial class NativeWifi : IDisposable
         DCEventArgs evtArgs = new DCEventArgs(e, desc);
 
         // The mutex stays held while adapter and manager handlers run, so registration calls from
-        // other threads wait until dispatch ends.
+        // other threads wait until dispatch ends. It is released even when a handler throws.
         m_mut.WaitOne();
+        try
+        {
 
         Nullable<Guid> intfFilter;
         // An empty interface GUID routes the event to the hosted network adapter; if none is
@@ -201,7 +203,11 @@ partial class NativeWifi : IDisposable
         {
             m_manager.RaiseDCEvent(intf, e, desc);
         }
-        m_mut.ReleaseMutex();
+        }
+        finally
+        {
+            m_mut.ReleaseMutex();
+        }
     }
 
     /// <summary>

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.NetworkInformation;
+using System.Threading;
 using Pritebex.DCWiFiDisplay;
 using Pritebex.DCWlan;
 using Xunit;
@@ -47,6 +48,25 @@ namespace DirectConnect.Tests
                 manager.AdapterEvent -= onAdapterEvent;
                 first.Dispose();
                 second.Dispose();
+            }
+        }
+
+        [Fact]
+        public void HandlerThatThrowsDoesNotBlockDispatchOnOtherThreads()
+        {
+            var adapter = new DCWlanVInterface(Guid.NewGuid());
+            adapter.ProcessEvent += (s, e) => { throw new InvalidOperationException("handler"); };
+            try
+            {
+                Assert.Throws<InvalidOperationException>(() => NativeWifi.RaiseDCEvent(adapter.dcAdapterGuid, DCEventType.DCE_P2P_GROUP_REMOVED, "group"));
+
+                var other = new Thread(() => NativeWifi.RaiseDCEvent(Guid.NewGuid(), DCEventType.DCE_P2P_GROUP_REMOVED, "group")) { IsBackground = true };
+                other.Start();
+                Assert.True(other.Join(2000));
+            }
+            finally
+            {
+                adapter.Dispose();
             }
         }
     }
