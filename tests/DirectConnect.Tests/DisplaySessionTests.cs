@@ -262,6 +262,24 @@ namespace DirectConnect.Tests
                 Assert.Equal(DDState.NotInited, device.CurrentState);
             });
         }
+
+        [Fact]
+        public void FailedOpenLeavesTheDeviceNoLongerPending()
+        {
+            WithDisplay(() =>
+            {
+                StartSession();
+                DirectDisplaySourceClass.PeerEndsSession(device.ipAddress.ToString());
+                Assert.True(Raised(DDEventType.DD_Event_Closing));
+                events.Clear();
+
+                // The server still holds the ended session, so it refuses a new one.
+                Assert.Equal(DDStatus.DD_Success, device.StartSession(Config()));
+                Assert.True(Raised(DDEventType.DD_Event_Open_Complete));
+                Assert.Equal(0x80004005u, (uint)events.First(e => e.Type == DDEventType.DD_Event_Open_Complete).Data);
+                Assert.Equal(DDState.NotInited, device.CurrentState);
+            });
+        }
     
         [Fact]
         public void DeviceOutlivingItsInterfaceIsNotInitedAndStopsWithoutAServer()

@@ -40,7 +40,7 @@ namespace Pritebex.DCWiFiDisplay
         /// </summary>
         private DDState _state;
         /// <summary>
-        /// State to restore when a play or stop command fails or times out.
+        /// State to restore when a session or stream command fails or a stream command times out.
         /// </summary>
         private DDState _previouslyState;
         /// <summary>
@@ -333,6 +333,7 @@ namespace Pritebex.DCWiFiDisplay
                     _displayServer.DestIpAddress = dev.ipAddress.ToString();
                     // Pending is set directly and the timeout timer is not started. Only the OPEN
                     // event moves the state on from here.
+                    _previouslyState = historyState;
                     _state = DDState.CommandPending;
                     _displayServer.StartSession();
                 }
@@ -371,6 +372,7 @@ namespace Pritebex.DCWiFiDisplay
                     // The current device is cleared before the call and is not restored if
                     // StopSession throws. Only the state is rolled back.
                     _currentDevice = null;
+                    _previouslyState = historyState;
                     _state = DDState.CommandPending;
                     // Marks this close as ours, so the SESSION_TERMINATE that follows is not
                     // reported to the application as a remote Closing.
@@ -685,6 +687,13 @@ namespace Pritebex.DCWiFiDisplay
                     {
                         _state = DDState.SessionStarted;
                     }
+                    else if (_state == DDState.CommandPending)
+                    {
+                        // A failed open rolls back as a failed StartSession call does: the
+                        // earlier state returns and the device is no longer current.
+                        _state = _previouslyState;
+                        _currentDevice = null;
+                    }
 
                     break;
                 case tag_dds_event.DDS_EVENT_CLOSE:
@@ -693,6 +702,10 @@ namespace Pritebex.DCWiFiDisplay
                     if ((int)hresult >= 0)
                     {
                         _state = DDState.NotInited;
+                    }
+                    else if (_state == DDState.CommandPending)
+                    {
+                        _state = _previouslyState;
                     }
 
                     break;
