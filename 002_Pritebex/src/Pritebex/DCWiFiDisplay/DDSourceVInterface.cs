@@ -786,7 +786,8 @@ namespace Pritebex.DCWiFiDisplay
                 DDEventHandler handle = new DDEventHandler(_ddEventHandler);
                 // Keyed by this args instance, which is new for each event. The entry holds the
                 // delegate until the dispatcher runs it, and _ddEventHandler then removes it.
-                handlers.Add(eventArgs, handle);
+                // The two run on different threads, so both lock the dictionary.
+                lock (handlers) handlers.Add(eventArgs, handle);
                 NativeWifi.traceSrc.TraceEvent(TraceEventType.Information, 0, "_dispatcher->BeginInvoke DirectDisplayEventHandler :" + evnt.ToString());
                 _dispatcher.BeginInvoke(DispatcherPriority.Send, handle, eventArgs);
             }
@@ -806,7 +807,7 @@ namespace Pritebex.DCWiFiDisplay
         {
             if (args != null)
             {
-                handlers.Remove(args);
+                lock (handlers) handlers.Remove(args);
                 NativeWifi.traceSrc.TraceEvent(TraceEventType.Information, 0, "ProcessDDEvent DirectDisplayEventHandler11111 :" + args.Type);
             }
 
