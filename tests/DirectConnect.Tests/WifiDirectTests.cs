@@ -148,6 +148,16 @@ namespace DirectConnect.Tests
         }
 
         [Fact]
+        public void EachHostProfileHasItsOwnPassphrase()
+        {
+            var first = new DCHostProfile();
+            var second = new DCHostProfile();
+
+            Assert.NotEqual(first.wpapsk, second.wpapsk);
+            Assert.Contains("<keyMaterial>" + first.wpapsk + "</keyMaterial>", first.hostXmlProfile);
+        }
+
+        [Fact]
         public void EnablingP2PConfiguresAndStartsTheSupplicant()
         {
             Run(11, s =>

@@ -362,7 +362,11 @@ namespace Pritebex.DCWlan
             // Four key slots. keyindex picks one of them, in the range 0 to 3.
             keyEncryptions = new DCEncryptionKey[4] { new DCEncryptionKey(), new DCEncryptionKey(), new DCEncryptionKey(), new DCEncryptionKey() };
             keyindex = 0;
-            _psk = "1234567890";  //default preshared key in WPA mode
+            // Each profile gets its own random passphrase (16 hex digits) until wpapsk sets one.
+            byte[] pskBytes = new byte[8];
+            using (RandomNumberGenerator rng = RandomNumberGenerator.Create())
+                rng.GetBytes(pskBytes);
+            _psk = BitConverter.ToString(pskBytes).Replace("-", "");  //default preshared key in WPA mode
 
             _bssidStr = e;
             bHostProfile = false;
