@@ -158,6 +158,16 @@ namespace DirectConnect.Tests
         }
 
         [Fact]
+        public void HostProfileCopiesNameAndSsidOfAClientProfile()
+        {
+            var host = new DCHostProfile(new DCProfile { profileName = "Office", ssid = "OfficeNet" });
+
+            Assert.Equal("Office", host.profileName);
+            Assert.Equal("OfficeNet", host.ssid);
+            Assert.True(host.hostMode);
+        }
+
+        [Fact]
         public void EnablingP2PConfiguresAndStartsTheSupplicant()
         {
             Run(11, s =>

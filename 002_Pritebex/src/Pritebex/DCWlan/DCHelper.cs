@@ -761,9 +761,9 @@ namespace Pritebex.DCWlan
                         ics = new DCICSConfig();
                         p2p = new DCP2PConfig();
 
-                        // The cast throws InvalidCastException unless p is a DCHostProfile. The
-                        // catch below then disposes and rethrows.
-                        DCHostProfile hP = (DCHostProfile)p;
+                        // p may be a plain client profile, so this is null rather than an
+                        // InvalidCastException for one.
+                        DCHostProfile hP = p as DCHostProfile;
                        
                     }
                 }
