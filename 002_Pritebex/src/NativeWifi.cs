@@ -46,7 +46,9 @@ partial class NativeWifi : IDisposable
         {
             lock (_syncObject)
             {
-                _instance = new NativeWifi();
+                // Checked again under the lock, so two first callers build one instance.
+                if (_instance == null)
+                    _instance = new NativeWifi();
             }
         }
 
@@ -71,8 +73,9 @@ partial class NativeWifi : IDisposable
             lock (_syncObject)
             {
                 // Clearing the field after Dispose makes the next GetWlanHandle build a new
-                // instance with a new handle.
-                _instance.Dispose();
+                // instance with a new handle. Checked again under the lock for a concurrent release.
+                if (_instance != null)
+                    _instance.Dispose();
                 _instance = null;
             }
         }
