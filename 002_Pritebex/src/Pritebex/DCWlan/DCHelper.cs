@@ -609,7 +609,7 @@ namespace Pritebex.DCWlan
             _op_class = 81;
             _ssidPostfix = "-DC3x";
 
-            System.Management.ManagementObject System_device;
+            System.Management.ManagementObject System_device = null;
             string machine_name = System.Environment.MachineName;
             // WMI object path for this computer's Win32_ComputerSystem instance.
             string Device_ID = @"Win32_ComputerSystem.Name=""" + machine_name + "\"";
@@ -624,6 +624,11 @@ namespace Pritebex.DCWlan
             }
             catch(Exception )
             {
+            }
+            finally
+            {
+                if (System_device != null)
+                    System_device.Dispose();
             }
         }
    
