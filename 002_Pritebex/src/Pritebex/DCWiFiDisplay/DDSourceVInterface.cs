@@ -209,7 +209,7 @@ namespace Pritebex.DCWiFiDisplay
                                     if (ipAddress.Address.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
                                     {
                                         byte[] tempIp = ipAddress.Address.GetAddressBytes();
-                                        if (tempIp[0] == 169)
+                                        if (tempIp[0] == 169 && tempIp[1] == 254)
                                             continue;
 
                                         // The first routable IPv4 address wins. IPv6 addresses are
