@@ -46,7 +46,9 @@ partial class NativeWifi : IDisposable
         {
             lock (_syncObject)
             {
-                _instance = new NativeWifi();
+                // Checked again under the lock, so two first callers build one instance.
+                if (_instance == null)
+                    _instance = new NativeWifi();
             }
         }
 
@@ -71,8 +73,9 @@ partial class NativeWifi : IDisposable
             lock (_syncObject)
             {
                 // Clearing the field after Dispose makes the next GetWlanHandle build a new
-                // instance with a new handle.
-                _instance.Dispose();
+                // instance with a new handle. Checked again under the lock for a concurrent release.
+                if (_instance != null)
+                    _instance.Dispose();
                 _instance = null;
             }
         }
@@ -167,8 +170,10 @@ partial class NativeWifi : IDisposable
         DCEventArgs evtArgs = new DCEventArgs(e, desc);
 
         // The mutex stays held while adapter and manager handlers run, so registration calls from
-        // other threads wait until dispatch ends.
+        // other threads wait until dispatch ends. It is released even when a handler throws.
         m_mut.WaitOne();
+        try
+        {
 
         Nullable<Guid> intfFilter;
         // An empty interface GUID routes the event to the hosted network adapter; if none is
@@ -201,7 +206,11 @@ partial class NativeWifi : IDisposable
         {
             m_manager.RaiseDCEvent(intf, e, desc);
         }
-        m_mut.ReleaseMutex();
+        }
+        finally
+        {
+            m_mut.ReleaseMutex();
+        }
     }
 
     /// <summary>

@@ -148,6 +148,26 @@ namespace DirectConnect.Tests
         }
 
         [Fact]
+        public void EachHostProfileHasItsOwnPassphrase()
+        {
+            var first = new DCHostProfile();
+            var second = new DCHostProfile();
+
+            Assert.NotEqual(first.wpapsk, second.wpapsk);
+            Assert.Contains("<keyMaterial>" + first.wpapsk + "</keyMaterial>", first.hostXmlProfile);
+        }
+
+        [Fact]
+        public void HostProfileCopiesNameAndSsidOfAClientProfile()
+        {
+            var host = new DCHostProfile(new DCProfile { profileName = "Office", ssid = "OfficeNet" });
+
+            Assert.Equal("Office", host.profileName);
+            Assert.Equal("OfficeNet", host.ssid);
+            Assert.True(host.hostMode);
+        }
+
+        [Fact]
         public void EnablingP2PConfiguresAndStartsTheSupplicant()
         {
             Run(11, s =>

@@ -40,7 +40,7 @@ namespace Pritebex.DCWiFiDisplay
         /// </summary>
         private DDState _state;
         /// <summary>
-        /// State to restore when a play or stop command fails or times out.
+        /// State to restore when a session or stream command fails or a stream command times out.
         /// </summary>
         private DDState _previouslyState;
         /// <summary>
@@ -209,7 +209,7 @@ namespace Pritebex.DCWiFiDisplay
                                     if (ipAddress.Address.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
                                     {
                                         byte[] tempIp = ipAddress.Address.GetAddressBytes();
-                                        if (tempIp[0] == 169)
+                                        if (tempIp[0] == 169 && tempIp[1] == 254)
                                             continue;
 
                                         // The first routable IPv4 address wins. IPv6 addresses are
@@ -333,6 +333,7 @@ namespace Pritebex.DCWiFiDisplay
                     _displayServer.DestIpAddress = dev.ipAddress.ToString();
                     // Pending is set directly and the timeout timer is not started. Only the OPEN
                     // event moves the state on from here.
+                    _previouslyState = historyState;
                     _state = DDState.CommandPending;
                     _displayServer.StartSession();
                 }
@@ -371,6 +372,7 @@ namespace Pritebex.DCWiFiDisplay
                     // The current device is cleared before the call and is not restored if
                     // StopSession throws. Only the state is rolled back.
                     _currentDevice = null;
+                    _previouslyState = historyState;
                     _state = DDState.CommandPending;
                     // Marks this close as ours, so the SESSION_TERMINATE that follows is not
                     // reported to the application as a remote Closing.
@@ -685,6 +687,13 @@ namespace Pritebex.DCWiFiDisplay
                     {
                         _state = DDState.SessionStarted;
                     }
+                    else if (_state == DDState.CommandPending)
+                    {
+                        // A failed open rolls back as a failed StartSession call does: the
+                        // earlier state returns and the device is no longer current.
+                        _state = _previouslyState;
+                        _currentDevice = null;
+                    }
 
                     break;
                 case tag_dds_event.DDS_EVENT_CLOSE:
@@ -693,6 +702,10 @@ namespace Pritebex.DCWiFiDisplay
                     if ((int)hresult >= 0)
                     {
                         _state = DDState.NotInited;
+                    }
+                    else if (_state == DDState.CommandPending)
+                    {
+                        _state = _previouslyState;
                     }
 
                     break;
@@ -773,7 +786,8 @@ namespace Pritebex.DCWiFiDisplay
                 DDEventHandler handle = new DDEventHandler(_ddEventHandler);
                 // Keyed by this args instance, which is new for each event. The entry holds the
                 // delegate until the dispatcher runs it, and _ddEventHandler then removes it.
-                handlers.Add(eventArgs, handle);
+                // The two run on different threads, so both lock the dictionary.
+                lock (handlers) handlers.Add(eventArgs, handle);
                 NativeWifi.traceSrc.TraceEvent(TraceEventType.Information, 0, "_dispatcher->BeginInvoke DirectDisplayEventHandler :" + evnt.ToString());
                 _dispatcher.BeginInvoke(DispatcherPriority.Send, handle, eventArgs);
             }
@@ -793,7 +807,7 @@ namespace Pritebex.DCWiFiDisplay
         {
             if (args != null)
             {
-                handlers.Remove(args);
+                lock (handlers) handlers.Remove(args);
                 NativeWifi.traceSrc.TraceEvent(TraceEventType.Information, 0, "ProcessDDEvent DirectDisplayEventHandler11111 :" + args.Type);
             }
 

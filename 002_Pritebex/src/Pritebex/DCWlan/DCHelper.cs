@@ -362,7 +362,11 @@ namespace Pritebex.DCWlan
             // Four key slots. keyindex picks one of them, in the range 0 to 3.
             keyEncryptions = new DCEncryptionKey[4] { new DCEncryptionKey(), new DCEncryptionKey(), new DCEncryptionKey(), new DCEncryptionKey() };
             keyindex = 0;
-            _psk = "1234567890";  //default preshared key in WPA mode
+            // Each profile gets its own random passphrase (16 hex digits) until wpapsk sets one.
+            byte[] pskBytes = new byte[8];
+            using (RandomNumberGenerator rng = RandomNumberGenerator.Create())
+                rng.GetBytes(pskBytes);
+            _psk = BitConverter.ToString(pskBytes).Replace("-", "");  //default preshared key in WPA mode
 
             _bssidStr = e;
             bHostProfile = false;
@@ -605,7 +609,7 @@ namespace Pritebex.DCWlan
             _op_class = 81;
             _ssidPostfix = "-DC3x";
 
-            System.Management.ManagementObject System_device;
+            System.Management.ManagementObject System_device = null;
             string machine_name = System.Environment.MachineName;
             // WMI object path for this computer's Win32_ComputerSystem instance.
             string Device_ID = @"Win32_ComputerSystem.Name=""" + machine_name + "\"";
@@ -620,6 +624,11 @@ namespace Pritebex.DCWlan
             }
             catch(Exception )
             {
+            }
+            finally
+            {
+                if (System_device != null)
+                    System_device.Dispose();
             }
         }
    
@@ -757,9 +766,9 @@ namespace Pritebex.DCWlan
                         ics = new DCICSConfig();
                         p2p = new DCP2PConfig();
 
-                        // The cast throws InvalidCastException unless p is a DCHostProfile. The
-                        // catch below then disposes and rethrows.
-                        DCHostProfile hP = (DCHostProfile)p;
+                        // p may be a plain client profile, so this is null rather than an
+                        // InvalidCastException for one.
+                        DCHostProfile hP = p as DCHostProfile;
                        
                     }
                 }
