@@ -1,4 +1,4 @@
-// Stand-in, off Windows, for the DirectDisplayServer.exe COM server behind the 006 coclasses DirectDisplaySourceClass and DirectDisplaySinkClass.
+// Stand-in, off Windows, for the DirectDisplayServer.exe COM server behind the DirectDisplayServerLib coclasses DirectDisplaySourceClass and DirectDisplaySinkClass.
 namespace DirectDisplayServerLib
 {
 	using System;

@@ -4,7 +4,7 @@ using Xunit;
 namespace DirectConnect.Tests
 {
     /// <summary>
-    /// The command and status names the desktop app uses go over the Metro link as the words 003
+    /// The command and status names the desktop app uses go over the Metro link as the words DMIoComm
     /// has always written.
     /// </summary>
     [Collection("MetroCmd")]

@@ -230,7 +230,7 @@ namespace Pritebex.DCWlan
                     if (host != null)
                     {
                         host.RemoveNeighbor(ToAddress(v["p2p_dev_addr"]));
-                        // 004 takes this event as the station having left.
+                        // DirectConnect takes this event as the station having left.
                         _owner.RaiseDCEvent(DCEventType.DCE_HOST_STATION_MAC_JOINED, words[1]);
                     }
                     break;
