@@ -153,7 +153,7 @@ namespace Pritebex.Hardware
                         {
                             VideoAdapterInfo OneInfo = new VideoAdapterInfo();
 
-                            FillVideoAdpterInfo(OneInfo, mo);
+                            FillVideoAdapterInfo(OneInfo, mo);
 
                             result.Add(OneInfo);
                             mo.Dispose();
@@ -191,7 +191,7 @@ namespace Pritebex.Hardware
             }
         }
 
-        public static void FillVideoAdpterInfo(
+        public static void FillVideoAdapterInfo(
             VideoAdapterInfo OneInfo, ManagementObject mo)
         {
             // Absent WMI values become empty strings, so no VideoAdapterInfo property is left null
@@ -692,7 +692,7 @@ namespace Pritebex.Hardware
 
         /// <summary>
         /// A plain holder for Win32_VideoController fields, all stored as strings. Only
-        /// FillVideoAdpterInfo sets them, through the internal setters.
+        /// FillVideoAdapterInfo sets them, through the internal setters.
         /// </summary>
         public class VideoAdapterInfo
         {
