@@ -443,7 +443,7 @@ namespace Pritebex.Hardware
         /// <summary>
         /// Runs a new WinSat query on every read, the same as GetWEIInfo.
         /// </summary>
-        public static WEIInfo iWEIInfo
+        public static WEIInfo WEIInfo
         {
             get { return GetWEIInfo(); }
         }
