@@ -459,7 +459,7 @@ namespace DirectConnect
         {
             // Both switch commands are refreshed straight away because their CanExecute reads the
             // screen count, not the device state.
-            SystemProperties.DisplayModel = DisplayMode.Extended;
+            SystemProperties.DisplayMode = DisplayMode.Extended;
             // Update the status of connected command.
             SwitchExtendedDesktopCommand.RaiseCanExecuteChanged();
             SwitchPrimaryDesktopCommand.RaiseCanExecuteChanged();
@@ -483,7 +483,7 @@ namespace DirectConnect
         }
         private void SwitchPrimaryDesktop(object parameter)
         {
-            SystemProperties.DisplayModel = DisplayMode.Primary;
+            SystemProperties.DisplayMode = DisplayMode.Primary;
             // Update the status of connected command.
             SwitchExtendedDesktopCommand.RaiseCanExecuteChanged();
             SwitchPrimaryDesktopCommand.RaiseCanExecuteChanged();

@@ -60,7 +60,7 @@ namespace Pritebex.Hardware
 
 
         //get display mode enum
-        public static DisplayMode DisplayModel
+        public static DisplayMode DisplayMode
         {
             get
             {
@@ -587,7 +587,7 @@ namespace Pritebex.Hardware
 
                     // If the buffer sizes cannot be read, the result is 0, which matches no
                     // DisplayMode member. If only the query fails, the result is FORCE_UINT32
-                    // (-1), which DisplayModel reports as Unknow. Callers can tell these two cases
+                    // (-1), which DisplayMode reports as Unknow. Callers can tell these two cases
                     // apart.
                     if (result != 0)
                         return (DISPLAYCONFIG_TOPOLOGY_ID)(0);
