@@ -25,9 +25,9 @@ namespace Pritebex.Hardware
 
             try
             {
-                using (ManagementClass cimobject1 = new ManagementClass("Win32_Processor"))
+                using (ManagementClass wmiClass = new ManagementClass("Win32_Processor"))
                 {
-                    using (ManagementObjectCollection moc = cimobject1.GetInstances())
+                    using (ManagementObjectCollection moc = wmiClass.GetInstances())
                     {
                         // On a machine with several processor sockets, each instance overwrites
                         // the previous one, so the last one enumerated wins.
@@ -106,9 +106,9 @@ namespace Pritebex.Hardware
             info.OSVersion = Environment.OSVersion.ToString();
             try
             {
-                using (ManagementClass cimobject1 = new ManagementClass("Win32_OperatingSystem"))
+                using (ManagementClass wmiClass = new ManagementClass("Win32_OperatingSystem"))
                 {
-                    using (ManagementObjectCollection moc = cimobject1.GetInstances())
+                    using (ManagementObjectCollection moc = wmiClass.GetInstances())
                     {
                         foreach (ManagementObject mo in moc)
                         {
@@ -145,9 +145,9 @@ namespace Pritebex.Hardware
             try
             {
 
-                using (ManagementClass cimobject1 = new ManagementClass("Win32_VideoController"))
+                using (ManagementClass wmiClass = new ManagementClass("Win32_VideoController"))
                 {
-                    using (ManagementObjectCollection moc = cimobject1.GetInstances())
+                    using (ManagementObjectCollection moc = wmiClass.GetInstances())
                     {
                         foreach (ManagementObject mo in moc)
                         {
@@ -382,9 +382,9 @@ namespace Pritebex.Hardware
             try
             {
 
-                using (ManagementClass cimobject1 = new ManagementClass("Win32_WinSat"))
+                using (ManagementClass wmiClass = new ManagementClass("Win32_WinSat"))
                 {
-                    using (ManagementObjectCollection moc = cimobject1.GetInstances())
+                    using (ManagementObjectCollection moc = wmiClass.GetInstances())
                     {
                         IEnumerator enumerator = moc.GetEnumerator();
 
@@ -467,15 +467,15 @@ namespace Pritebex.Hardware
                 {
                     using (ManagementObjectCollection queryCollection = searcher.Get())
                     {
-                        foreach (ManagementObject m in queryCollection)
+                        foreach (ManagementObject adapter in queryCollection)
                         {
                             // Speed is uint64 in WMI, in bits per second, so ulong is needed to
                             // unbox. A null value for a disconnected adapter would throw here and
                             // end up in the catch.
-                            info.Speed = (ulong)m["Speed"];
-                            info.AdapterName = m["Name"].ToString();
+                            info.Speed = (ulong)adapter["Speed"];
+                            info.AdapterName = adapter["Name"].ToString();
 
-                            m.Dispose();
+                            adapter.Dispose();
                         }
                     }
                 }
@@ -670,7 +670,7 @@ namespace Pritebex.Hardware
 
             public static List<RECT> GetDisplayRegion()
             {
-                List<RECT> ret = new List<RECT>();
+                List<RECT> regions = new List<RECT>();
                 // The callback runs synchronously inside EnumDisplayMonitors, once per monitor, so
                 // the list is complete when this call returns. Returning true from the callback
                 // keeps the enumeration going.
@@ -680,10 +680,10 @@ namespace Pritebex.Hardware
                             // Each rectangle is in virtual-screen coordinates, so a monitor to the
                             // left of the primary one has a negative Left. With no monitors, the
                             // list is empty.
-                            ret.Add(lprcMonitor);
+                            regions.Add(lprcMonitor);
                             return true;
                         }, IntPtr.Zero);
-                return ret;
+                return regions;
             }
 
             // 委托方法
