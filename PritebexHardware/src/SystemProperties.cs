@@ -74,9 +74,7 @@ namespace Pritebex.Hardware
                 // The same numeric match applies here. A DisplayMode value outside 1, 2, 4 and 8
                 // reaches SetDisplayMode with no matching case. The setter ignores the returned
                 // success flag.
-                SafeNativeMethods.DISPLAYCONFIG_TOPOLOGY_ID mode =
-                (SafeNativeMethods.DISPLAYCONFIG_TOPOLOGY_ID)value;
-                SafeNativeMethods.SetDisplayMode(mode);
+                SafeNativeMethods.SetDisplayMode((SafeNativeMethods.DISPLAYCONFIG_TOPOLOGY_ID)value);
             }
         }
 
