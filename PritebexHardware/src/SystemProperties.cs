@@ -653,7 +653,7 @@ namespace Pritebex.Hardware
                 try
                 {
                     // A show command of 0 (SW_HIDE) starts the switcher without a visible window.
-                    result = ShellExecute(IntPtr.Zero, string.Format("open"), path, lpszParams, null, 0);
+                    result = ShellExecute(IntPtr.Zero, "open", path, lpszParams, null, 0);
                     // ShellExecute returns a value greater than 32 on success; 32 or less is an
                     // error code. True only means the program was started, not that the topology
                     // has changed yet.
