@@ -25,9 +25,9 @@ namespace Pritebex.Hardware
 
             try
             {
-                using (ManagementClass cimobject1 = new ManagementClass("Win32_Processor"))
+                using (ManagementClass wmiClass = new ManagementClass("Win32_Processor"))
                 {
-                    using (ManagementObjectCollection moc = cimobject1.GetInstances())
+                    using (ManagementObjectCollection moc = wmiClass.GetInstances())
                     {
                         // On a machine with several processor sockets, each instance overwrites
                         // the previous one, so the last one enumerated wins.
@@ -60,7 +60,7 @@ namespace Pritebex.Hardware
 
 
         //get display mode enum
-        public static DisplayMode DisplayModel
+        public static DisplayMode DisplayMode
         {
             get
             {
@@ -74,9 +74,7 @@ namespace Pritebex.Hardware
                 // The same numeric match applies here. A DisplayMode value outside 1, 2, 4 and 8
                 // reaches SetDisplayMode with no matching case. The setter ignores the returned
                 // success flag.
-                SafeNativeMethods.DISPLAYCONFIG_TOPOLOGY_ID mode =
-                (SafeNativeMethods.DISPLAYCONFIG_TOPOLOGY_ID)value;
-                SafeNativeMethods.SetDisplayMode(mode);
+                SafeNativeMethods.SetDisplayMode((SafeNativeMethods.DISPLAYCONFIG_TOPOLOGY_ID)value);
             }
         }
 
@@ -106,9 +104,9 @@ namespace Pritebex.Hardware
             info.OSVersion = Environment.OSVersion.ToString();
             try
             {
-                using (ManagementClass cimobject1 = new ManagementClass("Win32_OperatingSystem"))
+                using (ManagementClass wmiClass = new ManagementClass("Win32_OperatingSystem"))
                 {
-                    using (ManagementObjectCollection moc = cimobject1.GetInstances())
+                    using (ManagementObjectCollection moc = wmiClass.GetInstances())
                     {
                         foreach (ManagementObject mo in moc)
                         {
@@ -145,15 +143,15 @@ namespace Pritebex.Hardware
             try
             {
 
-                using (ManagementClass cimobject1 = new ManagementClass("Win32_VideoController"))
+                using (ManagementClass wmiClass = new ManagementClass("Win32_VideoController"))
                 {
-                    using (ManagementObjectCollection moc = cimobject1.GetInstances())
+                    using (ManagementObjectCollection moc = wmiClass.GetInstances())
                     {
                         foreach (ManagementObject mo in moc)
                         {
                             VideoAdapterInfo OneInfo = new VideoAdapterInfo();
 
-                            FillVideoAdpterInfo(OneInfo, mo);
+                            FillVideoAdapterInfo(OneInfo, mo);
 
                             result.Add(OneInfo);
                             mo.Dispose();
@@ -191,7 +189,7 @@ namespace Pritebex.Hardware
             }
         }
 
-        public static void FillVideoAdpterInfo(
+        public static void FillVideoAdapterInfo(
             VideoAdapterInfo OneInfo, ManagementObject mo)
         {
             // Absent WMI values become empty strings, so no VideoAdapterInfo property is left null
@@ -382,9 +380,9 @@ namespace Pritebex.Hardware
             try
             {
 
-                using (ManagementClass cimobject1 = new ManagementClass("Win32_WinSat"))
+                using (ManagementClass wmiClass = new ManagementClass("Win32_WinSat"))
                 {
-                    using (ManagementObjectCollection moc = cimobject1.GetInstances())
+                    using (ManagementObjectCollection moc = wmiClass.GetInstances())
                     {
                         IEnumerator enumerator = moc.GetEnumerator();
 
@@ -443,7 +441,7 @@ namespace Pritebex.Hardware
         /// <summary>
         /// Runs a new WinSat query on every read, the same as GetWEIInfo.
         /// </summary>
-        public static WEIInfo iWEIInfo
+        public static WEIInfo WEIInfo
         {
             get { return GetWEIInfo(); }
         }
@@ -467,15 +465,15 @@ namespace Pritebex.Hardware
                 {
                     using (ManagementObjectCollection queryCollection = searcher.Get())
                     {
-                        foreach (ManagementObject m in queryCollection)
+                        foreach (ManagementObject adapter in queryCollection)
                         {
                             // Speed is uint64 in WMI, in bits per second, so ulong is needed to
                             // unbox. A null value for a disconnected adapter would throw here and
                             // end up in the catch.
-                            info.Speed = (ulong)m["Speed"];
-                            info.AdapterName = m["Name"].ToString();
+                            info.Speed = (ulong)adapter["Speed"];
+                            info.AdapterName = adapter["Name"].ToString();
 
-                            m.Dispose();
+                            adapter.Dispose();
                         }
                     }
                 }
@@ -587,7 +585,7 @@ namespace Pritebex.Hardware
 
                     // If the buffer sizes cannot be read, the result is 0, which matches no
                     // DisplayMode member. If only the query fails, the result is FORCE_UINT32
-                    // (-1), which DisplayModel reports as Unknow. Callers can tell these two cases
+                    // (-1), which DisplayMode reports as Unknow. Callers can tell these two cases
                     // apart.
                     if (result != 0)
                         return (DISPLAYCONFIG_TOPOLOGY_ID)(0);
@@ -655,7 +653,7 @@ namespace Pritebex.Hardware
                 try
                 {
                     // A show command of 0 (SW_HIDE) starts the switcher without a visible window.
-                    result = ShellExecute(IntPtr.Zero, string.Format("open"), path, lpszParams, null, 0);
+                    result = ShellExecute(IntPtr.Zero, "open", path, lpszParams, null, 0);
                     // ShellExecute returns a value greater than 32 on success; 32 or less is an
                     // error code. True only means the program was started, not that the topology
                     // has changed yet.
@@ -670,7 +668,7 @@ namespace Pritebex.Hardware
 
             public static List<RECT> GetDisplayRegion()
             {
-                List<RECT> ret = new List<RECT>();
+                List<RECT> regions = new List<RECT>();
                 // The callback runs synchronously inside EnumDisplayMonitors, once per monitor, so
                 // the list is complete when this call returns. Returning true from the callback
                 // keeps the enumeration going.
@@ -680,10 +678,10 @@ namespace Pritebex.Hardware
                             // Each rectangle is in virtual-screen coordinates, so a monitor to the
                             // left of the primary one has a negative Left. With no monitors, the
                             // list is empty.
-                            ret.Add(lprcMonitor);
+                            regions.Add(lprcMonitor);
                             return true;
                         }, IntPtr.Zero);
-                return ret;
+                return regions;
             }
 
             // 委托方法
@@ -692,7 +690,7 @@ namespace Pritebex.Hardware
 
         /// <summary>
         /// A plain holder for Win32_VideoController fields, all stored as strings. Only
-        /// FillVideoAdpterInfo sets them, through the internal setters.
+        /// FillVideoAdapterInfo sets them, through the internal setters.
         /// </summary>
         public class VideoAdapterInfo
         {
