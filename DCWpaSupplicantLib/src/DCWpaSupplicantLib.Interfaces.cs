@@ -20,22 +20,22 @@ namespace DCWpaSupplicantLib
         /// </summary>
         public int m_dwCookie;
 
-        public void WpaCtlEvent(uint a, string b)
+        public void WpaCtlEvent(uint level, string msg)
         {
             // With no control handler attached, the event is dropped without raising an error back
             // into the native caller.
             if (this.m_WpaCtlEventDelegate != null)
             {
-                this.m_WpaCtlEventDelegate(a, b);
+                this.m_WpaCtlEventDelegate(level, msg);
             }
         }
 
-        public void WpaTraceEvent(uint a, string b)
+        public void WpaTraceEvent(uint level, string msg)
         {
             // A trace event with no handler attached is ignored in the same way.
             if (this.m_WpaTraceEventDelegate != null)
             {
-                this.m_WpaTraceEventDelegate(a, b);
+                this.m_WpaTraceEventDelegate(level, msg);
             }
         }
 
