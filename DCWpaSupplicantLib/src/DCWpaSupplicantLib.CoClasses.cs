@@ -49,11 +49,9 @@ namespace DCWpaSupplicantLib
 
         private void Init()
         {
-            IConnectionPoint pConnectionPoint = null;
             Guid connectionPointGuid = new Guid("D239C895-2015-41B6-95C9-55D5BEF01071");
             IConnectionPointContainer container = (IConnectionPointContainer)m_wkConnectionPointContainer.Target;
-            container.FindConnectionPoint(ref connectionPointGuid, out pConnectionPoint);
-            m_ConnectionPoint = pConnectionPoint;
+            container.FindConnectionPoint(ref connectionPointGuid, out m_ConnectionPoint);
             m_aEventSinkHelpers = new ArrayList();
         }
 
@@ -66,9 +64,7 @@ namespace DCWpaSupplicantLib
                     Init();
                 }
                 _IDCWpaCtlMsgEvents_SinkHelper eventHelper = new _IDCWpaCtlMsgEvents_SinkHelper();
-                int cookie = 0;
-                m_ConnectionPoint.Advise(eventHelper, out cookie);
-                eventHelper.m_dwCookie = cookie;
+                m_ConnectionPoint.Advise(eventHelper, out eventHelper.m_dwCookie);
                 assign(eventHelper);
                 m_aEventSinkHelpers.Add(eventHelper);
             }
