@@ -16,7 +16,7 @@ namespace DCWpaSupplicantLib
         public _IDCWpaCtlMsgEvents_WpaCtlEventEventHandler m_WpaCtlEventDelegate;
         public _IDCWpaCtlMsgEvents_WpaTraceEventEventHandler m_WpaTraceEventDelegate;
         /// <summary>
-        /// Starts at zero from the constructor, and nothing shown assigns it.
+        /// Starts at zero from the constructor; the event provider sets it to the cookie Advise returns.
         /// </summary>
         public int m_dwCookie;
 
