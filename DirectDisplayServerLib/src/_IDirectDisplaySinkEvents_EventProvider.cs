@@ -32,7 +32,6 @@ namespace DirectDisplayServerLib
         /// </summary>
         private void Init()
         {
-            IConnectionPoint pConnectionPoint = null;
             Guid connectionPointGuid = new Guid(new byte[] {
                         143,
                         23,
@@ -51,8 +50,7 @@ namespace DirectDisplayServerLib
                         115,
                         226});
             IConnectionPointContainer container = ((IConnectionPointContainer)(this.m_wkConnectionPointContainer.Target));
-            container.FindConnectionPoint(ref connectionPointGuid, out pConnectionPoint);
-            m_ConnectionPoint = ((IConnectionPoint)(pConnectionPoint));
+            container.FindConnectionPoint(ref connectionPointGuid, out m_ConnectionPoint);
             m_aEventSinkHelpers = new ArrayList();
         }
         
@@ -73,10 +71,8 @@ namespace DirectDisplayServerLib
                     // A separate helper and cookie per add means a delegate added twice must be
                     // removed twice.
                     _IDirectDisplaySinkEvents_SinkHelper eventHelper = new _IDirectDisplaySinkEvents_SinkHelper();
-                    int cookie = 0;
-                    m_ConnectionPoint.Advise(eventHelper, out cookie);
                     // Unadvise ends a single subscription by this cookie.
-                    eventHelper.m_dwCookie = cookie;
+                    m_ConnectionPoint.Advise(eventHelper, out eventHelper.m_dwCookie);
                     eventHelper.m_DirectDisplayEventDelegate = value;
                     m_aEventSinkHelpers.Add(eventHelper);
                 }

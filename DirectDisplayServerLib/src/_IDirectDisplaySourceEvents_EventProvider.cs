@@ -32,7 +32,6 @@ namespace DirectDisplayServerLib
         /// </summary>
         private void Init()
         {
-            IConnectionPoint pConnectionPoint = null;
             Guid connectionPointGuid = new Guid(new byte[] {
                         29,
                         194,
@@ -51,8 +50,7 @@ namespace DirectDisplayServerLib
                         205,
                         61});
             IConnectionPointContainer container = ((IConnectionPointContainer)(this.m_wkConnectionPointContainer.Target));
-            container.FindConnectionPoint(ref connectionPointGuid, out pConnectionPoint);
-            m_ConnectionPoint = ((IConnectionPoint)(pConnectionPoint));
+            container.FindConnectionPoint(ref connectionPointGuid, out m_ConnectionPoint);
             m_aEventSinkHelpers = new ArrayList();
         }
         
@@ -74,11 +72,9 @@ namespace DirectDisplayServerLib
                     // Each handler gets its own helper and Advise cookie, so adding the same
                     // delegate twice makes two separate subscriptions.
                     _IDirectDisplaySourceEvents_SinkHelper eventHelper = new _IDirectDisplaySourceEvents_SinkHelper();
-                    int cookie = 0;
-                    m_ConnectionPoint.Advise(eventHelper, out cookie);
                     // The cookie is kept because Unadvise needs it to end exactly this
                     // subscription.
-                    eventHelper.m_dwCookie = cookie;
+                    m_ConnectionPoint.Advise(eventHelper, out eventHelper.m_dwCookie);
                     eventHelper.m_DirectDisplayEventDelegate = value;
                     m_aEventSinkHelpers.Add(eventHelper);
                 }
