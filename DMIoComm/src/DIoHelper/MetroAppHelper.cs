@@ -46,7 +46,7 @@ namespace DIoHelper
         /// </summary>
         public ManualResetEvent allDone = new ManualResetEvent (false);
 
-        Dispatcher _dp = null;
+        Dispatcher _dispatcher = null;
         
         List<Socket> _clientHandlers = new List<Socket>();
        
@@ -160,12 +160,12 @@ namespace DIoHelper
                                 // Copied to a local so a concurrent unregister cannot null it between
                                 // the check and the call.
                                 MetroCmdEventHandler handlers = metroCmdHandler;
-                                if (_dp != null
+                                if (_dispatcher != null
                                     && handlers != null)
                                 {
                                     // Handlers run on the dispatcher of the thread that built this
                                     // object; if that thread had no dispatcher, commands are dropped.
-                                    _dp.BeginInvoke(DispatcherPriority.Normal, handlers, this, argsObj);
+                                    _dispatcher.BeginInvoke(DispatcherPriority.Normal, handlers, this, argsObj);
                                 }
                             }
                             else
@@ -247,7 +247,7 @@ namespace DIoHelper
         {            
             _traceSrc.TraceInformation("Metro IO Helper started");
             // Captures the creating thread's dispatcher, so construct this on the UI thread.
-            _dp = Dispatcher.FromThread(Thread.CurrentThread);
+            _dispatcher = Dispatcher.FromThread(Thread.CurrentThread);
             
         }
 
