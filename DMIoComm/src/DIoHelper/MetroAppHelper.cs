@@ -30,9 +30,9 @@ namespace DIoHelper
     public class MetroEventArgs : EventArgs
     {
         public MetroCmd cmdObj;
-        public MetroEventArgs(MetroCmd c)
+        public MetroEventArgs(MetroCmd command)
         {
-            cmdObj = c;
+            cmdObj = command;
         }
     }
 
@@ -286,10 +286,10 @@ namespace DIoHelper
             }
         }
 
-        public void PostServerEvent(SinkDevice sink,DisplayStatus s)
+        public void PostServerEvent(SinkDevice sink,DisplayStatus status)
         {
-            _traceSrc.TraceInformation("posting event:"+s.ToString());
-            string serverString = DeskServerStatus.FormatServerStatusString(sink,s);
+            _traceSrc.TraceInformation("posting event:"+status.ToString());
+            string serverString = DeskServerStatus.FormatServerStatusString(sink,status);
             serverString = serverString + "\r\n";//add termination
            // Copied under the lock that the accept and read callbacks take, so a connect or
            // disconnect during the loop does not break the enumeration.

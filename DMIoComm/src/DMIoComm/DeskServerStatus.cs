@@ -40,12 +40,12 @@ namespace DMIoComm
         /// Builds "&lt;ticks&gt;\tStatus\tMAC\tName\tErr". With no sink, or a status not in the
         /// switch, a fixed NotRunning record with a zero MAC is sent.
         /// </summary>
-        public static string FormatServerStatusString(SinkDevice sink,DisplayStatus s)
+        public static string FormatServerStatusString(SinkDevice sink,DisplayStatus status)
         {
             string ServerStr = "NotRunning";
             if (sink != null)
             {
-                switch (s)
+                switch (status)
                 {
                     case DisplayStatus.Closed:
                         ServerStr = IOComm.statusClosed;

@@ -29,22 +29,22 @@ namespace DMIoComm
         public UserCommand cmd;
         public string sinkMAC;
 
-        public MetroCmd(UserCommand c)
+        public MetroCmd(UserCommand command)
         {
-            cmd = c;
+            cmd = command;
             sinkMAC = null;
         }
 
-        public MetroCmd(string s)
+        public MetroCmd(string mac)
         {
-            sinkMAC = s;
+            sinkMAC = mac;
             cmd = UserCommand.StartSession;
         }
 
-        public MetroCmd( UserCommand c,string s)
+        public MetroCmd( UserCommand command,string mac)
         {
-            sinkMAC = s;
-            cmd = c;
+            sinkMAC = mac;
+            cmd = command;
         }
 
         /// <summary>
@@ -129,26 +129,26 @@ namespace DMIoComm
         /// Builds "&lt;ticks&gt; &lt;Command&gt;\r\n", the same layout ParsingMetroCmd reads, with the
         /// IOComm command word of the value.
         /// </summary>
-        public static string FormatMetroCmd(UserCommand c)
+        public static string FormatMetroCmd(UserCommand command)
         {
             string Cmdstr = DateTime.Now.Ticks.ToString() + " ";
-            Cmdstr += CommandWord(c);
+            Cmdstr += CommandWord(command);
             return Cmdstr+"\r\n";
         }
 
-        public static string FormatMetroCmd(UserCommand c, string displayName)
+        public static string FormatMetroCmd(UserCommand command, string displayName)
         {
             string Cmdstr = DateTime.Now.Ticks.ToString() + " ";
-            Cmdstr += CommandWord(c) + " " + displayName;
+            Cmdstr += CommandWord(command) + " " + displayName;
             return Cmdstr+"\r\n";
         }
 
         /// <summary>
         /// The wire word of a command; aliased enum names make ToString ambiguous.
         /// </summary>
-        static string CommandWord(UserCommand c)
+        static string CommandWord(UserCommand command)
         {
-            switch (c)
+            switch (command)
             {
                 case UserCommand.Play:
                     return IOComm.cmdPlay;
@@ -163,7 +163,7 @@ namespace DMIoComm
                 case UserCommand.ProximitySession:
                     return IOComm.cmdProximitySession;
             }
-            return c.ToString();
+            return command.ToString();
         }
 
         /*for start session*/
