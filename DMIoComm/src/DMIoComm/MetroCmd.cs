@@ -68,7 +68,7 @@ namespace DMIoComm
             {
                 return null;
             }
-            string cmdStr2 = subStr[1];
+            string cmdWord = subStr[1];
             long cmdTimeStamp = 0;
             // A stamp that fails to parse stays 0, which disables the duplicate check for that
             // command.
@@ -87,15 +87,15 @@ namespace DMIoComm
             // Recorded before the command word is checked, so even an unknown command updates the
             // last stamp.
             lastCmdTimeStamp = cmdTimeStamp;
-            if (String.Compare(cmdStr2,IOComm.cmdStop) == 0)
+            if (String.Compare(cmdWord,IOComm.cmdStop) == 0)
             {
                 return new MetroCmd(UserCommand.Stop);
             }
-            else if (String.Compare(cmdStr2,IOComm.cmdPlay) == 0)
+            else if (String.Compare(cmdWord,IOComm.cmdPlay) == 0)
             {
                 return new MetroCmd(UserCommand.Play);
             }
-            else if (String.Compare(cmdStr2,IOComm.startSession) == 0)
+            else if (String.Compare(cmdWord,IOComm.startSession) == 0)
             {
                 // StartSession and ProximitySession need a third field; without it the whole
                 // command is dropped.
@@ -105,7 +105,7 @@ namespace DMIoComm
                 }
                 metroCmd = new MetroCmd(subStr[2]);
             }
-            else if (String.Compare(cmdStr2,IOComm.cmdProximitySession) == 0)
+            else if (String.Compare(cmdWord,IOComm.cmdProximitySession) == 0)
             {
                 if (subStr.Length < 3)
                 {
@@ -113,11 +113,11 @@ namespace DMIoComm
                 }
                 metroCmd = new MetroCmd(UserCommand.ProximitySession,subStr[2]);
             }
-            else if (String.Compare(cmdStr2,IOComm.stopSession) == 0)
+            else if (String.Compare(cmdWord,IOComm.stopSession) == 0)
             {
                 return new MetroCmd(UserCommand.StopSession);
             }
-            else if (String.Compare(cmdStr2,IOComm.cmdGetStatus) == 0)
+            else if (String.Compare(cmdWord,IOComm.cmdGetStatus) == 0)
             {
                 return new MetroCmd(UserCommand.GetStatus);
             }
