@@ -14,8 +14,8 @@ namespace DMIoComm
         const string serverFileName = "display.txt";
         public const string cmdPlay = "Play";
         public const string cmdStop = "Stop";
-        public const string startSession = "StartSession";
-        public const string stopSession = "StopSession";
+        public const string cmdStartSession = "StartSession";
+        public const string cmdStopSession = "StopSession";
         public const string cmdGetStatus = "GetStatus";
         public const string cmdProximitySession = "ProximitySession";
 

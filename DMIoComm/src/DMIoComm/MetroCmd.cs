@@ -95,7 +95,7 @@ namespace DMIoComm
             {
                 return new MetroCmd(UserCommand.Play);
             }
-            else if (String.Compare(cmdWord,IOComm.startSession) == 0)
+            else if (String.Compare(cmdWord,IOComm.cmdStartSession) == 0)
             {
                 // StartSession and ProximitySession need a third field; without it the whole
                 // command is dropped.
@@ -113,7 +113,7 @@ namespace DMIoComm
                 }
                 metroCmd = new MetroCmd(UserCommand.ProximitySession,subStr[2]);
             }
-            else if (String.Compare(cmdWord,IOComm.stopSession) == 0)
+            else if (String.Compare(cmdWord,IOComm.cmdStopSession) == 0)
             {
                 return new MetroCmd(UserCommand.StopSession);
             }
@@ -155,9 +155,9 @@ namespace DMIoComm
                 case UserCommand.Stop:
                     return IOComm.cmdStop;
                 case UserCommand.StartSession:
-                    return IOComm.startSession;
+                    return IOComm.cmdStartSession;
                 case UserCommand.StopSession:
-                    return IOComm.stopSession;
+                    return IOComm.cmdStopSession;
                 case UserCommand.GetStatus:
                     return IOComm.cmdGetStatus;
                 case UserCommand.ProximitySession:
