@@ -42,7 +42,7 @@ namespace DMIoComm
         /// </summary>
         public static string FormatServerStatusString(SinkDevice sink,DisplayStatus status)
         {
-            string ServerStr = "NotRunning";
+            string ServerStr = IOComm.statusNotRunning;
             if (sink != null)
             {
                 switch (status)

@@ -170,7 +170,7 @@ namespace DMIoComm
         public static string FormatMetroCmd(string deviceId)
         {
             string Cmdstr = DateTime.Now.Ticks.ToString() + " ";
-            Cmdstr += "StartSession" + " " + deviceId;
+            Cmdstr += IOComm.cmdStartSession + " " + deviceId;
             return Cmdstr+"\r\n";
         }
     }
