@@ -313,14 +313,14 @@ namespace DIoHelper
         }
 
         //For semetro
-        public void RegisterForMetroCmd(MetroCmdEventHandler hdl,String pkgName = null)
+        public void RegisterForMetroCmd(MetroCmdEventHandler handler,String pkgName = null)
         {
-            metroCmdHandler += hdl;
+            metroCmdHandler += handler;
         }
         
-        public void UnRegisterForMetroCmd(String pkgName, MetroCmdEventHandler hdl)
+        public void UnRegisterForMetroCmd(String pkgName, MetroCmdEventHandler handler)
         {
-            metroCmdHandler -= hdl;
+            metroCmdHandler -= handler;
         }
     }
 }
