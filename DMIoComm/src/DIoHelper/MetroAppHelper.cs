@@ -30,9 +30,9 @@ namespace DIoHelper
     public class MetroEventArgs : EventArgs
     {
         public MetroCmd cmdObj;
-        public MetroEventArgs(MetroCmd c)
+        public MetroEventArgs(MetroCmd command)
         {
-            cmdObj = c;
+            cmdObj = command;
         }
     }
 
@@ -46,7 +46,7 @@ namespace DIoHelper
         /// </summary>
         public ManualResetEvent allDone = new ManualResetEvent (false);
 
-        Dispatcher _dp = null;
+        Dispatcher _dispatcher = null;
         
         List<Socket> _clientHandlers = new List<Socket>();
        
@@ -160,12 +160,12 @@ namespace DIoHelper
                                 // Copied to a local so a concurrent unregister cannot null it between
                                 // the check and the call.
                                 MetroCmdEventHandler handlers = metroCmdHandler;
-                                if (_dp != null
+                                if (_dispatcher != null
                                     && handlers != null)
                                 {
                                     // Handlers run on the dispatcher of the thread that built this
                                     // object; if that thread had no dispatcher, commands are dropped.
-                                    _dp.BeginInvoke(DispatcherPriority.Normal, handlers, this, argsObj);
+                                    _dispatcher.BeginInvoke(DispatcherPriority.Normal, handlers, this, argsObj);
                                 }
                             }
                             else
@@ -247,7 +247,7 @@ namespace DIoHelper
         {            
             _traceSrc.TraceInformation("Metro IO Helper started");
             // Captures the creating thread's dispatcher, so construct this on the UI thread.
-            _dp = Dispatcher.FromThread(Thread.CurrentThread);
+            _dispatcher = Dispatcher.FromThread(Thread.CurrentThread);
             
         }
 
@@ -286,10 +286,10 @@ namespace DIoHelper
             }
         }
 
-        public void PostServerEvent(SinkDevice sink,DisplayStatus s)
+        public void PostServerEvent(SinkDevice sink,DisplayStatus status)
         {
-            _traceSrc.TraceInformation("posting event:"+s.ToString());
-            string serverString = DeskServerStatus.FormatServerStatusString(sink,s);
+            _traceSrc.TraceInformation("posting event:"+status.ToString());
+            string serverString = DeskServerStatus.FormatServerStatusString(sink,status);
             serverString = serverString + "\r\n";//add termination
            // Copied under the lock that the accept and read callbacks take, so a connect or
            // disconnect during the loop does not break the enumeration.
@@ -313,14 +313,14 @@ namespace DIoHelper
         }
 
         //For semetro
-        public void RegisterForMetroCmd(MetroCmdEventHandler hdl,String pkgName = null)
+        public void RegisterForMetroCmd(MetroCmdEventHandler handler,String pkgName = null)
         {
-            metroCmdHandler += hdl;
+            metroCmdHandler += handler;
         }
         
-        public void UnRegisterForMetroCmd(String pkgName, MetroCmdEventHandler hdl)
+        public void UnRegisterForMetroCmd(String pkgName, MetroCmdEventHandler handler)
         {
-            metroCmdHandler -= hdl;
+            metroCmdHandler -= handler;
         }
     }
 }

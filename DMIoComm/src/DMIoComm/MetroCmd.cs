@@ -29,22 +29,22 @@ namespace DMIoComm
         public UserCommand cmd;
         public string sinkMAC;
 
-        public MetroCmd(UserCommand c)
+        public MetroCmd(UserCommand command)
         {
-            cmd = c;
+            cmd = command;
             sinkMAC = null;
         }
 
-        public MetroCmd(string s)
+        public MetroCmd(string mac)
         {
-            sinkMAC = s;
+            sinkMAC = mac;
             cmd = UserCommand.StartSession;
         }
 
-        public MetroCmd( UserCommand c,string s)
+        public MetroCmd( UserCommand command,string mac)
         {
-            sinkMAC = s;
-            cmd = c;
+            sinkMAC = mac;
+            cmd = command;
         }
 
         /// <summary>
@@ -68,7 +68,7 @@ namespace DMIoComm
             {
                 return null;
             }
-            string cmdStr2 = subStr[1];
+            string cmdWord = subStr[1];
             long cmdTimeStamp = 0;
             // A stamp that fails to parse stays 0, which disables the duplicate check for that
             // command.
@@ -87,15 +87,15 @@ namespace DMIoComm
             // Recorded before the command word is checked, so even an unknown command updates the
             // last stamp.
             lastCmdTimeStamp = cmdTimeStamp;
-            if (String.Compare(cmdStr2,IOComm.cmdStop) == 0)
+            if (String.Compare(cmdWord,IOComm.cmdStop) == 0)
             {
                 return new MetroCmd(UserCommand.Stop);
             }
-            else if (String.Compare(cmdStr2,IOComm.cmdPlay) == 0)
+            else if (String.Compare(cmdWord,IOComm.cmdPlay) == 0)
             {
                 return new MetroCmd(UserCommand.Play);
             }
-            else if (String.Compare(cmdStr2,IOComm.startSession) == 0)
+            else if (String.Compare(cmdWord,IOComm.cmdStartSession) == 0)
             {
                 // StartSession and ProximitySession need a third field; without it the whole
                 // command is dropped.
@@ -105,7 +105,7 @@ namespace DMIoComm
                 }
                 metroCmd = new MetroCmd(subStr[2]);
             }
-            else if (String.Compare(cmdStr2,IOComm.cmdProximitySession) == 0)
+            else if (String.Compare(cmdWord,IOComm.cmdProximitySession) == 0)
             {
                 if (subStr.Length < 3)
                 {
@@ -113,11 +113,11 @@ namespace DMIoComm
                 }
                 metroCmd = new MetroCmd(UserCommand.ProximitySession,subStr[2]);
             }
-            else if (String.Compare(cmdStr2,IOComm.stopSession) == 0)
+            else if (String.Compare(cmdWord,IOComm.cmdStopSession) == 0)
             {
                 return new MetroCmd(UserCommand.StopSession);
             }
-            else if (String.Compare(cmdStr2,IOComm.cmdGetStatus) == 0)
+            else if (String.Compare(cmdWord,IOComm.cmdGetStatus) == 0)
             {
                 return new MetroCmd(UserCommand.GetStatus);
             }
@@ -129,48 +129,48 @@ namespace DMIoComm
         /// Builds "&lt;ticks&gt; &lt;Command&gt;\r\n", the same layout ParsingMetroCmd reads, with the
         /// IOComm command word of the value.
         /// </summary>
-        public static string FormatMetroCmd(UserCommand c)
+        public static string FormatMetroCmd(UserCommand command)
         {
             string Cmdstr = DateTime.Now.Ticks.ToString() + " ";
-            Cmdstr += CommandWord(c);
+            Cmdstr += CommandWord(command);
             return Cmdstr+"\r\n";
         }
 
-        public static string FormatMetroCmd(UserCommand c, string displayName)
+        public static string FormatMetroCmd(UserCommand command, string displayName)
         {
             string Cmdstr = DateTime.Now.Ticks.ToString() + " ";
-            Cmdstr += CommandWord(c) + " " + displayName;
+            Cmdstr += CommandWord(command) + " " + displayName;
             return Cmdstr+"\r\n";
         }
 
         /// <summary>
         /// The wire word of a command; aliased enum names make ToString ambiguous.
         /// </summary>
-        static string CommandWord(UserCommand c)
+        static string CommandWord(UserCommand command)
         {
-            switch (c)
+            switch (command)
             {
                 case UserCommand.Play:
                     return IOComm.cmdPlay;
                 case UserCommand.Stop:
                     return IOComm.cmdStop;
                 case UserCommand.StartSession:
-                    return IOComm.startSession;
+                    return IOComm.cmdStartSession;
                 case UserCommand.StopSession:
-                    return IOComm.stopSession;
+                    return IOComm.cmdStopSession;
                 case UserCommand.GetStatus:
                     return IOComm.cmdGetStatus;
                 case UserCommand.ProximitySession:
                     return IOComm.cmdProximitySession;
             }
-            return c.ToString();
+            return command.ToString();
         }
 
         /*for start session*/
         public static string FormatMetroCmd(string deviceId)
         {
             string Cmdstr = DateTime.Now.Ticks.ToString() + " ";
-            Cmdstr += "StartSession" + " " + deviceId;
+            Cmdstr += IOComm.cmdStartSession + " " + deviceId;
             return Cmdstr+"\r\n";
         }
     }
