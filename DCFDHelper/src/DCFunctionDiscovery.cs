@@ -106,13 +106,11 @@ namespace DCFDHelper
                     {
                         if (d.mac != null && d.mac.Equals(mac))
                         {
-                            DCFDDevice e = d;
-                           l.Add(e);                     
+                           l.Add(d);                     
                         }
                         else if (d.ipAddress != null && d.ipAddress == ip.ToString())
                         {
-                            DCFDDevice f = d;
-                            l.Add(f);
+                            l.Add(d);
                         }
                     }
             }
@@ -705,9 +703,8 @@ namespace DCFDHelper
         private void OnUpdatePnP(tagQueryUpdateAction a, ulong context, IFunctionInstance i)
         {
             string uuid = i.GetProviderInstanceID();
-            bool IsWFDDevice = true;
             // Only Wi-Fi Direct PnP instances are reported; all other PnP updates return here.
-            if (IsWFDDevice && !uuid.Contains("SWD\\WIFIDIRECT")) return; 
+            if (!uuid.Contains("SWD\\WIFIDIRECT")) return; 
             if (a == tagQueryUpdateAction.QUA_ADD)
             {
                 DCFDDevice d = QueryPNPDeviceProperties(i);
