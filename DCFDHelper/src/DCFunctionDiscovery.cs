@@ -599,8 +599,8 @@ namespace DCFDHelper
         {
             unsafe
             {
-                Guid iid = new Guid("C100BECA-D33A-4A4B-BF23-BBEF4663D017");
-                Guid swcguid = new Guid("C100BE9C-D33A-4a4b-BF23-BBEF4663D017");
+                Guid sidWcnProvider = new Guid("C100BECA-D33A-4A4B-BF23-BBEF4663D017");
+                Guid iidWcnDevice = new Guid("C100BE9C-D33A-4a4b-BF23-BBEF4663D017");
 
                 object obj = null;
 
@@ -646,10 +646,10 @@ namespace DCFDHelper
                     else
                     {
                         IWCNDevice intf = null;
-                        i.RemoteQueryService(ref iid, ref swcguid, out obj);
+                        i.RemoteQueryService(ref sidWcnProvider, ref iidWcnDevice, out obj);
                         if (obj != null) intf = (IWCNDevice)obj;
 
-                        uint pValue = 0;
+                        uint assocState = 0;
                         uint configMethods = 0;
                         string name = "WPS Enrollee";
                         // The buffer holds 2048 bytes, which is 1024 UTF-16 characters, matching
@@ -657,7 +657,7 @@ namespace DCFDHelper
                         IntPtr p = Marshal.AllocCoTaskMem((2048));
                         try
                         {
-                            intf.GetIntegerAttribute(tagWCN_ATTRIBUTE_TYPE.WCN_TYPE_ASSOCIATION_STATE, out pValue);
+                            intf.GetIntegerAttribute(tagWCN_ATTRIBUTE_TYPE.WCN_TYPE_ASSOCIATION_STATE, out assocState);
                             intf.GetIntegerAttribute(tagWCN_ATTRIBUTE_TYPE.WCN_TYPE_CONFIG_METHODS, out configMethods);                            
                             intf.GetStringAttribute(tagWCN_ATTRIBUTE_TYPE.WCN_TYPE_DEVICE_NAME, 1024, p);
                             name = Marshal.PtrToStringUni(p);                            
@@ -668,15 +668,15 @@ namespace DCFDHelper
                             // 0xffff marks a failed attribute read and matches the initial
                             // association state in DCWPSDevice; such a device is not added as a
                             // WPS client.
-                            pValue = 0xffff;
+                            assocState = 0xffff;
                         }
                         finally
                         {
                             Marshal.FreeCoTaskMem(p);
                         }
-                        if (pValue != 0xffff)
+                        if (assocState != 0xffff)
                         {
-                            if (wpsDevice.AddWPSClient(intf, name, uuid, pValue))
+                            if (wpsDevice.AddWPSClient(intf, name, uuid, assocState))
                             {
                                 AsyncRaiseFDEvent(DCFDEventType.EVENT_WCN_WPSPROVISION, name);
                                 // Once an enrollee is found the session deadline is reset to 120
