@@ -986,7 +986,7 @@ namespace DCFDHelper
                 else
                 {
                     retVal = wpsDevice.WPSSessionAbort();
-                    if (retVal) wpsTimer.Change(-1, 0);     // a cancelled session does not also time out
+                    if (retVal) wpsTimer.Change(Timeout.Infinite, 0);     // a cancelled session does not also time out
                 }            
             traceSrc.TraceInformation("WPS sesscion canceled = {0}",retVal);
             return retVal;
@@ -1039,9 +1039,9 @@ namespace DCFDHelper
         {
             string wpsDvName = wpsDevice.deviceName;
             wpsDevice.WPSProvisionStop();
-            // Changing the due time to -1 disables the pending timeout so a finished session does
+            // Changing the due time to Timeout.Infinite disables the pending timeout so a finished session does
             // not also report a timeout.
-            wpsTimer.Change(-1,0);
+            wpsTimer.Change(Timeout.Infinite,0);
             string s = string.Format("wcn connect failed {0} error = {1:x4}", wpsDvName, error);
             traceSrc.TraceInformation(s);
             RaiseFDEvent(DCFDEventType.EVENT_WCN_WPSFAILED, s);
@@ -1052,7 +1052,7 @@ namespace DCFDHelper
             string wpsDvName = wpsDevice.deviceName;
             string s = "wcn connect succeed " + wpsDvName;
             wpsDevice.WPSProvisionStop();
-            wpsTimer.Change(-1, 0);
+            wpsTimer.Change(Timeout.Infinite, 0);
             traceSrc.TraceInformation(s);           
             RaiseFDEvent(DCFDEventType.EVENT_WCN_WPSSUCCEED, s);
         }
