@@ -654,7 +654,7 @@ namespace DCFDHelper
                         string name = "WPS Enrollee";
                         // The buffer holds 2048 bytes, which is 1024 UTF-16 characters, matching
                         // the length passed to GetStringAttribute.
-                        IntPtr p = Marshal.AllocCoTaskMem((2048));
+                        IntPtr p = Marshal.AllocCoTaskMem(2048);
                         try
                         {
                             intf.GetIntegerAttribute(tagWCN_ATTRIBUTE_TYPE.WCN_TYPE_ASSOCIATION_STATE, out assocState);
