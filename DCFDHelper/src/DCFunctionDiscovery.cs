@@ -948,12 +948,12 @@ namespace DCFDHelper
 
         /**************** WCN calls ******************************/
         #region WCN
-        public bool StartWPSSession(WPSPinType t, string pin, string hostXmlProfile)
+        public bool StartWPSSession(WPSPinType pinType, string pin, string hostXmlProfile)
         {
             bool retVal = false;                      // we didnt do anything, busy
             if (wpsDevice.state == WPSSessionState.WPS_NOTRUNNING)
             {
-                wpsDevice.ConfigWPSProvision(t, pin, hostXmlProfile);
+                wpsDevice.ConfigWPSProvision(pinType, pin, hostXmlProfile);
                 this.AsyncRaiseFDEvent(DCFDEventType.EVENT_WCN_START, null);
                 // The WCN query is started before the first provisioning attempt; at this point
                 // usually no client is known, so WPSProvision does nothing until OnUpdateWCN adds
@@ -1163,7 +1163,7 @@ namespace DCFDHelper
                  wpsState = WPSSessionState.WPS_NOTRUNNING;
              }
 
-             public bool AddWPSClient(DCWcnHelper.IWCNDevice d, string n, string u, uint s)
+             public bool AddWPSClient(DCWcnHelper.IWCNDevice device, string clientName, string clientUuid, uint clientAssocState)
              {
                  bool retVal = false;
 
@@ -1171,10 +1171,10 @@ namespace DCFDHelper
                  // only through these locked members.
                  lock (this)
                  {
-                     uuid = u;
-                     name = n;
-                     assocState = s;
-                     intf = d;
+                     uuid = clientUuid;
+                     name = clientName;
+                     assocState = clientAssocState;
+                     intf = device;
                      DCFunctionDiscovery.traceSrc.TraceInformation("New WPS client device found " + name);
                      retVal = true;
                  }
@@ -1355,12 +1355,12 @@ namespace DCFDHelper
 
                  return retVal;
              }
-             public void ConfigWPSProvision(WPSPinType t,string p, string hostXmlProfile)
+             public void ConfigWPSProvision(WPSPinType pinType,string pin, string hostXmlProfile)
              {
                  lock (this)
                  {
-                     this.pin = p;
-                     this.pinType = t;
+                     this.pin = pin;
+                     this.pinType = pinType;
                      this.xmlProfile = hostXmlProfile;
                      // Configuring a session moves it to search running, which is the state
                      // WPSProvision and the WCN restart in OnEvent both test for.
