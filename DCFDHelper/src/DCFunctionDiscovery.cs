@@ -384,10 +384,10 @@ namespace DCFDHelper
             return devices;
         }
 
-        private DCFDDevice QueryPNPDeviceProperties(IFunctionInstance i)
+        private DCFDDevice QueryPNPDeviceProperties(IFunctionInstance instance)
         {
             DCFD_WFDDevice d = null;
-            PropertyStore pStore = i.OpenPropertyStore(0);
+            PropertyStore pStore = instance.OpenPropertyStore(0);
             _tagpropertykey pKey = new _tagpropertykey();
             tag_inner_PROPVARIANT v = new tag_inner_PROPVARIANT();
             
@@ -554,11 +554,11 @@ namespace DCFDHelper
             RaiseFDEvent(DCFDEventType.EVENT_FD_ERROR, s);           
             
         }
-        public void OnEvent(uint e, ulong context, string provider)
+        public void OnEvent(uint eventId, ulong context, string provider)
         {
             // 0x3E8 is handled as the end of a query; the matching running counter is decremented
             // so the next DiscoverStart or WCNStart can run that query again.
-            if(e == 0x3E8)
+            if(eventId == 0x3E8)
             {
                 if (provider.Contains(".SSDP"))
                 {
@@ -593,9 +593,9 @@ namespace DCFDHelper
             }
 
             else
-            traceSrc.TraceInformation("FD provider {0} event {1} not processed", provider, e);
+            traceSrc.TraceInformation("FD provider {0} event {1} not processed", provider, eventId);
         }   
-    private void OnUpdateWCN(tagQueryUpdateAction a, ulong context,IFunctionInstance i)
+    private void OnUpdateWCN(tagQueryUpdateAction action, ulong context,IFunctionInstance instance)
         {
             unsafe
             {
@@ -607,7 +607,7 @@ namespace DCFDHelper
                 try
                 {
 
-                    PropertyStore pStore = i.OpenPropertyStore(0);
+                    PropertyStore pStore = instance.OpenPropertyStore(0);
 
                     _tagpropertykey pKey = new _tagpropertykey();
                     tag_inner_PROPVARIANT v = new tag_inner_PROPVARIANT();
@@ -619,25 +619,25 @@ namespace DCFDHelper
                     string deviceName = (string)RetrieveVariantValue(ref v);
                     if (deviceName != null)
                     {                        
-                        traceSrc.TraceInformation("WCN device update " + a + " device " + deviceName);
+                        traceSrc.TraceInformation("WCN device update " + action + " device " + deviceName);
                     }
 
                     AsyncRaiseFDEvent(DCFDEventType.EVENT_WCN_WPSDISCOVERY, deviceName);
 
 
-                    string uuid = i.GetID();
+                    string uuid = instance.GetID();
                     // Remove and change only act when the update is for the current WPS client;
                     // updates for other devices are ignored.
-                    if (a == tagQueryUpdateAction.QUA_REMOVE ||
-                        a == tagQueryUpdateAction.QUA_CHANGE)
+                    if (action == tagQueryUpdateAction.QUA_REMOVE ||
+                        action == tagQueryUpdateAction.QUA_CHANGE)
                     {
                         if (uuid == wpsDevice.ID)
                         {
-                            if (a == tagQueryUpdateAction.QUA_REMOVE)
+                            if (action == tagQueryUpdateAction.QUA_REMOVE)
                             {
                                 wpsDevice.RemoveWPSClient(uuid);
                             }
-                            else if (a == tagQueryUpdateAction.QUA_CHANGE)
+                            else if (action == tagQueryUpdateAction.QUA_CHANGE)
                             {
                                 traceSrc.TraceInformation("WPS device update state ... need to check state??");
                             }
@@ -646,7 +646,7 @@ namespace DCFDHelper
                     else
                     {
                         IWCNDevice intf = null;
-                        i.RemoteQueryService(ref sidWcnProvider, ref iidWcnDevice, out obj);
+                        instance.RemoteQueryService(ref sidWcnProvider, ref iidWcnDevice, out obj);
                         if (obj != null) intf = (IWCNDevice)obj;
 
                         uint assocState = 0;
@@ -700,20 +700,20 @@ namespace DCFDHelper
             }
         }
 
-        private void OnUpdatePnP(tagQueryUpdateAction a, ulong context, IFunctionInstance i)
+        private void OnUpdatePnP(tagQueryUpdateAction action, ulong context, IFunctionInstance instance)
         {
-            string uuid = i.GetProviderInstanceID();
+            string uuid = instance.GetProviderInstanceID();
             // Only Wi-Fi Direct PnP instances are reported; all other PnP updates return here.
             if (!uuid.Contains("SWD\\WIFIDIRECT")) return; 
-            if (a == tagQueryUpdateAction.QUA_ADD)
+            if (action == tagQueryUpdateAction.QUA_ADD)
             {
-                DCFDDevice d = QueryPNPDeviceProperties(i);
+                DCFDDevice d = QueryPNPDeviceProperties(instance);
                 if (d != null)
                 {
                     AsyncRaiseFDEvent(DCFDEventType.EVENT_PNP_WFD_DEVICE_ADDED, d);
                 }
             }
-            else if (a == tagQueryUpdateAction.QUA_REMOVE)
+            else if (action == tagQueryUpdateAction.QUA_REMOVE)
             {
                 //we can not query this instance any more, they already removed it, 
                 //the machine will crash if we try to query its prop values.
@@ -732,9 +732,9 @@ namespace DCFDHelper
                     AsyncRaiseFDEvent(DCFDEventType.EVENT_PNP_WFD_DEVICE_REMOVED, d);
                 }
             }
-            else if (a == tagQueryUpdateAction.QUA_CHANGE)
+            else if (action == tagQueryUpdateAction.QUA_CHANGE)
             {
-                DCFDDevice d = QueryPNPDeviceProperties(i);
+                DCFDDevice d = QueryPNPDeviceProperties(instance);
                 if (d != null)
                 {
                     AsyncRaiseFDEvent(DCFDEventType.EVENT_PNP_WFD_DEVICE_UPDATED, d);
@@ -742,19 +742,19 @@ namespace DCFDHelper
             }
 
         }
-        public void OnUpdate(tagQueryUpdateAction a, ulong context, IFunctionInstance i)
+        public void OnUpdate(tagQueryUpdateAction action, ulong context, IFunctionInstance instance)
         {
             // The ID decides the handler: WCN and PnP updates go to their own methods, and for the
             // other providers only additions are handled.
-            if (i.GetID().Contains(".WCN"))
+            if (instance.GetID().Contains(".WCN"))
             {
-                OnUpdateWCN(a, context, i);
+                OnUpdateWCN(action, context, instance);
             }
-            else if (i.GetID().Contains(".PnP"))
+            else if (instance.GetID().Contains(".PnP"))
             {
-                OnUpdatePnP(a, context, i);
+                OnUpdatePnP(action, context, instance);
             }
-            else if (a == tagQueryUpdateAction.QUA_ADD)
+            else if (action == tagQueryUpdateAction.QUA_ADD)
             {
                 DCFDDevice d = new DCFDDevice();
                 // get #s first to have good debugging trace 
@@ -764,9 +764,9 @@ namespace DCFDHelper
                     {
                         string desp = "FD Device Added ";
 
-                        string id = i.GetID();
+                        string id = instance.GetID();
                         desp += id + "\n";
-                        PropertyStore pStore = i.OpenPropertyStore(0);
+                        PropertyStore pStore = instance.OpenPropertyStore(0);
                         _tagpropertykey pKey = new _tagpropertykey();
                         tag_inner_PROPVARIANT v = new tag_inner_PROPVARIANT();
                         pKey.fmtid = new Guid(0x656A3BB3, 0xECC0, 0x43FD, 0x84, 0x77, 0x4A, 0xE0, 0x40, 0x4A, 0x96, 0xCD);
