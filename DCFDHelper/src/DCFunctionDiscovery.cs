@@ -702,9 +702,9 @@ namespace DCFDHelper
 
         private void OnUpdatePnP(tagQueryUpdateAction action, ulong context, IFunctionInstance instance)
         {
-            string uuid = instance.GetProviderInstanceID();
+            string instanceId = instance.GetProviderInstanceID();
             // Only Wi-Fi Direct PnP instances are reported; all other PnP updates return here.
-            if (!uuid.Contains("SWD\\WIFIDIRECT")) return; 
+            if (!instanceId.Contains("SWD\\WIFIDIRECT")) return; 
             if (action == tagQueryUpdateAction.QUA_ADD)
             {
                 DCFDDevice d = QueryPNPDeviceProperties(instance);
@@ -721,7 +721,7 @@ namespace DCFDHelper
                 //there is no other way to find out which device just went away
                 //also trust the instance ID is always 
                 //SWD\WIFIDIRECT\mac and the mac format is AA:BB:CC:DD:EE:FF
-                string[] s_mac = uuid.Split('\\');
+                string[] s_mac = instanceId.Split('\\');
                 if (s_mac.Length >= 3)
                 {
                     // The same ID parsing as QueryPNPDeviceProperties; the removed event carries
