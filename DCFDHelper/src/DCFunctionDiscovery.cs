@@ -427,10 +427,10 @@ namespace DCFDHelper
                     pKey.fmtid = new Guid(0x78c34fc8, 0x104A, 0x4ACA, 0x9E, 0xA4, 0x52, 0x4D, 0x52, 0x99, 0x6E, 0x57);
                     pKey.pid = 0x5A;   //catergory                 
                     pStore.GetValue(ref pKey, out v);
-                    string cat = (string)RetrieveVariantValue(ref v);
-                    if (cat != null)
+                    string value = (string)RetrieveVariantValue(ref v);
+                    if (value != null)
                     {
-                        d.catergory = cat;
+                        d.catergory = value;
                     }
                     else
                     {
@@ -440,18 +440,18 @@ namespace DCFDHelper
                     pKey.fmtid = new Guid(0x656A3BB3, 0xECC0, 0x43FD, 0x84, 0x77, 0x4A, 0xE0, 0x40, 0x4A, 0x96, 0xCD);
                     pKey.pid = 0x2000;                    
                     pStore.GetValue(ref pKey, out v);
-                    cat = (string)RetrieveVariantValue(ref v);
-                    if (cat != null)
+                    value = (string)RetrieveVariantValue(ref v);
+                    if (value != null)
                     {
-                        d.manufacturer = cat;
+                        d.manufacturer = value;
                     }
                     pKey.fmtid = new Guid(0x656A3BB3, 0xECC0, 0x43FD, 0x84, 0x77, 0x4A, 0xE0, 0x40, 0x4A, 0x96, 0xCD);
                     pKey.pid = 0x2002;                                           //model name
                     pStore.GetValue(ref pKey, out v);
-                    cat = (string)RetrieveVariantValue(ref v);
-                    if (cat != null)
+                    value = (string)RetrieveVariantValue(ref v);
+                    if (value != null)
                     {
-                        d.deviceModel = cat;
+                        d.deviceModel = value;
                     }
                     pKey.fmtid = new Guid(0x1506935D, 0xE3E7, 0x450F, 0x86, 0x37, 0x82, 0x23, 0x3E, 0xBE, 0x5F, 0x6E);
                     pKey.pid = 0x5;                    
@@ -772,10 +772,10 @@ namespace DCFDHelper
                         pKey.fmtid = new Guid(0x656A3BB3, 0xECC0, 0x43FD, 0x84, 0x77, 0x4A, 0xE0, 0x40, 0x4A, 0x96, 0xCD);
                         pKey.pid = 0x3004;   //catergory                 
                         pStore.GetValue(ref pKey, out v);
-                        string cat = (string)RetrieveVariantValue(ref v);
-                        if (cat != null)
+                        string value = (string)RetrieveVariantValue(ref v);
+                        if (value != null)
                         {
-                            d.catergory = cat;
+                            d.catergory = value;
                         }
                         else
                         {
@@ -785,10 +785,10 @@ namespace DCFDHelper
                         {
                             pKey.pid = 0x3000;                       // Friendly name
                             pStore.GetValue(ref pKey, out v);
-                            cat = (string)RetrieveVariantValue(ref v);
-                            if (cat != null)
+                            value = (string)RetrieveVariantValue(ref v);
+                            if (value != null)
                             {
-                                d.friendlyName = cat;
+                                d.friendlyName = value;
                                 desp += d.friendlyName + " At: ";
                             }
                             pKey.pid = 0x3009;                    // device ip address
@@ -809,31 +809,31 @@ namespace DCFDHelper
                             }
                             pKey.pid = 0x2000;                    // manufacturer
                             pStore.GetValue(ref pKey, out v);
-                            cat = (string)RetrieveVariantValue(ref v);
-                            if (cat != null)
+                            value = (string)RetrieveVariantValue(ref v);
+                            if (value != null)
                             {
-                                d.manufacturer = cat;
+                                d.manufacturer = value;
                             }
                             pKey.pid = 0x2002;                      //model name
                             pStore.GetValue(ref pKey, out v);
-                            cat = (string)RetrieveVariantValue(ref v);
-                            if (cat != null)
+                            value = (string)RetrieveVariantValue(ref v);
+                            if (value != null)
                             {
-                                d.deviceModel = cat;
+                                d.deviceModel = value;
                             }
                             pKey.pid = 0x2006;
                             pStore.GetValue(ref pKey, out v);
-                            cat = (string)RetrieveVariantValue(ref v);
-                            if (cat != null)
+                            value = (string)RetrieveVariantValue(ref v);
+                            if (value != null)
                             {
-                                d.deviceUri = cat;
+                                d.deviceUri = value;
                             }
                             pKey.pid = 0x1000;                      //UDN
                             pStore.GetValue(ref pKey, out v);
-                            cat = (string)RetrieveVariantValue(ref v);
-                            if (cat != null)
+                            value = (string)RetrieveVariantValue(ref v);
+                            if (value != null)
                             {
-                                d.uuid = cat;
+                                d.uuid = value;
                             }                    
                         }
                         else if(id.Contains(".Netbios"))
