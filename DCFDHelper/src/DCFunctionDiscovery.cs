@@ -106,13 +106,11 @@ namespace DCFDHelper
                     {
                         if (d.mac != null && d.mac.Equals(mac))
                         {
-                            DCFDDevice e = d;
-                           l.Add(e);                     
+                           l.Add(d);                     
                         }
                         else if (d.ipAddress != null && d.ipAddress == ip.ToString())
                         {
-                            DCFDDevice f = d;
-                            l.Add(f);
+                            l.Add(d);
                         }
                     }
             }
@@ -386,10 +384,10 @@ namespace DCFDHelper
             return devices;
         }
 
-        private DCFDDevice QueryPNPDeviceProperties(IFunctionInstance i)
+        private DCFDDevice QueryPNPDeviceProperties(IFunctionInstance instance)
         {
             DCFD_WFDDevice d = null;
-            PropertyStore pStore = i.OpenPropertyStore(0);
+            PropertyStore pStore = instance.OpenPropertyStore(0);
             _tagpropertykey pKey = new _tagpropertykey();
             tag_inner_PROPVARIANT v = new tag_inner_PROPVARIANT();
             
@@ -429,10 +427,10 @@ namespace DCFDHelper
                     pKey.fmtid = new Guid(0x78c34fc8, 0x104A, 0x4ACA, 0x9E, 0xA4, 0x52, 0x4D, 0x52, 0x99, 0x6E, 0x57);
                     pKey.pid = 0x5A;   //catergory                 
                     pStore.GetValue(ref pKey, out v);
-                    string cat = (string)RetrieveVariantValue(ref v);
-                    if (cat != null)
+                    string value = (string)RetrieveVariantValue(ref v);
+                    if (value != null)
                     {
-                        d.catergory = cat;
+                        d.catergory = value;
                     }
                     else
                     {
@@ -442,18 +440,18 @@ namespace DCFDHelper
                     pKey.fmtid = new Guid(0x656A3BB3, 0xECC0, 0x43FD, 0x84, 0x77, 0x4A, 0xE0, 0x40, 0x4A, 0x96, 0xCD);
                     pKey.pid = 0x2000;                    
                     pStore.GetValue(ref pKey, out v);
-                    cat = (string)RetrieveVariantValue(ref v);
-                    if (cat != null)
+                    value = (string)RetrieveVariantValue(ref v);
+                    if (value != null)
                     {
-                        d.manufacturer = cat;
+                        d.manufacturer = value;
                     }
                     pKey.fmtid = new Guid(0x656A3BB3, 0xECC0, 0x43FD, 0x84, 0x77, 0x4A, 0xE0, 0x40, 0x4A, 0x96, 0xCD);
                     pKey.pid = 0x2002;                                           //model name
                     pStore.GetValue(ref pKey, out v);
-                    cat = (string)RetrieveVariantValue(ref v);
-                    if (cat != null)
+                    value = (string)RetrieveVariantValue(ref v);
+                    if (value != null)
                     {
-                        d.deviceModel = cat;
+                        d.deviceModel = value;
                     }
                     pKey.fmtid = new Guid(0x1506935D, 0xE3E7, 0x450F, 0x86, 0x37, 0x82, 0x23, 0x3E, 0xBE, 0x5F, 0x6E);
                     pKey.pid = 0x5;                    
@@ -556,11 +554,11 @@ namespace DCFDHelper
             RaiseFDEvent(DCFDEventType.EVENT_FD_ERROR, s);           
             
         }
-        public void OnEvent(uint e, ulong context, string provider)
+        public void OnEvent(uint eventId, ulong context, string provider)
         {
             // 0x3E8 is handled as the end of a query; the matching running counter is decremented
             // so the next DiscoverStart or WCNStart can run that query again.
-            if(e == 0x3E8)
+            if(eventId == 0x3E8)
             {
                 if (provider.Contains(".SSDP"))
                 {
@@ -595,21 +593,21 @@ namespace DCFDHelper
             }
 
             else
-            traceSrc.TraceInformation("FD provider {0} event {1} not processed", provider, e);
+            traceSrc.TraceInformation("FD provider {0} event {1} not processed", provider, eventId);
         }   
-    private void OnUpdateWCN(tagQueryUpdateAction a, ulong context,IFunctionInstance i)
+    private void OnUpdateWCN(tagQueryUpdateAction action, ulong context,IFunctionInstance instance)
         {
             unsafe
             {
-                Guid iid = new Guid("C100BECA-D33A-4A4B-BF23-BBEF4663D017");
-                Guid swcguid = new Guid("C100BE9C-D33A-4a4b-BF23-BBEF4663D017");
+                Guid sidWcnProvider = new Guid("C100BECA-D33A-4A4B-BF23-BBEF4663D017");
+                Guid iidWcnDevice = new Guid("C100BE9C-D33A-4a4b-BF23-BBEF4663D017");
 
                 object obj = null;
 
                 try
                 {
 
-                    PropertyStore pStore = i.OpenPropertyStore(0);
+                    PropertyStore pStore = instance.OpenPropertyStore(0);
 
                     _tagpropertykey pKey = new _tagpropertykey();
                     tag_inner_PROPVARIANT v = new tag_inner_PROPVARIANT();
@@ -621,25 +619,25 @@ namespace DCFDHelper
                     string deviceName = (string)RetrieveVariantValue(ref v);
                     if (deviceName != null)
                     {                        
-                        traceSrc.TraceInformation("WCN device update " + a + " device " + deviceName);
+                        traceSrc.TraceInformation("WCN device update " + action + " device " + deviceName);
                     }
 
                     AsyncRaiseFDEvent(DCFDEventType.EVENT_WCN_WPSDISCOVERY, deviceName);
 
 
-                    string uuid = i.GetID();
+                    string uuid = instance.GetID();
                     // Remove and change only act when the update is for the current WPS client;
                     // updates for other devices are ignored.
-                    if (a == tagQueryUpdateAction.QUA_REMOVE ||
-                        a == tagQueryUpdateAction.QUA_CHANGE)
+                    if (action == tagQueryUpdateAction.QUA_REMOVE ||
+                        action == tagQueryUpdateAction.QUA_CHANGE)
                     {
                         if (uuid == wpsDevice.ID)
                         {
-                            if (a == tagQueryUpdateAction.QUA_REMOVE)
+                            if (action == tagQueryUpdateAction.QUA_REMOVE)
                             {
                                 wpsDevice.RemoveWPSClient(uuid);
                             }
-                            else if (a == tagQueryUpdateAction.QUA_CHANGE)
+                            else if (action == tagQueryUpdateAction.QUA_CHANGE)
                             {
                                 traceSrc.TraceInformation("WPS device update state ... need to check state??");
                             }
@@ -648,18 +646,18 @@ namespace DCFDHelper
                     else
                     {
                         IWCNDevice intf = null;
-                        i.RemoteQueryService(ref iid, ref swcguid, out obj);
+                        instance.RemoteQueryService(ref sidWcnProvider, ref iidWcnDevice, out obj);
                         if (obj != null) intf = (IWCNDevice)obj;
 
-                        uint pValue = 0;
+                        uint assocState = 0;
                         uint configMethods = 0;
                         string name = "WPS Enrollee";
                         // The buffer holds 2048 bytes, which is 1024 UTF-16 characters, matching
                         // the length passed to GetStringAttribute.
-                        IntPtr p = Marshal.AllocCoTaskMem((2048));
+                        IntPtr p = Marshal.AllocCoTaskMem(2048);
                         try
                         {
-                            intf.GetIntegerAttribute(tagWCN_ATTRIBUTE_TYPE.WCN_TYPE_ASSOCIATION_STATE, out pValue);
+                            intf.GetIntegerAttribute(tagWCN_ATTRIBUTE_TYPE.WCN_TYPE_ASSOCIATION_STATE, out assocState);
                             intf.GetIntegerAttribute(tagWCN_ATTRIBUTE_TYPE.WCN_TYPE_CONFIG_METHODS, out configMethods);                            
                             intf.GetStringAttribute(tagWCN_ATTRIBUTE_TYPE.WCN_TYPE_DEVICE_NAME, 1024, p);
                             name = Marshal.PtrToStringUni(p);                            
@@ -670,15 +668,15 @@ namespace DCFDHelper
                             // 0xffff marks a failed attribute read and matches the initial
                             // association state in DCWPSDevice; such a device is not added as a
                             // WPS client.
-                            pValue = 0xffff;
+                            assocState = 0xffff;
                         }
                         finally
                         {
                             Marshal.FreeCoTaskMem(p);
                         }
-                        if (pValue != 0xffff)
+                        if (assocState != 0xffff)
                         {
-                            if (wpsDevice.AddWPSClient(intf, name, uuid, pValue))
+                            if (wpsDevice.AddWPSClient(intf, name, uuid, assocState))
                             {
                                 AsyncRaiseFDEvent(DCFDEventType.EVENT_WCN_WPSPROVISION, name);
                                 // Once an enrollee is found the session deadline is reset to 120
@@ -702,21 +700,20 @@ namespace DCFDHelper
             }
         }
 
-        private void OnUpdatePnP(tagQueryUpdateAction a, ulong context, IFunctionInstance i)
+        private void OnUpdatePnP(tagQueryUpdateAction action, ulong context, IFunctionInstance instance)
         {
-            string uuid = i.GetProviderInstanceID();
-            bool IsWFDDevice = true;
+            string instanceId = instance.GetProviderInstanceID();
             // Only Wi-Fi Direct PnP instances are reported; all other PnP updates return here.
-            if (IsWFDDevice && !uuid.Contains("SWD\\WIFIDIRECT")) return; 
-            if (a == tagQueryUpdateAction.QUA_ADD)
+            if (!instanceId.Contains("SWD\\WIFIDIRECT")) return; 
+            if (action == tagQueryUpdateAction.QUA_ADD)
             {
-                DCFDDevice d = QueryPNPDeviceProperties(i);
+                DCFDDevice d = QueryPNPDeviceProperties(instance);
                 if (d != null)
                 {
                     AsyncRaiseFDEvent(DCFDEventType.EVENT_PNP_WFD_DEVICE_ADDED, d);
                 }
             }
-            else if (a == tagQueryUpdateAction.QUA_REMOVE)
+            else if (action == tagQueryUpdateAction.QUA_REMOVE)
             {
                 //we can not query this instance any more, they already removed it, 
                 //the machine will crash if we try to query its prop values.
@@ -724,7 +721,7 @@ namespace DCFDHelper
                 //there is no other way to find out which device just went away
                 //also trust the instance ID is always 
                 //SWD\WIFIDIRECT\mac and the mac format is AA:BB:CC:DD:EE:FF
-                string[] s_mac = uuid.Split('\\');
+                string[] s_mac = instanceId.Split('\\');
                 if (s_mac.Length >= 3)
                 {
                     // The same ID parsing as QueryPNPDeviceProperties; the removed event carries
@@ -735,9 +732,9 @@ namespace DCFDHelper
                     AsyncRaiseFDEvent(DCFDEventType.EVENT_PNP_WFD_DEVICE_REMOVED, d);
                 }
             }
-            else if (a == tagQueryUpdateAction.QUA_CHANGE)
+            else if (action == tagQueryUpdateAction.QUA_CHANGE)
             {
-                DCFDDevice d = QueryPNPDeviceProperties(i);
+                DCFDDevice d = QueryPNPDeviceProperties(instance);
                 if (d != null)
                 {
                     AsyncRaiseFDEvent(DCFDEventType.EVENT_PNP_WFD_DEVICE_UPDATED, d);
@@ -745,19 +742,19 @@ namespace DCFDHelper
             }
 
         }
-        public void OnUpdate(tagQueryUpdateAction a, ulong context, IFunctionInstance i)
+        public void OnUpdate(tagQueryUpdateAction action, ulong context, IFunctionInstance instance)
         {
             // The ID decides the handler: WCN and PnP updates go to their own methods, and for the
             // other providers only additions are handled.
-            if (i.GetID().Contains(".WCN"))
+            if (instance.GetID().Contains(".WCN"))
             {
-                OnUpdateWCN(a, context, i);
+                OnUpdateWCN(action, context, instance);
             }
-            else if (i.GetID().Contains(".PnP"))
+            else if (instance.GetID().Contains(".PnP"))
             {
-                OnUpdatePnP(a, context, i);
+                OnUpdatePnP(action, context, instance);
             }
-            else if (a == tagQueryUpdateAction.QUA_ADD)
+            else if (action == tagQueryUpdateAction.QUA_ADD)
             {
                 DCFDDevice d = new DCFDDevice();
                 // get #s first to have good debugging trace 
@@ -767,18 +764,18 @@ namespace DCFDHelper
                     {
                         string desp = "FD Device Added ";
 
-                        string id = i.GetID();
+                        string id = instance.GetID();
                         desp += id + "\n";
-                        PropertyStore pStore = i.OpenPropertyStore(0);
+                        PropertyStore pStore = instance.OpenPropertyStore(0);
                         _tagpropertykey pKey = new _tagpropertykey();
                         tag_inner_PROPVARIANT v = new tag_inner_PROPVARIANT();
                         pKey.fmtid = new Guid(0x656A3BB3, 0xECC0, 0x43FD, 0x84, 0x77, 0x4A, 0xE0, 0x40, 0x4A, 0x96, 0xCD);
                         pKey.pid = 0x3004;   //catergory                 
                         pStore.GetValue(ref pKey, out v);
-                        string cat = (string)RetrieveVariantValue(ref v);
-                        if (cat != null)
+                        string value = (string)RetrieveVariantValue(ref v);
+                        if (value != null)
                         {
-                            d.catergory = cat;
+                            d.catergory = value;
                         }
                         else
                         {
@@ -788,10 +785,10 @@ namespace DCFDHelper
                         {
                             pKey.pid = 0x3000;                       // Friendly name
                             pStore.GetValue(ref pKey, out v);
-                            cat = (string)RetrieveVariantValue(ref v);
-                            if (cat != null)
+                            value = (string)RetrieveVariantValue(ref v);
+                            if (value != null)
                             {
-                                d.friendlyName = cat;
+                                d.friendlyName = value;
                                 desp += d.friendlyName + " At: ";
                             }
                             pKey.pid = 0x3009;                    // device ip address
@@ -812,31 +809,31 @@ namespace DCFDHelper
                             }
                             pKey.pid = 0x2000;                    // manufacturer
                             pStore.GetValue(ref pKey, out v);
-                            cat = (string)RetrieveVariantValue(ref v);
-                            if (cat != null)
+                            value = (string)RetrieveVariantValue(ref v);
+                            if (value != null)
                             {
-                                d.manufacturer = cat;
+                                d.manufacturer = value;
                             }
                             pKey.pid = 0x2002;                      //model name
                             pStore.GetValue(ref pKey, out v);
-                            cat = (string)RetrieveVariantValue(ref v);
-                            if (cat != null)
+                            value = (string)RetrieveVariantValue(ref v);
+                            if (value != null)
                             {
-                                d.deviceModel = cat;
+                                d.deviceModel = value;
                             }
                             pKey.pid = 0x2006;
                             pStore.GetValue(ref pKey, out v);
-                            cat = (string)RetrieveVariantValue(ref v);
-                            if (cat != null)
+                            value = (string)RetrieveVariantValue(ref v);
+                            if (value != null)
                             {
-                                d.deviceUri = cat;
+                                d.deviceUri = value;
                             }
                             pKey.pid = 0x1000;                      //UDN
                             pStore.GetValue(ref pKey, out v);
-                            cat = (string)RetrieveVariantValue(ref v);
-                            if (cat != null)
+                            value = (string)RetrieveVariantValue(ref v);
+                            if (value != null)
                             {
-                                d.uuid = cat;
+                                d.uuid = value;
                             }                    
                         }
                         else if(id.Contains(".Netbios"))
@@ -951,12 +948,12 @@ namespace DCFDHelper
 
         /**************** WCN calls ******************************/
         #region WCN
-        public bool StartWPSSession(WPSPinType t, string pin, string hostXmlProfile)
+        public bool StartWPSSession(WPSPinType pinType, string pin, string hostXmlProfile)
         {
             bool retVal = false;                      // we didnt do anything, busy
             if (wpsDevice.state == WPSSessionState.WPS_NOTRUNNING)
             {
-                wpsDevice.ConfigWPSProvision(t, pin, hostXmlProfile);
+                wpsDevice.ConfigWPSProvision(pinType, pin, hostXmlProfile);
                 this.AsyncRaiseFDEvent(DCFDEventType.EVENT_WCN_START, null);
                 // The WCN query is started before the first provisioning attempt; at this point
                 // usually no client is known, so WPSProvision does nothing until OnUpdateWCN adds
@@ -989,7 +986,7 @@ namespace DCFDHelper
                 else
                 {
                     retVal = wpsDevice.WPSSessionAbort();
-                    if (retVal) wpsTimer.Change(-1, 0);     // a cancelled session does not also time out
+                    if (retVal) wpsTimer.Change(Timeout.Infinite, 0);     // a cancelled session does not also time out
                 }            
             traceSrc.TraceInformation("WPS sesscion canceled = {0}",retVal);
             return retVal;
@@ -1042,9 +1039,9 @@ namespace DCFDHelper
         {
             string wpsDvName = wpsDevice.deviceName;
             wpsDevice.WPSProvisionStop();
-            // Changing the due time to -1 disables the pending timeout so a finished session does
+            // Changing the due time to Timeout.Infinite disables the pending timeout so a finished session does
             // not also report a timeout.
-            wpsTimer.Change(-1,0);
+            wpsTimer.Change(Timeout.Infinite,0);
             string s = string.Format("wcn connect failed {0} error = {1:x4}", wpsDvName, error);
             traceSrc.TraceInformation(s);
             RaiseFDEvent(DCFDEventType.EVENT_WCN_WPSFAILED, s);
@@ -1055,7 +1052,7 @@ namespace DCFDHelper
             string wpsDvName = wpsDevice.deviceName;
             string s = "wcn connect succeed " + wpsDvName;
             wpsDevice.WPSProvisionStop();
-            wpsTimer.Change(-1, 0);
+            wpsTimer.Change(Timeout.Infinite, 0);
             traceSrc.TraceInformation(s);           
             RaiseFDEvent(DCFDEventType.EVENT_WCN_WPSSUCCEED, s);
         }
@@ -1166,7 +1163,7 @@ namespace DCFDHelper
                  wpsState = WPSSessionState.WPS_NOTRUNNING;
              }
 
-             public bool AddWPSClient(DCWcnHelper.IWCNDevice d, string n, string u, uint s)
+             public bool AddWPSClient(DCWcnHelper.IWCNDevice device, string clientName, string clientUuid, uint clientAssocState)
              {
                  bool retVal = false;
 
@@ -1174,10 +1171,10 @@ namespace DCFDHelper
                  // only through these locked members.
                  lock (this)
                  {
-                     uuid = u;
-                     name = n;
-                     assocState = s;
-                     intf = d;
+                     uuid = clientUuid;
+                     name = clientName;
+                     assocState = clientAssocState;
+                     intf = device;
                      DCFunctionDiscovery.traceSrc.TraceInformation("New WPS client device found " + name);
                      retVal = true;
                  }
@@ -1358,12 +1355,12 @@ namespace DCFDHelper
 
                  return retVal;
              }
-             public void ConfigWPSProvision(WPSPinType t,string p, string hostXmlProfile)
+             public void ConfigWPSProvision(WPSPinType pinType,string pin, string hostXmlProfile)
              {
                  lock (this)
                  {
-                     this.pin = p;
-                     this.pinType = t;
+                     this.pin = pin;
+                     this.pinType = pinType;
                      this.xmlProfile = hostXmlProfile;
                      // Configuring a session moves it to search running, which is the state
                      // WPSProvision and the WCN restart in OnEvent both test for.
