@@ -27,10 +27,10 @@ namespace Pritebex.DCWlan
        string sResp = null;
        try 
        {
-         char[] teng = null;
-         char[] ceng = null;
+         char[] upnpChars = null;
+         char[] dnsChars = null;
          string hexa = null;
-         string b = null;
+         string queryName = null;
          // PhysicalAddress.Parse accepts only hyphen-separated hex here, so colons are converted
          // and the text is upper-cased first.
          peerAddr = System.Net.NetworkInformation.PhysicalAddress.Parse(desc_list[0].ToUpper().Replace(':','-'));
@@ -47,32 +47,32 @@ namespace Pritebex.DCWlan
               NativeWifi.traceSrc.TraceInformation( "Invalid service resp from {0}" , peerAddr);
               return;
            }
-           byte temp1 = byte.Parse( desc_list[2].Substring(4,2), System.Globalization.NumberStyles.HexNumber);
-           byte temp2 = byte.Parse(desc_list[2].Substring(6,2), System.Globalization.NumberStyles.HexNumber);
-           byte serTransId = byte.Parse(desc_list[2].Substring(8,2), System.Globalization.NumberStyles.HexNumber);
+           byte protocolType = byte.Parse( desc_list[2].Substring(4,2), System.Globalization.NumberStyles.HexNumber);
+           byte transactionId = byte.Parse(desc_list[2].Substring(6,2), System.Globalization.NumberStyles.HexNumber);
+           byte statusCode = byte.Parse(desc_list[2].Substring(8,2), System.Globalization.NumberStyles.HexNumber);
            byte version=0;
            // The byte at hex offset 4 selects the layout. A value of 2 reads a UPnP entry, 1 reads
            // DNS-SD, and any other value leaves the description empty.
-           if (temp1 == 2 /* Upnp Service Entry */)
+           if (protocolType == 2 /* Upnp Service Entry */)
            {
               respLen = (UInt16)(respLen-4);
               version = byte.Parse(desc_list[2].Substring(10,2), System.Globalization.NumberStyles.HexNumber);
               serviceType = DCP2PVInterface.P2PServiceType.Service_Upnp;
-              teng = new char[respLen];
+              upnpChars = new char[respLen];
               for (int i = 0 ; i < respLen; )
               {
                  // Text starts after 6 header bytes (12 hex characters), and each byte becomes one
                  // char.
-                 teng[i] = (char) byte.Parse( desc_list[2].Substring((i+6) * 2 ,2), System.Globalization.NumberStyles.HexNumber);
+                 upnpChars[i] = (char) byte.Parse( desc_list[2].Substring((i+6) * 2 ,2), System.Globalization.NumberStyles.HexNumber);
                  i = i + 1;
               }
-              serviceDesc = new string(teng);
+              serviceDesc = new string(upnpChars);
            }
-           else if (temp1 == 1)
+           else if (protocolType == 1)
            {
-              int idx=10, tmp, data_tot, temp, tmp_idx, hex0, hex1, hex2; 
+              int idx=10, labelLength, data_tot, charCount, tmp_idx, hex0, hex1, hex2; 
               serviceType = DCP2PVInterface.P2PServiceType.Service_DnsSD;
-              ceng = new char[respLen];
+              dnsChars = new char[respLen];
               // The length excludes its own 2 bytes, so the payload spans (respLen+2)*2 hex
               // characters. For example, respLen 10 gives 24.
               int resplen_inHex = (int)((respLen+2) << 1);
@@ -81,24 +81,24 @@ namespace Pritebex.DCWlan
                  goto EXIT_LABEL;
               }
               hexa = desc_list[2].Substring(10, 2);
-              tmp = int.Parse(hexa, System.Globalization.NumberStyles.HexNumber);
-              temp = 0;
+              labelLength = int.Parse(hexa, System.Globalization.NumberStyles.HexNumber);
+              charCount = 0;
               idx = 12; //assign idx to 12
               
               // The first label's length byte sits at hex offset 10, and its bytes must fit inside
               // the payload.
-              if ((tmp + 6) * 2 > resplen_inHex)
+              if ((labelLength + 6) * 2 > resplen_inHex)
               {
                  goto EXIT_LABEL;
               }
-              for (tmp_idx = 0;tmp_idx < tmp; tmp_idx++)
+              for (tmp_idx = 0;tmp_idx < labelLength; tmp_idx++)
               {
                 hexa = desc_list[2].Substring(idx,2);
-                ceng[temp] = (char)byte.Parse(hexa, System.Globalization.NumberStyles.HexNumber);
-                temp = temp + 1;
+                dnsChars[charCount] = (char)byte.Parse(hexa, System.Globalization.NumberStyles.HexNumber);
+                charCount = charCount + 1;
                 idx = idx + 2;
               }
-              b = new string(ceng,0,temp);
+              queryName = new string(dnsChars,0,charCount);
               data_tot = (int) ((respLen+2) << 1);     // Bytes -> Nibbles
               int idx2 = idx+4;
               if (idx2 > data_tot)
@@ -110,7 +110,7 @@ namespace Pritebex.DCWlan
               // The name is extended with "._tcp.local." only when these four hex digits are C00C.
               if (hexa == "C00C")
               {
-                b = b + "._tcp.local.";
+                queryName = queryName + "._tcp.local.";
                 idx = idx2;
               }
               if ((idx + 4) > data_tot)   // Skip over secondary pointers
@@ -132,9 +132,9 @@ namespace Pritebex.DCWlan
               hex2 = byte.Parse(hexa, System.Globalization.NumberStyles.HexNumber);
               idx = idx3;
 
-              // This restarts filling from the start of ceng, so the final description holds only
+              // This restarts filling from the start of dnsChars, so the final description holds only
               // the length-prefixed strings read in the loop.
-              temp = 0;
+              charCount = 0;
               do
               {
                  data_tot = (int) ((respLen+2) << 1);     // Bytes -> Nibbles
@@ -143,21 +143,21 @@ namespace Pritebex.DCWlan
 
                  hexa = desc_list[2].Substring(idx, 2);
                  idx = idx + 2;
-                 tmp = int.Parse(hexa, System.Globalization.NumberStyles.HexNumber);
+                 labelLength = int.Parse(hexa, System.Globalization.NumberStyles.HexNumber);
                  // A string whose stated length runs past the payload end is not copied.
-                 if (tmp*2 + idx > data_tot)
+                 if (labelLength*2 + idx > data_tot)
                  {
                     continue;
                  }
-                 for (int i =0 ; i<tmp; i++)
+                 for (int i =0 ; i<labelLength; i++)
                  {
                     hexa = desc_list[2].Substring(idx, 2);
-                    ceng[temp] = (char)byte.Parse(hexa, System.Globalization.NumberStyles.HexNumber);
-                    temp = temp + 1;
+                    dnsChars[charCount] = (char)byte.Parse(hexa, System.Globalization.NumberStyles.HexNumber);
+                    charCount = charCount + 1;
                     idx = idx + 2;
                  }
               }while(true);
-              serviceDesc = new string(ceng,0,temp);
+              serviceDesc = new string(dnsChars,0,charCount);
            }
            NativeWifi.traceSrc.TraceInformation( "New service resp obj: {0}, {1}" , peerAddr, serviceDesc); 
          }
