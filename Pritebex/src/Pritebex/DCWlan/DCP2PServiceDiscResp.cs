@@ -12,7 +12,6 @@ namespace Pritebex.DCWlan
 
    internal DCP2PServiceDiscResp(string desc)
    {
-     System.Exception exception=null;
      NativeWifi.traceSrc.TraceInformation( "DCP2PServiceDiscResp::DCP2PServiceDiscResp:  {0} " , desc );
      // Defaults stay in place when the reply is rejected, so callers see PhysicalAddress.None and
      // an empty description.
@@ -75,7 +74,7 @@ namespace Pritebex.DCWlan
               dnsChars = new char[respLen];
               // The length excludes its own 2 bytes, so the payload spans (respLen+2)*2 hex
               // characters. For example, respLen 10 gives 24.
-              int resplen_inHex = (int)((respLen+2) << 1);
+              int resplen_inHex = ((respLen+2) << 1);
               if (10+2 >resplen_inHex)
               {
                  goto EXIT_LABEL;
@@ -99,7 +98,7 @@ namespace Pritebex.DCWlan
                 idx = idx + 2;
               }
               queryName = new string(dnsChars,0,charCount);
-              data_tot = (int) ((respLen+2) << 1);     // Bytes -> Nibbles
+              data_tot = ((respLen+2) << 1);     // Bytes -> Nibbles
               int idx2 = idx+4;
               if (idx2 > data_tot)
               {
@@ -137,7 +136,7 @@ namespace Pritebex.DCWlan
               charCount = 0;
               do
               {
-                 data_tot = (int) ((respLen+2) << 1);     // Bytes -> Nibbles
+                 data_tot = ((respLen+2) << 1);     // Bytes -> Nibbles
                  if (idx >= data_tot)     // Skip RR record, flags and TTL
                     break;
 
@@ -164,10 +163,9 @@ namespace Pritebex.DCWlan
        }
        catch (System.Exception e)
        {
-         exception = e;
          // Malformed hex or short substrings throw here. The error is logged, and any fields
          // already set keep their values.
-         NativeWifi.traceSrc.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, exception.Message);
+         NativeWifi.traceSrc.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, e.Message);
        } 
      }
      EXIT_LABEL: return;
