@@ -172,9 +172,7 @@ namespace Pritebex.DCWiFiDisplay
         // Int.
         public DDStatus SetSessionConfig(DCDisplayConfig config)
         {
-            bool bValue = true;
             DDStatus ddStatus = DDStatus.DD_Success;
-            Exception ex = null;
             NetworkInterface[] nics = null;
             IPAddress localIP = null;
             NativeWifi.traceSrc.TraceEvent(TraceEventType.Information, 0, "DDSourceVInterface::SetSessionConfig");
@@ -237,7 +235,7 @@ namespace Pritebex.DCWiFiDisplay
                     {
                         _displayServer.VideoEncoderType = (tag_dds_video_encoder_type)config.VideoEncoderType;
                     }
-                    if (config.VideoEncoderHwAccelEnable == bValue)
+                    if (config.VideoEncoderHwAccelEnable)
                         _displayServer.VideoEncoderHwAccelEnable = 1;
                     else
                         _displayServer.VideoEncoderHwAccelEnable = 0;
@@ -262,9 +260,8 @@ namespace Pritebex.DCWiFiDisplay
                 {
                     // An exception part-way leaves the settings before it applied and the rest
                     // unchanged.
-                    ex = exp;
                     ddStatus = DDStatus.DD_Error;
-                    NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, ex.Message);
+                    NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, exp.Message);
                 }
 
                 return ddStatus;
@@ -276,7 +273,6 @@ namespace Pritebex.DCWiFiDisplay
         public DDStatus StartSessionWithCoupledSink(DCDisplayDevice dev, DCDisplayDevice sec)
         {
             DDStatus ddStatus = DDStatus.DD_Success;
-            Exception ex = null;
 
             try
             {
@@ -296,9 +292,8 @@ namespace Pritebex.DCWiFiDisplay
             }
             catch (Exception exp)
             {
-                ex = exp;
                 ddStatus = DDStatus.DD_Error;
-                NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, ex.Message);
+                NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, exp.Message);
             }
             
             return ddStatus;
@@ -321,7 +316,6 @@ namespace Pritebex.DCWiFiDisplay
                     return DDStatus.DD_ConnectWithOtherDevice;
                 }
                 DDStatus status = DDStatus.DD_Success;
-                Exception ex = null;
                 DDState historyState = _state;
 
                 try
@@ -339,10 +333,9 @@ namespace Pritebex.DCWiFiDisplay
                 }
                 catch (Exception exp)
                 {
-                    ex = exp;
                     status = DDStatus.DD_Error;
                     _state = historyState;
-                    NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, ex.Message);
+                    NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, exp.Message);
                     _currentDevice = null;
                 }
 
@@ -356,7 +349,6 @@ namespace Pritebex.DCWiFiDisplay
         public DDStatus StopSession(DCDisplayDevice dev)
         {
             DDStatus ddStatus = DDStatus.DD_Success;
-            Exception ex = null;
             NativeWifi.traceSrc.TraceEvent(TraceEventType.Information, 0, "Stop session called from API");
             DDState historyState = _state;
             if (_serverState == DDServerState.DD_ServerState_ServerInited && _displayServer != null)
@@ -383,10 +375,9 @@ namespace Pritebex.DCWiFiDisplay
                 }
                 catch (Exception exp)
                 {
-                    ex = exp;
                     _state = historyState;
                     ddStatus = DDStatus.DD_Error;
-                    NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, ex.Message);
+                    NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, exp.Message);
                 }
 
                 NotifyStateChanged();
@@ -399,7 +390,6 @@ namespace Pritebex.DCWiFiDisplay
         public DDStatus StartStream(DCDisplayDevice dev)
         {
             DDStatus ddStatus = DDStatus.DD_Success;
-            Exception ex = null;
             DDState historyState = _state;
             NativeWifi.traceSrc.TraceEvent(TraceEventType.Information, 0, "Start stream called from API");
             if (_serverState == DDServerState.DD_ServerState_ServerInited && _displayServer != null)
@@ -419,10 +409,9 @@ namespace Pritebex.DCWiFiDisplay
                 }
                 catch (Exception exp)
                 {
-                    ex = exp;
                     ddStatus = DDStatus.DD_Error;
                     _state = historyState;
-                    NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, ex.Message);
+                    NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, exp.Message);
                 }
 
                 NotifyStateChanged();
@@ -437,7 +426,6 @@ namespace Pritebex.DCWiFiDisplay
         public DDStatus StopStream(DCDisplayDevice dev)
         {
             DDStatus ddStatus = DDStatus.DD_Success;
-            Exception ex = null;
             DDState historyState = _state;
             NativeWifi.traceSrc.TraceEvent(TraceEventType.Information, 0, "Stop stream called from API");
             if (_serverState == DDServerState.DD_ServerState_ServerInited && _displayServer != null)
@@ -455,9 +443,8 @@ namespace Pritebex.DCWiFiDisplay
                 }
                 catch (Exception exp)
                 {
-                    ex = exp;
                     ddStatus = DDStatus.DD_Error;
-                    NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, ex.Message);
+                    NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, exp.Message);
                     _state = historyState;
                 }
 
@@ -471,7 +458,6 @@ namespace Pritebex.DCWiFiDisplay
         public DDStatus SetCapRect(DCDisplayCapRect rect, DCDisplayDevice dev)
         {
             DDStatus ddStatus = DDStatus.DD_Success;
-            Exception ex = null;
             NativeWifi.traceSrc.TraceEvent(TraceEventType.Information, 0, "SetCapRect called from API");
             if (_serverState == DDServerState.DD_ServerState_ServerInited && _displayServer != null)
             {
@@ -492,9 +478,8 @@ namespace Pritebex.DCWiFiDisplay
                 }
                 catch (Exception exp)
                 {
-                    ex = exp;
                     ddStatus = DDStatus.DD_Error;
-                    NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, ex.Message);
+                    NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, exp.Message);
                 }
 
                 return ddStatus;
@@ -671,8 +656,6 @@ namespace Pritebex.DCWiFiDisplay
         // class wrapper event handler
         private void DirectDisplayEventHandler(string sessionId, tag_dds_event evnt, uint hresult)
         {
-            const bool bValue = true;
-
             DDEventType eventType = DDEventType.DD_Event_Unknown;
             NativeWifi.traceSrc.TraceEvent(TraceEventType.Information, 0, "DirectDisplayEventHandler:" + evnt.ToString());
 
@@ -766,7 +749,7 @@ namespace Pritebex.DCWiFiDisplay
                     // A terminate that follows our own StopSession (close pending) is swallowed.
                     // Only a terminate the peer starts is reported as Closing. The flag is cleared
                     // either way, so it covers one terminate only.
-                    if (_closePending != bValue)
+                    if (!_closePending)
                     {
                         eventType = DDEventType.DD_Event_Closing;
                         _state = DDState.SessionClosing;
@@ -819,7 +802,6 @@ namespace Pritebex.DCWiFiDisplay
 
         private void _ddSetupEventHandler(object sender, EventArgs e)
         {
-            Exception ex = null;
             IPAddress ipAddress = null;
             PhysicalAddress macAddress = null;
             string ipAddressSt = null;
@@ -835,8 +817,7 @@ namespace Pritebex.DCWiFiDisplay
             }
             catch (Exception exp)
             {
-                ex = exp;
-                NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, ex.Message);
+                NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, exp.Message);
             }
         }
         #endregion
