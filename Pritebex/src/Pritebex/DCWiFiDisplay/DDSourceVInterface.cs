@@ -889,14 +889,14 @@ namespace Pritebex.DCWiFiDisplay
             {
                 resourceFree = displayServer as IDisposable;
                 if (resourceFree != null)
-                    ((IDisposable)resourceFree).Dispose();
+                    resourceFree.Dispose();
             }
             DirectDisplaySinkClass sink = _sink;
             if (sink != null)
             {
                 resourceFree = sink as IDisposable;
                 if (resourceFree != null)
-                    ((IDisposable)resourceFree).Dispose();
+                    resourceFree.Dispose();
             }
             if (_timeoutTimer != null)
             {
