@@ -167,8 +167,6 @@ partial class NativeWifi : IDisposable
     /// <param name="desc"></param>
     public static void RaiseDCEvent(Guid intf, DCEventType e, Object desc)
     {
-        DCEventArgs evtArgs = new DCEventArgs(e, desc);
-
         // The mutex stays held while adapter and manager handlers run, so registration calls from
         // other threads wait until dispatch ends. It is released even when a handler throws.
         m_mut.WaitOne();
