@@ -114,9 +114,7 @@ partial class NativeWifi : IDisposable
         m_interfaces.Add(adapter);
         m_mut.ReleaseMutex();
 
-        Guid guid = adapter.dcAdapterGuid;
-
-        traceSrc.TraceInformation("Adapter Interface registered for events - " + guid.ToString("B"));
+        traceSrc.TraceInformation("Adapter Interface registered for events - " + adapter.dcAdapterGuid.ToString("B"));
     }    
 
     /// <summary>
@@ -125,9 +123,7 @@ partial class NativeWifi : IDisposable
     /// <param name="adapter"></param>
     public static void UnRegisterAdapterEvents(DCWlanVInterface adapter)
     {
-        Guid guid = adapter.dcAdapterGuid;
-
-        traceSrc.TraceInformation("Adapter Interface Unregistered for events - " + guid.ToString("B"));
+        traceSrc.TraceInformation("Adapter Interface Unregistered for events - " + adapter.dcAdapterGuid.ToString("B"));
 
         m_mut.WaitOne();
         // Remove drops only the first occurrence; an adapter that is not registered is ignored.
@@ -152,9 +148,7 @@ partial class NativeWifi : IDisposable
         m_hostedNetworkPhyId = adapter.dcAdapterGuid;
         m_mut.ReleaseMutex();
 
-        Guid guid = adapter.dcAdapterGuid;
-
-        traceSrc.TraceInformation("Adapter Interface registered for Hosted Network events - " + guid.ToString("B"));
+        traceSrc.TraceInformation("Adapter Interface registered for Hosted Network events - " + adapter.dcAdapterGuid.ToString("B"));
 
         return true;
     }
