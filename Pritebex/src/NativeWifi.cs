@@ -90,17 +90,17 @@ partial class NativeWifi : IDisposable
     {
         // Only the first manager is kept; later calls return false and leave the registered one in
         // place.
-        bool hasFlag = false;
+        bool registered = false;
 
         m_mut.WaitOne();
         if (m_manager == null)
         {
             m_manager = manager;
-            hasFlag = true;
+            registered = true;
         }
         m_mut.ReleaseMutex();
 
-        return hasFlag;
+        return registered;
     }
 
     /// <summary>
