@@ -17,11 +17,11 @@ namespace Pritebex.DCWlan{
 		/// <param name="s">Strength value returned by Supplicant</param>
 		public DCSignal(UInt32 s){
 			// Each band of 20 raw units is one quality level, e.g. 65 gives level 3.
-			int ss = (int)(s/20);
-			strength = (DCSignalStrength)ss;			
+			int level = (int)(s/20);
+			strength = (DCSignalStrength)level;			
 			// Values of 100 and above give levels past the enum, so they are clamped to the top
 			// level.
-			if (ss > 4){
+			if (level > 4){
 				strength = DCSignalStrength.DC_Signal_Excellant;
 			}
 			// convertion logic
