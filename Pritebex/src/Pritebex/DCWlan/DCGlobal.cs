@@ -21,7 +21,7 @@ namespace Pritebex.DCWlan{
 			strength = (DCSignalStrength)level;			
 			// Values of 100 and above give levels past the enum, so they are clamped to the top
 			// level.
-			if (level > 4){
+			if (level > (int)DCSignalStrength.DC_Signal_Excellant){
 				strength = DCSignalStrength.DC_Signal_Excellant;
 			}
 			// convertion logic
