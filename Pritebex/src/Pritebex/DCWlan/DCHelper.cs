@@ -36,7 +36,7 @@ namespace Pritebex.DCWlan
                 if (i < 32)
                 {
                     if (s.Length > 0)
-                        c = (char)s[i];
+                        c = s[i];
                     else
                         c = (char)0;
                     _ssid += c; 
