@@ -765,11 +765,6 @@ namespace Pritebex.DCWlan
                         fileSharing = new DCFileSharingConfig();
                         ics = new DCICSConfig();
                         p2p = new DCP2PConfig();
-
-                        // p may be a plain client profile, so this is null rather than an
-                        // InvalidCastException for one.
-                        DCHostProfile hP = p as DCHostProfile;
-                       
                     }
                 }
                 catch
