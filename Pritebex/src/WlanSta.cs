@@ -9,7 +9,7 @@ class WlanSta : PhysicalAddress
     public string _name;
     public string _type;
  
-    public WlanSta(Byte[] a) : base(a)
+    public WlanSta(Byte[] address) : base(address)
     {
         _name = "";
         _type = "";

@@ -159,7 +159,7 @@ namespace Pritebex.DCWiFiDisplay
             type = dcd.type;
         }
 
-        public DCDisplayDeviceImpl(PhysicalAddress a) : base(a)
+        public DCDisplayDeviceImpl(PhysicalAddress address) : base(address)
         {}
 
         /// <summary>
