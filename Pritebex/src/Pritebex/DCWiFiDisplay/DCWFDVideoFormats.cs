@@ -283,9 +283,9 @@ namespace Pritebex.DCWiFiDisplay
             int tempIndex;
             // temp containers Needed for 2 byte values returned from byte array
             byte fiveBits;
-            byte fourBits;
+            byte latencyByte;
             byte threeBits;
-            UInt16 twoBits;
+            UInt16 twoBytes;
 
             // Precondition: the value must be at least 21 bytes from start (offsets 0 to 20),
             // because every field below is read unconditionally at a fixed offset.
@@ -578,64 +578,64 @@ namespace Pritebex.DCWiFiDisplay
                     LevelsH264L4_2 = currentByte != 0;
 
                     // reset temp for latency and advance start pointer
-                    fourBits = 0x00;
+                    latencyByte = 0x00;
                     
                     // advances start pointer 1 byte
-                    fourBits = displayIEs[start + tempIndex];
+                    latencyByte = displayIEs[start + tempIndex];
                     tempIndex = tempIndex + 1;
 
                     // Latency is the single byte at offset 15, so it is always in the range 0 to
                     // 255 after parsing.
-                    latencyField = fourBits;
+                    latencyField = latencyByte;
 
                     // reset temp for slice and advance start pointer
-                    twoBits = 0x00;
+                    twoBytes = 0x00;
 
                     // to advance start pointer 2 bytes
-                    twoBits = displayIEs[start + tempIndex];
+                    twoBytes = displayIEs[start + tempIndex];
                     // Minimum slice size at offsets 16 and 17, high byte first. For example, 0x05
                     // 0xDC gives 1500.
                     tempIndex = tempIndex + 1;
                     
                     // to advance start pointer 2 bytes
-                    twoBits = (UInt16)((UInt16)(displayIEs[start + tempIndex]) | ((UInt16)twoBits << 8));
+                    twoBytes = (UInt16)((UInt16)(displayIEs[start + tempIndex]) | ((UInt16)twoBytes << 8));
                     tempIndex = tempIndex + 1;
-                    minSliceSizeField = (int)twoBits;
+                    minSliceSizeField = (int)twoBytes;
 
                     // reset temp for encoding parameters and advance start pointer
-                    twoBits = 0x00;
+                    twoBytes = 0x00;
 
-                    twoBits = displayIEs[start + tempIndex];
+                    twoBytes = displayIEs[start + tempIndex];
                     tempIndex = tempIndex + 1;
                     // Encoding parameters at offsets 18 and 19, high byte first. For example, 0x0C
                     // 0x05 gives 0x0C05, so the count bits give 0x005 = 5 and the ratio bits give
                     // (0x0C00 >> 10) = 3.
-                    twoBits = (UInt16)((UInt16)(displayIEs[start + tempIndex]) | ((UInt16)twoBits << 8));
+                    twoBytes = (UInt16)((UInt16)(displayIEs[start + tempIndex]) | ((UInt16)twoBytes << 8));
                     tempIndex = tempIndex + 1;
 
                     // the first byte is the high byte of the two byte field
                     // masks are MaxSlicesPerPicture = 0x003FF 
                     // and RatioMaxMin = 0x01C00, the masks and the shift
                     // pull out the fields
-                    sliceEncodingParAllowedNumberSlicesPerPictureMinus1 = (twoBits & ((int)SliceEncodingBitMaps.MaxSlicesPerPicture));
+                    sliceEncodingParAllowedNumberSlicesPerPictureMinus1 = (twoBytes & ((int)SliceEncodingBitMaps.MaxSlicesPerPicture));
                     // The shift by 10 moves bits 10 to 12 down so the ratio ends up as 0 to 7.
-                    sliceEncodingParRatioOfMaxMinSliceSize = (int)(((twoBits & ((int)SliceEncodingBitMaps.RatioMaxMin))) >> 10);
+                    sliceEncodingParRatioOfMaxMinSliceSize = (int)(((twoBytes & ((int)SliceEncodingBitMaps.RatioMaxMin))) >> 10);
 
                     // reset temp for frame rate control and advance start pointer
-                    twoBits = 0x00;
+                    twoBytes = 0x00;
 
                     // Frame-rate control byte at offset 20. Bit 0 means supported, bits 1 to 3
                     // hold the interval, and bit 4 means rate change is supported. For example,
                     // 0x17 gives supported, interval 3 and change supported.
-                    twoBits = displayIEs[start + tempIndex];
+                    twoBytes = displayIEs[start + tempIndex];
                     tempIndex = tempIndex + 1;
 
-                    videoFrameRateControlSupported = Convert.ToBoolean(twoBits & (byte)(VideoFrameControlBitMaps.VideoFrameSupporte));
+                    videoFrameRateControlSupported = Convert.ToBoolean(twoBytes & (byte)(VideoFrameControlBitMaps.VideoFrameSupporte));
 
                     // The shift by 1 drops the supported bit, so the interval ranges from 0 to 7.
-                    videoFrameRateControlAllowedTimeInterval = (((byte)twoBits & (byte)VideoFrameControlBitMaps.AllowedTimeInterval)) >> 1;
+                    videoFrameRateControlAllowedTimeInterval = (((byte)twoBytes & (byte)VideoFrameControlBitMaps.AllowedTimeInterval)) >> 1;
 
-                    videoFrameRateControlChangeSupported = Convert.ToBoolean(twoBits & (byte)(VideoFrameControlBitMaps.SupportFrameRateChange));
+                    videoFrameRateControlChangeSupported = Convert.ToBoolean(twoBytes & (byte)(VideoFrameControlBitMaps.SupportFrameRateChange));
 
                     // Success is reported only after all 21 bytes have been consumed.
                     return true;
