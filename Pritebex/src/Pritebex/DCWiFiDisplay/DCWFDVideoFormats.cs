@@ -598,7 +598,7 @@ namespace Pritebex.DCWiFiDisplay
                     tempIndex = tempIndex + 1;
                     
                     // to advance start pointer 2 bytes
-                    twoBytes = (UInt16)((UInt16)(displayIEs[start + tempIndex]) | ((UInt16)twoBytes << 8));
+                    twoBytes = (UInt16)((UInt16)(displayIEs[start + tempIndex]) | (twoBytes << 8));
                     tempIndex = tempIndex + 1;
                     minSliceSizeField = (int)twoBytes;
 
@@ -610,7 +610,7 @@ namespace Pritebex.DCWiFiDisplay
                     // Encoding parameters at offsets 18 and 19, high byte first. For example, 0x0C
                     // 0x05 gives 0x0C05, so the count bits give 0x005 = 5 and the ratio bits give
                     // (0x0C00 >> 10) = 3.
-                    twoBytes = (UInt16)((UInt16)(displayIEs[start + tempIndex]) | ((UInt16)twoBytes << 8));
+                    twoBytes = (UInt16)((UInt16)(displayIEs[start + tempIndex]) | (twoBytes << 8));
                     tempIndex = tempIndex + 1;
 
                     // the first byte is the high byte of the two byte field
@@ -619,7 +619,7 @@ namespace Pritebex.DCWiFiDisplay
                     // pull out the fields
                     sliceEncodingParAllowedNumberSlicesPerPictureMinus1 = (twoBytes & ((int)SliceEncodingBitMaps.MaxSlicesPerPicture));
                     // The shift by 10 moves bits 10 to 12 down so the ratio ends up as 0 to 7.
-                    sliceEncodingParRatioOfMaxMinSliceSize = (int)(((twoBytes & ((int)SliceEncodingBitMaps.RatioMaxMin))) >> 10);
+                    sliceEncodingParRatioOfMaxMinSliceSize = (((twoBytes & ((int)SliceEncodingBitMaps.RatioMaxMin))) >> 10);
 
                     // reset temp for frame rate control and advance start pointer
                     twoBytes = 0x00;
