@@ -130,9 +130,9 @@ namespace Pritebex.DCWlan
             if (!_started)
                 return;
             string[] words = msg.Split(' ');
-            Dictionary<string, string> v = new Dictionary<string, string>();
+            Dictionary<string, string> fields = new Dictionary<string, string>();
             foreach (Match m in ValuePattern.Matches(msg))
-                v[m.Groups[1].Value] = m.Groups[2].Value.Trim('"', '\'');
+                fields[m.Groups[1].Value] = m.Groups[2].Value.Trim('"', '\'');
             DCHostVInterfaceImpl host = _owner.hostInterfaceImpl;
             switch (words[0])
             {
@@ -143,7 +143,7 @@ namespace Pritebex.DCWlan
                         DCP2PDevice device = GetPeerInfo(addr);
                         if (device == null)
                         {
-                            device = new DCP2PDevice(addr, v["name"], DCP2PDevice.DecodeDeviceType(v["pri_dev_type"]), Convert.ToUInt16(v["config_methods"], 16));
+                            device = new DCP2PDevice(addr, fields["name"], DCP2PDevice.DecodeDeviceType(fields["pri_dev_type"]), Convert.ToUInt16(fields["config_methods"], 16));
                             lock (_peers) _peers[addr] = device;
                         }
                         _owner.RaiseDCEvent(DCEventType.DCE_P2P_DEVICE_DISCOVERED, device);
@@ -161,11 +161,11 @@ namespace Pritebex.DCWlan
                         break;
                     }
                 case "P2P-DEVICE-LOST":
-                    lock (_peers) _peers.Remove(ToAddress(v["p2p_dev_addr"]));
+                    lock (_peers) _peers.Remove(ToAddress(fields["p2p_dev_addr"]));
                     break;
                 case "P2P-GO-NEG-REQUEST":
                     _owner.RaiseDCEvent(DCEventType.DCE_P2P_CONNECTION_REQUEST,
-                        new DCP2PConnectionRequest(ToAddress(words[1]), (DCP2PDevicePasswordType)int.Parse(v["dev_passwd_id"])));
+                        new DCP2PConnectionRequest(ToAddress(words[1]), (DCP2PDevicePasswordType)int.Parse(fields["dev_passwd_id"])));
                     break;
                 case "P2P-PROV-DISC-PBC-REQ":
                 case "P2P-PROV-DISC-SHOW-PIN":
@@ -182,12 +182,12 @@ namespace Pritebex.DCWlan
                     }
                 case "P2P-INVITATION-RECEIVED":
                     {
-                        PhysicalAddress sa = ToAddress(v["sa"]);
+                        PhysicalAddress sa = ToAddress(fields["sa"]);
                         GetPeers();
                         DCP2PDevice peer = GetPeerInfo(sa);
                         DCP2PConnectionRequest request = new DCP2PConnectionRequest(sa,
                             peer == null || peer.configMethodSupportPBC ? DCP2PDevicePasswordType.P2P_DEVICE_PASSWORDTYPE_PBC : DCP2PDevicePasswordType.P2P_DEVICE_PASSWORDTYPE_DEFAULT);
-                        if (v.ContainsKey("persistent"))
+                        if (fields.ContainsKey("persistent"))
                         {
                             _owner.RaiseDCEvent(DCEventType.DCE_P2P_PERSISTED_GROUP_INVITATION_RESULT, request);
                         }
@@ -200,7 +200,7 @@ namespace Pritebex.DCWlan
                     }
                 case "P2P-INVITATION-RESULT":
                     _owner.RaiseDCEvent(DCEventType.DCE_P2P_INVITATION_RESULT_NEW,
-                        v["status"] == "0" ? P2PInvitationResult.P2P_INVITATION_LINK_ESTABLISHED : P2PInvitationResult.P2P_INVITATION_LINK_FAILED);
+                        fields["status"] == "0" ? P2PInvitationResult.P2P_INVITATION_LINK_ESTABLISHED : P2PInvitationResult.P2P_INVITATION_LINK_FAILED);
                     break;
                 case "P2P-GO-NEG-SUCCESS":
                     if (!IsDisplayConnect(null))
@@ -214,7 +214,7 @@ namespace Pritebex.DCWlan
                     ConnectFailed(words[0] == "P2P-GO-NEG-FAILURE" ? P2PConnectionResult.P2P_GO_NEGOTIATION_FAILED : P2PConnectionResult.P2P_GROUP_FORMATION_FAILED, msg);
                     break;
                 case "P2P-GROUP-STARTED":
-                    GroupStarted(words, v, msg);
+                    GroupStarted(words, fields, msg);
                     break;
                 case "P2P-GROUP-REMOVED":
                     _owner.hostInterfaceImpl = null;
@@ -224,12 +224,12 @@ namespace Pritebex.DCWlan
                     break;
                 case "AP-STA-CONNECTED":
                     if (host != null)
-                        StationJoined(host, ToAddress(words[1]), ToAddress(v["p2p_dev_addr"]), msg);
+                        StationJoined(host, ToAddress(words[1]), ToAddress(fields["p2p_dev_addr"]), msg);
                     break;
                 case "AP-STA-DISCONNECTED":
                     if (host != null)
                     {
-                        host.RemoveNeighbor(ToAddress(v["p2p_dev_addr"]));
+                        host.RemoveNeighbor(ToAddress(fields["p2p_dev_addr"]));
                         // DirectConnect takes this event as the station having left.
                         _owner.RaiseDCEvent(DCEventType.DCE_HOST_STATION_MAC_JOINED, words[1]);
                     }
@@ -237,16 +237,16 @@ namespace Pritebex.DCWlan
             }
         }
 
-        private void GroupStarted(string[] words, Dictionary<string, string> v, string msg)
+        private void GroupStarted(string[] words, Dictionary<string, string> fields, string msg)
         {
-            P2PProfile profile = new P2PProfile(v["ssid"], words[2] == "GO");
+            P2PProfile profile = new P2PProfile(fields["ssid"], words[2] == "GO");
             profile.interfaceName = words[1];
-            profile.freq = int.Parse(v["freq"]);
-            if (v.ContainsKey("passphrase"))
-                profile.passphrase = v["passphrase"];
-            if (v.ContainsKey("psk"))
-                profile.psk = v["psk"];
-            profile.goDeviceAddress = ToAddress(v["go_dev_addr"]);
+            profile.freq = int.Parse(fields["freq"]);
+            if (fields.ContainsKey("passphrase"))
+                profile.passphrase = fields["passphrase"];
+            if (fields.ContainsKey("psk"))
+                profile.psk = fields["psk"];
+            profile.goDeviceAddress = ToAddress(fields["go_dev_addr"]);
             profile.persistent = msg.EndsWith("[PERSISTENT]");
             DCHostVInterfaceImpl host = new DCHostVInterfaceImpl(this, profile, profile.interfaceName);
             _owner.hostInterfaceImpl = host;
@@ -353,8 +353,8 @@ namespace Pritebex.DCWlan
         #region Configuration
         internal void ApplyConfig(DCP2PConfig cfg)
         {
-            string[] a = ToP2PConfigArguments(cfg);
-            _supplicant.P2PConfig(a[0], a[1], a[2], a[3], a[4], a[5], a[6], a[7]);
+            string[] args = ToP2PConfigArguments(cfg);
+            _supplicant.P2PConfig(args[0], args[1], args[2], args[3], args[4], args[5], args[6], args[7]);
             _supplicant.P2PConfigOperation(cfg.go_intent, cfg.listen_channel, cfg.op_channel, cfg.listen_class, cfg.op_class);
             _config = cfg;
         }
