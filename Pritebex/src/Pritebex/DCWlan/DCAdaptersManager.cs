@@ -57,10 +57,10 @@ namespace Pritebex.DCWlan
 
         private DCAdapter FindAdapter(Guid id)
         {
-            foreach (DCAdapter a in _adapters)
+            foreach (DCAdapter adapter in _adapters)
             {
-                if (a.adapterGuid == id)
-                    return a;
+                if (adapter.adapterGuid == id)
+                    return adapter;
             }
             return null;
         }
@@ -84,9 +84,9 @@ namespace Pritebex.DCWlan
             {
                 lock (_adapters)
                 {
-                    DCAdapter a = FindAdapter(intf);
-                    if (a != null)
-                        _adapters.Remove(a);
+                    DCAdapter adapter = FindAdapter(intf);
+                    if (adapter != null)
+                        _adapters.Remove(adapter);
                 }
             }
 
