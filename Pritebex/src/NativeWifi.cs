@@ -90,17 +90,17 @@ partial class NativeWifi : IDisposable
     {
         // Only the first manager is kept; later calls return false and leave the registered one in
         // place.
-        bool hasFlag = false;
+        bool registered = false;
 
         m_mut.WaitOne();
         if (m_manager == null)
         {
             m_manager = manager;
-            hasFlag = true;
+            registered = true;
         }
         m_mut.ReleaseMutex();
 
-        return hasFlag;
+        return registered;
     }
 
     /// <summary>
@@ -114,9 +114,7 @@ partial class NativeWifi : IDisposable
         m_interfaces.Add(adapter);
         m_mut.ReleaseMutex();
 
-        Guid guid = adapter.dcAdapterGuid;
-
-        traceSrc.TraceInformation("Adapter Interface registered for events - " + guid.ToString("B"));
+        traceSrc.TraceInformation("Adapter Interface registered for events - " + adapter.dcAdapterGuid.ToString("B"));
     }    
 
     /// <summary>
@@ -125,9 +123,7 @@ partial class NativeWifi : IDisposable
     /// <param name="adapter"></param>
     public static void UnRegisterAdapterEvents(DCWlanVInterface adapter)
     {
-        Guid guid = adapter.dcAdapterGuid;
-
-        traceSrc.TraceInformation("Adapter Interface Unregistered for events - " + guid.ToString("B"));
+        traceSrc.TraceInformation("Adapter Interface Unregistered for events - " + adapter.dcAdapterGuid.ToString("B"));
 
         m_mut.WaitOne();
         // Remove drops only the first occurrence; an adapter that is not registered is ignored.
@@ -152,9 +148,7 @@ partial class NativeWifi : IDisposable
         m_hostedNetworkPhyId = adapter.dcAdapterGuid;
         m_mut.ReleaseMutex();
 
-        Guid guid = adapter.dcAdapterGuid;
-
-        traceSrc.TraceInformation("Adapter Interface registered for Hosted Network events - " + guid.ToString("B"));
+        traceSrc.TraceInformation("Adapter Interface registered for Hosted Network events - " + adapter.dcAdapterGuid.ToString("B"));
 
         return true;
     }
@@ -167,8 +161,6 @@ partial class NativeWifi : IDisposable
     /// <param name="desc"></param>
     public static void RaiseDCEvent(Guid intf, DCEventType e, Object desc)
     {
-        DCEventArgs evtArgs = new DCEventArgs(e, desc);
-
         // The mutex stays held while adapter and manager handlers run, so registration calls from
         // other threads wait until dispatch ends. It is released even when a handler throws.
         m_mut.WaitOne();

@@ -36,7 +36,7 @@ namespace Pritebex.DCWlan
                 if (i < 32)
                 {
                     if (s.Length > 0)
-                        c = (char)s[i];
+                        c = s[i];
                     else
                         c = (char)0;
                     _ssid += c; 
@@ -765,11 +765,6 @@ namespace Pritebex.DCWlan
                         fileSharing = new DCFileSharingConfig();
                         ics = new DCICSConfig();
                         p2p = new DCP2PConfig();
-
-                        // p may be a plain client profile, so this is null rather than an
-                        // InvalidCastException for one.
-                        DCHostProfile hP = p as DCHostProfile;
-                       
                     }
                 }
                 catch
