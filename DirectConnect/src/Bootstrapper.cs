@@ -118,7 +118,7 @@ namespace DirectConnect
 
         private void RegisterAppServices()
         {
-            RegisterDCConext();
+            RegisterDCContext();
             RegisterDCDisplayContext();
 
             RegisterUserServices();
@@ -175,7 +175,7 @@ namespace DirectConnect
             return _logger;
         }
 
-        private void RegisterDCConext()
+        private void RegisterDCContext()
         {
             var dcContext = new DCManager();
 

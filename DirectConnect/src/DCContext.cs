@@ -52,14 +52,14 @@ namespace DirectConnect
         DCState _state;
         IDCStateContext _stateContext;
         readonly DCAdaptersManager _adaptersManager = new DCAdaptersManager();
-        readonly DCStateAggregator _stateAggergator = new DCStateAggregator();
+        readonly DCStateAggregator _stateAggregator = new DCStateAggregator();
         readonly DCWizardEventAggregator _wizardEventAggregator = new DCWizardEventAggregator();
         readonly WeakDelegateManager _delegateManager = new WeakDelegateManager();
         List<Func<bool>> _pendingActions = new List<Func<bool>>();
 
         public DCManager()
         {
-            _stateAggergator.Build(this, Assembly.GetExecutingAssembly());
+            _stateAggregator.Build(this, Assembly.GetExecutingAssembly());
         }
 
         public DCAdaptersManager AdaptersManager
@@ -254,7 +254,7 @@ namespace DirectConnect
             where TEvent : IDCEvent
         {
             bool handled = false;
-            IDCStatePresentaion presentation = _stateAggergator.GetStatePresentation(State);
+            IDCStatePresentaion presentation = _stateAggregator.GetStatePresentation(State);
             if (presentation != null)
             {
                 handled = presentation.FireEvent<TEvent>(args);

@@ -219,9 +219,9 @@ namespace DirectConnect
         private static IPAddress ResolveIPAddress(NetworkInterface n, IPAddress refIpAddress)
         {
             Logging.Info(n.Description);
-            var unicstIpAddrs = n.GetIPProperties().UnicastAddresses;
+            var unicastIpAddrs = n.GetIPProperties().UnicastAddresses;
 
-            foreach (var ipAddr in unicstIpAddrs)
+            foreach (var ipAddr in unicastIpAddrs)
             {
                 if (ipAddr.Address.AddressFamily != System.Net.Sockets.AddressFamily.InterNetwork)
                 {
@@ -301,7 +301,7 @@ namespace DirectConnect
         /// Returns false when there is no P2P interface or the peer is unknown; otherwise the
         /// request has been sent on.
         /// </summary>
-        public static bool ProcessConnetionRequest(this IDCContext dc, DCP2PConnectionRequestArgs arg)
+        public static bool ProcessConnectionRequest(this IDCContext dc, DCP2PConnectionRequestArgs arg)
         {
             var p2pVInf = dc.P2PVInterface;
             if (p2pVInf != null)

@@ -65,7 +65,7 @@ namespace DirectConnect
 
             _displaySettingTimer.Tick += DisplaySettingTimer_Tick;
 
-            SystemEvents.SessionSwitch += SyetemEvents_SessionSwitch;
+            SystemEvents.SessionSwitch += SystemEvents_SessionSwitch;
 
             // The source configuration is built once here; only the WFD device info is refreshed
             // later by wizard events.
@@ -73,7 +73,7 @@ namespace DirectConnect
             _displayConfiguration.SourceConfiguration = assessor.BuildSourceConfiguration();
         }
 
-        private void SyetemEvents_SessionSwitch(object sender, SessionSwitchEventArgs e)
+        private void SystemEvents_SessionSwitch(object sender, SessionSwitchEventArgs e)
         {
             // Lock stops every stream and remembers whether all of them were playing. Unlock
             // restarts all or none, never some.

@@ -36,7 +36,7 @@ namespace DirectConnect
         /// <summary>
         /// Compares by address. An all-zero address also counts as queued.
         /// </summary>
-        private bool isInQueuedDisplayDevices(DCRawDevice device)
+        private bool IsInQueuedDisplayDevices(DCRawDevice device)
         {
             foreach(DCRawDevice d in _queuedDisplayDevices)
             {
@@ -60,7 +60,7 @@ namespace DirectConnect
             {
                 return false;
             }
-            if (!isInQueuedDisplayDevices(device))
+            if (!IsInQueuedDisplayDevices(device))
             {                
                 // The state is cast between enums, so DCP2PConnectResultState and
                 // DCDisplayConnectResultState must share numeric values.

@@ -28,7 +28,7 @@ namespace DirectConnect
             if (state == DCState.P2PInviting)
             {
                 context.GoBack(DCState.P2PHosted);
-                context.ProcessConnetionRequest(args);
+                context.ProcessConnectionRequest(args);
             }
             else if (state == DCState.P2PHostedConnecting)
             {
@@ -38,13 +38,13 @@ namespace DirectConnect
                 if (innerState.RemoteDevice.Address.Equals(args.Request.deviceAddr))
                 {
                     context.GoBack(DCState.P2PHosted);
-                    context.ProcessConnetionRequest(args);
+                    context.ProcessConnectionRequest(args);
                 }
             }
             else if (args.RequestType == DCP2PConnectionRequestType.P2PInvitePersistedGroup)
             {
                 // Auto accept
-                context.ProcessConnetionRequest(args);
+                context.ProcessConnectionRequest(args);
             }
             else
             {

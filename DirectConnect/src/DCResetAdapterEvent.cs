@@ -167,8 +167,8 @@ namespace DirectConnect
                     return string.Empty;
                 }
 
-                XElement xElment = xml.Element(root);
-                if (xElment == null || xElment.Element(itemsName) == null)
+                XElement rootElement = xml.Element(root);
+                if (rootElement == null || rootElement.Element(itemsName) == null)
                 {
                     return string.Empty;
                 }

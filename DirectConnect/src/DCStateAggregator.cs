@@ -24,13 +24,13 @@ namespace DirectConnect
                     DCState state = s.State;
 
                     // A presentation is created the first time a state is seen.
-                    IDCStatePresentaion presentaion = GetStatePresentation(state);
-                    if (presentaion == null)
+                    IDCStatePresentaion presentation = GetStatePresentation(state);
+                    if (presentation == null)
                     {
-                        presentaion = new DCStatePresentaion();
-                        _transform.Add(state, presentaion);
+                        presentation = new DCStatePresentaion();
+                        _transform.Add(state, presentation);
                     }
-                    presentaion.AddEvent(reg.Type, ev);
+                    presentation.AddEvent(reg.Type, ev);
                 }
             }
         }
@@ -46,10 +46,10 @@ namespace DirectConnect
 
         public IDCStatePresentaion GetStatePresentation(DCState state)
         {
-            IDCStatePresentaion presentaion = null;
-            if (_transform.TryGetValue(state, out presentaion))
+            IDCStatePresentaion presentation = null;
+            if (_transform.TryGetValue(state, out presentation))
             {
-                return presentaion;
+                return presentation;
             }
             return null;
         }

@@ -24,7 +24,7 @@ namespace DirectConnect
             _historyDevices = new ObservableCollection<HistoryDevice>();
             _readonlyHistoryDevices = new ReadOnlyObservableCollection<HistoryDevice>(_historyDevices);
 
-            LoadHitoryDevices();
+            LoadHistoryDevices();
         }
 
         public ReadOnlyObservableCollection<HistoryDevice> HistoryDevices
@@ -105,7 +105,7 @@ namespace DirectConnect
             }, source);
         }
 
-        private void LoadHitoryDevices()
+        private void LoadHistoryDevices()
         {
             try
             {
@@ -126,7 +126,7 @@ namespace DirectConnect
             catch (Exception ex)
             {
                 // On first run there is no file yet, so that case ends here with just a warning.
-                Logging.Warn("LoadHitoryDevices: {0}", ex);
+                Logging.Warn("LoadHistoryDevices: {0}", ex);
             }
         }
 

@@ -54,10 +54,10 @@ namespace DirectConnect
 
     public class ViewViewModelDefine
     {
-        public ViewViewModelDefine(Type viewType, Type viewModeType)
+        public ViewViewModelDefine(Type viewType, Type viewModelType)
         {
             ViewType = viewType;
-            ViewModelType = viewModeType;
+            ViewModelType = viewModelType;
         }
     
         public Type ViewType

@@ -144,7 +144,7 @@ namespace DirectConnect
 
                 // Try the language only, but ruled-out the country/region name
                 var language = CurrentCulture.TwoLetterISOLanguageName;
-                var smartName = GetCultureNameSmaltly(id, language);
+                var smartName = GetCultureNameSmartly(id, language);
 
                 if (string.Compare(smartName, name, true) != 0)
                 {
@@ -166,7 +166,7 @@ namespace DirectConnect
         /// Finds the first packaged resource whose key starts with "Resources/L10n/{id}.{language}"
         /// and returns its culture part, or "en-US" if none matches.
         /// </summary>
-        private string GetCultureNameSmaltly(string id, string language)
+        private string GetCultureNameSmartly(string id, string language)
         {
             if (CurrentCulture == null)
             {

@@ -57,7 +57,7 @@ namespace DirectConnect
             {
                 sizeChanged = (s2, e2) =>
                                   {
-                                      Reposite(position);
+                                      Reposition(position);
                                       SizeChanged -= sizeChanged;
                                       sizeChanged = null;
                                   };
@@ -68,7 +68,7 @@ namespace DirectConnect
             // handlers. Activation drops the size handler only once the window has been measured.
             activated = (s1, e1) =>
                             {
-                                Reposite(position);
+                                Reposition(position);
                                 Activated -= activated;
                                 if (sizeChanged != null && ActualWidth != 0 && ActualHeight != 0)
                                 {
@@ -90,7 +90,7 @@ namespace DirectConnect
         /// Aligns the window to the work area's bottom right, centred on the click but never past
         /// the right edge, with a 10 pixel gap when the Aero border is on.
         /// </summary>
-        private void Reposite(Point position)
+        private void Reposition(Point position)
         {
             var isChecked = WindowBehavior.GetIsAeroBorderEnabled(this);
             double posSpacing = isChecked ? 10 : 0;

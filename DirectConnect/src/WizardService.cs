@@ -31,8 +31,8 @@ namespace DirectConnect
 
         private class WizardDefine : ViewViewModelDefine
         {
-            public WizardDefine(Type viewType, Type viewModeType)
-                : base(viewType, viewModeType)
+            public WizardDefine(Type viewType, Type viewModelType)
+                : base(viewType, viewModelType)
             {
             }
 
@@ -43,34 +43,34 @@ namespace DirectConnect
             public FrameworkElement CreateWizard(WizardService service, WizardEnterMethod method, object args)
             {
                 FrameworkElement wizard = (FrameworkElement)Activator.CreateInstance(ViewType);
-                object dataConext = Activator.CreateInstance(ViewModelType);
-                IWizard iWizard = dataConext as IWizard;
+                object dataContext = Activator.CreateInstance(ViewModelType);
+                IWizard iWizard = dataContext as IWizard;
                 if (iWizard != null)
                 {
                     iWizard.OnWizardEnter(service, method, args);
                 }
-                wizard.DataContext = dataConext;
+                wizard.DataContext = dataContext;
                 return wizard;
             }
         }
 
         private class PopupDefine : ViewViewModelDefine
         {
-            public PopupDefine(Type viewType, Type viewModeType)
-                : base(viewType, viewModeType)
+            public PopupDefine(Type viewType, Type viewModelType)
+                : base(viewType, viewModelType)
             {
             }
 
-            public Window CreatPopup(WizardService service, object args)
+            public Window CreatePopup(WizardService service, object args)
             {
                 Window popup = (Window)Activator.CreateInstance(ViewType);
-                object dataConext = Activator.CreateInstance(ViewModelType);
-                IPopup iPopup = dataConext as IPopup;
+                object dataContext = Activator.CreateInstance(ViewModelType);
+                IPopup iPopup = dataContext as IPopup;
                 if (iPopup != null)
                 {
                     iPopup.OnPopupEnter(args);
                 }
-                popup.DataContext = dataConext;
+                popup.DataContext = dataContext;
                 return popup;
             }
         }
@@ -384,7 +384,7 @@ namespace DirectConnect
 
         private void ShowPopup(string name, PopupDefine pd, object args)
         {
-            Window popup = pd.CreatPopup(this, args);
+            Window popup = pd.CreatePopup(this, args);
             // The name is set so that GetPopup can find the window.
             popup.Name = name;
             popup.Closing += Popup_Closing;

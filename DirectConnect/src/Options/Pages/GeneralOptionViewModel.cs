@@ -20,7 +20,7 @@ namespace DirectConnect.Options.Pages
         /// <summary>
         /// Listen channel choices: 0, 1, 6 and 11.
         /// </summary>
-        private readonly int[] _socailChannels = new[] { 0, 1, 6, 11 };
+        private readonly int[] _socialChannels = new[] { 0, 1, 6, 11 };
         /// <summary>
         /// Operating channel choices: 0 to 11 and 149 to 152.
         /// </summary>
@@ -70,9 +70,9 @@ namespace DirectConnect.Options.Pages
             }
         }
 
-        public int[] SocailChannels
+        public int[] SocialChannels
         {
-            get { return _socailChannels; }
+            get { return _socialChannels; }
         }
 
         /// <summary>

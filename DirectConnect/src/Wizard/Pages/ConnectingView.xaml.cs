@@ -29,9 +29,9 @@ namespace DirectConnect.Wizard.Pages
         private const double TIMER_INTERVAL = 60;
         private DispatcherTimer _timeoutTimer;
         private IWizardService _Service;
-        private bool _isEnableCancle;
+        private bool _isCancelEnabled;
         private NewDCP2PConnectingContext _connectingContext;
-        private DelegateCommand<object> _cancelConnetDisplayCommand;
+        private DelegateCommand<object> _cancelConnectDisplayCommand;
         public DCRawDevice RemoteDevice
         {
             get
@@ -79,8 +79,8 @@ namespace DirectConnect.Wizard.Pages
             ConnectingContext = ctx.GetNewP2PConnectingContext();
 
             ctx.StatusChanged += DCContext_StatusChanged;
-            _isEnableCancle = true;
-            CancelConnetDisplayCommand = new DelegateCommand<object>(CancelConnetDisplay, CanCancelConnetDisplay);
+            _isCancelEnabled = true;
+            CancelConnectDisplayCommand = new DelegateCommand<object>(CancelConnectDisplay, CanCancelConnectDisplay);
             _Service = service;
             TimeoutToCloseWizard();
            
@@ -148,19 +148,19 @@ namespace DirectConnect.Wizard.Pages
             ConnectingContext = ctx.GetNewP2PConnectingContext();
         }
 
-        public DelegateCommand<object> CancelConnetDisplayCommand
+        public DelegateCommand<object> CancelConnectDisplayCommand
         {
-            get { return _cancelConnetDisplayCommand; }
-            private set { _cancelConnetDisplayCommand = value; }
+            get { return _cancelConnectDisplayCommand; }
+            private set { _cancelConnectDisplayCommand = value; }
         }
 
         /// <summary>
-        /// Clears _isEnableCancle so CanCancelConnetDisplay returns false from then on, until the
+        /// Clears _isCancelEnabled so CanCancelConnectDisplay returns false from then on, until the
         /// page is entered again.
         /// </summary>
-        private void CancelConnetDisplay(object parameter)
+        private void CancelConnectDisplay(object parameter)
         {
-            _isEnableCancle = false;
+            _isCancelEnabled = false;
             IDCContext ctx = ServiceLocator.GetInstance<IDCContext>();
             if (ctx != null)
             {
@@ -168,9 +168,9 @@ namespace DirectConnect.Wizard.Pages
             }
         }
 
-        private bool CanCancelConnetDisplay(object obj)
+        private bool CanCancelConnectDisplay(object obj)
         {
-            return _isEnableCancle;
+            return _isCancelEnabled;
         }
     }
 }

@@ -99,7 +99,7 @@ namespace DirectConnect.Wizard.Popups
         void Accept(object parameter)
         {
             IDCContext context = ServiceLocator.GetInstance<IDCContext>();
-            context.ProcessConnetionRequest(_requestArgs);
+            context.ProcessConnectionRequest(_requestArgs);
         }
 
         public DelegateCommand<object> DenyCommand
