@@ -128,23 +128,23 @@ namespace DirectConnect
         private void ConfigureAppServices()
         {
             // Default settings are written before the init event fires.
-            CreateTempConfigFile();
+            CreateDefaultSettingsFile();
 
             var context = ServiceLocator.GetInstance<IDCContext>();
             context.FireEvent<DCInitMetroIOEvent>();
         }
 
-        private void CreateTempConfigFile()
+        private void CreateDefaultSettingsFile()
         {
             try
             {
-                string appPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-                string AppPath = Path.Combine(appPath, @"Pritebex\DirectConnect\DirectDisplaySetting.xml");
+                string localAppData = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+                string settingsPath = Path.Combine(localAppData, @"Pritebex\DirectConnect\DirectDisplaySetting.xml");
                 // An existing file is never overwritten. Any failure, such as a missing folder, is
                 // swallowed and no file is made.
-                if (File.Exists(AppPath) == false)
+                if (File.Exists(settingsPath) == false)
                 {
-                    CreateNodes(AppPath);
+                    CreateNodes(settingsPath);
                 }
             }
             catch (Exception )
@@ -152,7 +152,7 @@ namespace DirectConnect
             }
         }
 
-        private void CreateNodes(string AppPath)
+        private void CreateNodes(string settingsPath)
         {
             // Element names must match what DCDisplayDeviceProxy reads under
             // Source_Config/Setting. The defaults are VideoType 0 and CeaIndex 5.
@@ -164,7 +164,7 @@ namespace DirectConnect
                         new XElement("VideoType", 0),
                         new XElement("CeaIndex", preEncoding))
                     ));
-            saveXdoc.Save(AppPath);
+            saveXdoc.Save(settingsPath);
         }
 
         private ILogger CreateLogger()

@@ -144,7 +144,7 @@ namespace DirectConnect
 
             DCState previousState = State;
             State = state;
-            PopupStateContext();
+            PopStateContext();
             RaiseStatusChanged(state, null, previousState);
 
             TriggerPendingActions();
@@ -159,10 +159,10 @@ namespace DirectConnect
         {
             if (_stateContext != stateContext)
             {
-                IDCStackedStateContext parentContext = stateContext as IDCStackedStateContext;
-                if (parentContext != null)
+                IDCStackedStateContext stackedContext = stateContext as IDCStackedStateContext;
+                if (stackedContext != null)
                 {
-                    parentContext.Push(_stateContext);
+                    stackedContext.Push(_stateContext);
                 }
                 else
                 {
@@ -179,7 +179,7 @@ namespace DirectConnect
         /// A stacked context hands back its parent before exiting; otherwise the context simply
         /// exits and is cleared.
         /// </summary>
-        void PopupStateContext()
+        void PopStateContext()
         {
             IDCStackedStateContext stackedContext = _stateContext as IDCStackedStateContext;
             if (stackedContext != null)

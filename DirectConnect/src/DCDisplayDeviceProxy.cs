@@ -81,13 +81,13 @@ namespace DirectConnect
         private XDocument _SourceXML;
         private void LoadConfigXML()
         {
-            string appPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-            string AppPath = Path.Combine(appPath, @"Pritebex\DirectConnect\DirectDisplaySetting.xml");
+            string localAppData = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+            string settingsPath = Path.Combine(localAppData, @"Pritebex\DirectConnect\DirectDisplaySetting.xml");
             // When the file is missing, _SourceXML stays null and every lookup returns an empty
             // string, so built-in defaults apply.
-            if (File.Exists(AppPath) == true)
+            if (File.Exists(settingsPath) == true)
             {
-                _SourceXML = XDocument.Load(AppPath);
+                _SourceXML = XDocument.Load(settingsPath);
             }
         }
 

@@ -242,13 +242,13 @@ namespace DirectConnect
         /// </summary>
         private DCDisplayDeviceProxy GetDCDisplayDevice()
         {
-            IDCDisplayContext m_displayContext = ServiceLocator.GetInstance<IDCDisplayContext>();
-            if (m_displayContext.Devices.Count() == 0)
+            IDCDisplayContext displayContext = ServiceLocator.GetInstance<IDCDisplayContext>();
+            if (displayContext.Devices.Count() == 0)
             {
                 return null;
             }            
 
-            IDCDisplayDeviceProxy deviceProxy = m_displayContext.Devices.FirstOrDefault<IDCDisplayDeviceProxy>();
+            IDCDisplayDeviceProxy deviceProxy = displayContext.Devices.FirstOrDefault<IDCDisplayDeviceProxy>();
             return (DCDisplayDeviceProxy)deviceProxy;
         }
 

@@ -34,8 +34,8 @@ namespace DirectConnect
             {
                 // While connecting, only a request from the same device being connected interrupts
                 // the attempt; others are ignored.
-                var innerState = context.GetStateContext<DCP2PConnectingContext>();
-                if (innerState.RemoteDevice.Address.Equals(args.Request.deviceAddr))
+                var connectingContext = context.GetStateContext<DCP2PConnectingContext>();
+                if (connectingContext.RemoteDevice.Address.Equals(args.Request.deviceAddr))
                 {
                     context.GoBack(DCState.P2PHosted);
                     context.ProcessConnectionRequest(args);

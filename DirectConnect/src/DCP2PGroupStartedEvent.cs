@@ -32,8 +32,8 @@ namespace DirectConnect
             {
                 var device = innerContext.RemoteDevice;
                 context.GoTo(DCState.P2PConnected, connectedContext);
-                var main = new DCP2PConnectResult(device, DCP2PConnectResultState.Success);
-                context.FireWizardEvent<DCWizardConnectCompletedEvent>(main);
+                var result = new DCP2PConnectResult(device, DCP2PConnectResultState.Success);
+                context.FireWizardEvent<DCWizardConnectCompletedEvent>(result);
             }
         }
     }

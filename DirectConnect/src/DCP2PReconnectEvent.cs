@@ -29,10 +29,10 @@ namespace DirectConnect
                 return;
             }
 
-            DCP2PConnectingContext hostContext = new DCP2PConnectingContext(device, null, context, MAX_RECONNECT_TIME, p2pProfile);
+            DCP2PConnectingContext connectingContext = new DCP2PConnectingContext(device, null, context, MAX_RECONNECT_TIME, p2pProfile);
             // On success the state moves to reinvoking with the returned profile, and the wizard
             // is told the connect has started.
-            context.GoTo(DCState.P2PReinvoking, hostContext);
+            context.GoTo(DCState.P2PReinvoking, connectingContext);
             context.FireWizardEvent<DCWizardConnectStartedEvent>();
         }
     }

@@ -9,7 +9,7 @@ namespace DirectConnect
     /// </summary>
     public class DCStateAggregator
     {
-        private readonly Dictionary<DCState, IDCStatePresentaion> _transform = new Dictionary<DCState, IDCStatePresentaion>();
+        private readonly Dictionary<DCState, IDCStatePresentaion> _presentations = new Dictionary<DCState, IDCStatePresentaion>();
 
         public void Build(IDCContext context, Assembly assembly)
         {
@@ -28,7 +28,7 @@ namespace DirectConnect
                     if (presentation == null)
                     {
                         presentation = new DCStatePresentaion();
-                        _transform.Add(state, presentation);
+                        _presentations.Add(state, presentation);
                     }
                     presentation.AddEvent(reg.Type, ev);
                 }
@@ -47,7 +47,7 @@ namespace DirectConnect
         public IDCStatePresentaion GetStatePresentation(DCState state)
         {
             IDCStatePresentaion presentation = null;
-            if (_transform.TryGetValue(state, out presentation))
+            if (_presentations.TryGetValue(state, out presentation))
             {
                 return presentation;
             }

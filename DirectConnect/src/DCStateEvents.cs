@@ -375,10 +375,10 @@ namespace DirectConnect
         {
             // The flag is static and shared by all instances. A disconnect requested while one is
             // still running is dropped until the background thread clears the flag.
-            if (_isStopped == false)
+            if (_isDisconnecting == false)
             {
                 Logging.Info("DCP2PDisconnectEventstarted");
-                _isStopped = true;
+                _isDisconnecting = true;
                 // DisconnectNetwork runs off the calling thread.
                 ParameterizedThreadStart threadStart = new ParameterizedThreadStart(OnThreadDisconnect);
                 Thread thread = new Thread(threadStart);
@@ -388,7 +388,7 @@ namespace DirectConnect
             }
             
         }
-        private static bool _isStopped = false;
+        private static bool _isDisconnecting = false;
         private void OnThreadDisconnect(object obj)
         {
             IDCContext context = Context;
@@ -403,7 +403,7 @@ namespace DirectConnect
                 vInterface.hostInterface.DisconnectNetwork();
             }
             Logging.Info("DCP2PDisconnectEvent ended");
-            _isStopped = false;
+            _isDisconnecting = false;
         }
     }
 }

@@ -289,7 +289,7 @@ namespace DirectConnect
         /// </summary>
         IDCDisplayDeviceProxy GetDisplayProxy(DCDevice device);
         IDCDisplayDeviceProxy GetDisplayProxy(PhysicalAddress address);
-        IDCDisplayDeviceProxy GetDisplayProxy(DCP2PDevice address);
+        IDCDisplayDeviceProxy GetDisplayProxy(DCP2PDevice device);
         void StopAll();
     }
 

@@ -10,19 +10,19 @@ namespace DirectConnect
         {
             InitializeComponent();
 
-            Activated += new EventHandler(TrayView_Activated);
+            Activated += new EventHandler(SettingsBox_Activated);
         }
 
         /// <summary>
         /// DataContext is read at activation rather than in the constructor, where it may still be
         /// unset. The close handler is added once, at the first activation with a view model.
         /// </summary>
-        private void TrayView_Activated(object sender, EventArgs e)
+        private void SettingsBox_Activated(object sender, EventArgs e)
         {
             var vm = this.DataContext as SettingsBoxModel;
             if (vm != null)
             {
-                Activated -= TrayView_Activated;
+                Activated -= SettingsBox_Activated;
                 vm.RequestClose += (source, args) =>
                     {
                         Close();

@@ -409,10 +409,10 @@ namespace DirectConnect
                     // catch shows it.
                     if (!string.IsNullOrEmpty(_ResolutionCollection[SelectedRank]))
                     {
-                        int strResolutionTypeIndex = 0;
+                        int resolutionTypeIndex = 0;
                         if (!string.IsNullOrEmpty(_ResolutionCollection[SelectedVideoType]))
                         {
-                            strResolutionTypeIndex = Convert.ToInt32(_ResolutionCollection[SelectedVideoType]);
+                            resolutionTypeIndex = Convert.ToInt32(_ResolutionCollection[SelectedVideoType]);
                             // A type change counts as a resolution change even when the index
                             // within the family is unchanged.
                             isVideoTypeChanged = IsResolutionChange(SelectedVideoType, VideoType);
@@ -424,7 +424,7 @@ namespace DirectConnect
                         }
                         if (!string.IsNullOrEmpty(_ResolutionCollection[SelectedRank]))
                         {
-                            if (strResolutionTypeIndex == Convert.ToInt32(tag_dds_videoDisplay.DDS_cea))
+                            if (resolutionTypeIndex == Convert.ToInt32(tag_dds_videoDisplay.DDS_cea))
                             {
                                 // isVideoTypeChanged is reused here for the index within the
                                 // family. Only the index key of the chosen family is compared and
@@ -435,7 +435,7 @@ namespace DirectConnect
                                     SetXmlValue(Root, Setting, CeaIndex, _ResolutionCollection[SelectedRank], _SettingXML, _SettingPath);
                                 }
                             }
-                            else if (strResolutionTypeIndex == Convert.ToInt32(tag_dds_videoDisplay.DDS_vesa))
+                            else if (resolutionTypeIndex == Convert.ToInt32(tag_dds_videoDisplay.DDS_vesa))
                             {
                                 isVideoTypeChanged = IsResolutionChange(SelectedRank, VesaIndex);
                                 if (isVideoTypeChanged)
@@ -443,7 +443,7 @@ namespace DirectConnect
                                     SetXmlValue(Root, Setting, VesaIndex, _ResolutionCollection[SelectedRank], _SettingXML, _SettingPath);
                                 }
                             }
-                            else if (strResolutionTypeIndex == Convert.ToInt32(tag_dds_videoDisplay.DDS_hh))
+                            else if (resolutionTypeIndex == Convert.ToInt32(tag_dds_videoDisplay.DDS_hh))
                             {
                                 isVideoTypeChanged = IsResolutionChange(SelectedRank, HHIndex);
                                 if (isVideoTypeChanged)

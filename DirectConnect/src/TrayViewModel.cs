@@ -305,10 +305,10 @@ namespace DirectConnect
             // file ends in a message box rather than an unhandled exception.
             try
             {
-                string fullPath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
+                string appFolder = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
                 string helpFileName = GetHelpFileName();
                 // Example: the help file is expected at <assembly folder>\Help\ADDHelp.fr-FR.chm.
-                string strHelpFileFullName = System.IO.Path.Combine(fullPath, "Help\\" + helpFileName);
+                string strHelpFileFullName = System.IO.Path.Combine(appFolder, "Help\\" + helpFileName);
                 _helpProc = System.Diagnostics.Process.Start(strHelpFileFullName);
             }
             catch (Exception e)
@@ -455,14 +455,14 @@ namespace DirectConnect
             private set { if (_ShowSettingsCommand != value) { _ShowSettingsCommand = value; RaisePropertyChanged("ShowSettingsCommand"); } }
         }
 
-        private readonly WindowViewModelManager _settingsBox = new WindowViewModelManager();
+        private readonly WindowViewModelManager _settingsBoxManager = new WindowViewModelManager();
 
         private void ShowSettings(object parameter)
         {
             // Same reuse rule as the about box.
-            if (_settingsBox.IsInvalid)
-                _settingsBox.Build<SettingsBox, SettingsBoxModel>();
-            _settingsBox.Show();
+            if (_settingsBoxManager.IsInvalid)
+                _settingsBoxManager.Build<SettingsBox, SettingsBoxModel>();
+            _settingsBoxManager.Show();
         }
         private bool CanShowSettings(object parameter)
         {

@@ -65,10 +65,10 @@ namespace DirectConnect.Options
             {
                 foreach (var pair in _p2pOptions)
                 {
-                    var field = p2pType.GetProperty(pair.Key, BindingFlags.Public | BindingFlags.Instance);
-                    if (field != null)
+                    var property = p2pType.GetProperty(pair.Key, BindingFlags.Public | BindingFlags.Instance);
+                    if (property != null)
                     {
-                        field.SetValue(p2pConfig, pair.Value);
+                        property.SetValue(p2pConfig, pair.Value);
                     }
                 }
                 _p2pOptions.Clear();
@@ -186,20 +186,20 @@ namespace DirectConnect.Options
                 return fallbackValue;
 
             object outputValue;
-            // A pending edit wins over the stored field.
+            // A pending edit wins over the stored property.
             if (_p2pOptions.TryGetValue(propertyName, out outputValue))
                 return (T)outputValue;
 
             var type = typeof(DCP2PConfig);
-            var field = type.GetProperty(propertyName, BindingFlags.Public | BindingFlags.Instance);
-            if (field == null)
+            var property = type.GetProperty(propertyName, BindingFlags.Public | BindingFlags.Instance);
+            if (property == null)
             {
                 Logging.Error("GetP2PConfig: the specified property {0} is not found.", propertyName);
                 return fallbackValue;
             }
-            // The cast unboxes, so T must match the field type exactly. Reading an int field as
-            // long throws InvalidCastException.
-            return (T)field.GetValue(HostProfile.p2pSettings);
+            // The cast unboxes, so T must match the property type exactly. Reading an int property
+            // as long throws InvalidCastException.
+            return (T)property.GetValue(HostProfile.p2pSettings);
         }
 
         bool SetP2PConfig<T>(string propertyName, T value)
@@ -208,12 +208,12 @@ namespace DirectConnect.Options
                 return false;
 
             var type = typeof(DCP2PConfig);
-            var field = type.GetProperty(propertyName, BindingFlags.Public | BindingFlags.Instance);
-            if (field == null)
+            var property = type.GetProperty(propertyName, BindingFlags.Public | BindingFlags.Instance);
+            if (property == null)
                 return false;
 
             // Stored 5: setting 7 records 7 as pending, and setting 5 again removes it.
-            if (((T)field.GetValue(HostProfile.p2pSettings)).Equals(value))
+            if (((T)property.GetValue(HostProfile.p2pSettings)).Equals(value))
                 _p2pOptions.Remove(propertyName);
             else
                 _p2pOptions[propertyName] = value;
