@@ -157,10 +157,10 @@ namespace DirectConnect
             }
 
             var interfaces = NetworkInterface.GetAllNetworkInterfaces();
-            NetworkInterface or_n = null;
-            NetworkInterface loop_n = null;
-            NetworkInterface preferred_n = null;
-            IPAddress found_ip = IPAddress.None;
+            NetworkInterface p2pInterface = null;
+            NetworkInterface loopbackInterface = null;
+            NetworkInterface ethernetInterface = null;
+            IPAddress subnetAddress = IPAddress.None;
             var p2pMacAddr = context.GetP2PMacAddress();
             Dns.GetHostAddresses(Dns.GetHostName());
             foreach (var n in interfaces)
@@ -169,44 +169,45 @@ namespace DirectConnect
                 // only matches when GetVirtualMacAddress returns the same form.
                 if (n.GetPhysicalAddress().ToString() == p2pMacAddr && !string.IsNullOrEmpty(p2pMacAddr))
                 {
-                    or_n = n;
+                    p2pInterface = n;
                 }
                 else if (n.NetworkInterfaceType == NetworkInterfaceType.Ethernet || n.NetworkInterfaceType == NetworkInterfaceType.GigabitEthernet)
                 {
                     // When several interfaces match, the last Ethernet or loopback one seen wins.
-                    preferred_n = n;
+                    ethernetInterface = n;
                 }
                 else if (n.NetworkInterfaceType == NetworkInterfaceType.Loopback)
                 {
-                    loop_n = n;
+                    loopbackInterface = n;
                 }
 
                 // Only the first interface with an address on the device's subnet is kept.
-                if (found_ip.Equals(IPAddress.None))
+                if (subnetAddress.Equals(IPAddress.None))
                 {
-                    found_ip = ResolveIPAddress(n, deviceIp);
+                    subnetAddress = ResolveIPAddress(n, deviceIp);
                 }
             }
 
             // The P2P interface beats a subnet match, and its first IPv4 address is taken without
             // any subnet check.
-            if (or_n != null)
+            if (p2pInterface != null)
             {
-                return ResolveIPAddress(or_n, IPAddress.None);
+                return ResolveIPAddress(p2pInterface, IPAddress.None);
             }
 
-            if (found_ip != IPAddress.None)
+            if (subnetAddress != IPAddress.None)
             {
-                return found_ip;
+                return subnetAddress;
             }
 
-            if (preferred_n != null)
+            if (ethernetInterface != null)
             {
-                return ResolveIPAddress(preferred_n, IPAddress.None);
+                return ResolveIPAddress(ethernetInterface, IPAddress.None);
             }
 
-            // If no loopback interface exists, loop_n is null when it reaches ResolveIPAddress.
-            return ResolveIPAddress(loop_n, IPAddress.None);
+            // If no loopback interface exists, loopbackInterface is null when it reaches
+            // ResolveIPAddress.
+            return ResolveIPAddress(loopbackInterface, IPAddress.None);
         }
 
         /// <summary>

@@ -296,9 +296,9 @@ namespace DirectConnect
                 XElement top = xml.Element(root);
                 if (top == null || top.Element(itemsName) == null)
                     return string.Empty;
-                IEnumerable<XElement> _Items = xml.Element(root).Element(itemsName).Elements().Where(item => item.Name == itemName);
-                if (_Items.FirstOrDefault() != null)
-                { return _Items.FirstOrDefault().Value; }
+                IEnumerable<XElement> items = xml.Element(root).Element(itemsName).Elements().Where(item => item.Name == itemName);
+                if (items.FirstOrDefault() != null)
+                { return items.FirstOrDefault().Value; }
                 else
                     return string.Empty;
 
@@ -314,18 +314,18 @@ namespace DirectConnect
         {
             // Example: type 5 gives 2^5 = 32, and OR 1 gives 33. That is binary 100001,
             // left-padded with zeros to 32 characters.
-            int _index = (int)Math.Pow(2, resolutionType);
-            int _TmpInt = Convert.ToInt32(BasicResolution) | _index;
-            string _result = string.Format("{0}", Convert.ToString(_TmpInt, 2));
-            if (_result.Length < BasicResolution.Length)
+            int typeBit = (int)Math.Pow(2, resolutionType);
+            int value = Convert.ToInt32(BasicResolution) | typeBit;
+            string result = string.Format("{0}", Convert.ToString(value, 2));
+            if (result.Length < BasicResolution.Length)
             {
-                int _TmpLength = BasicResolution.Length - _result.Length;
-                for (int i = 0; i < _TmpLength; i++)
+                int padding = BasicResolution.Length - result.Length;
+                for (int i = 0; i < padding; i++)
                 {
-                    _result = "0" + _result;
+                    result = "0" + result;
                 }
             }
-            return _result;
+            return result;
         }
 
         public bool StopSession()

@@ -342,14 +342,14 @@ namespace DirectConnect
         {
             // Only DCDisplayDevice gets a proxy. Other device types raise Ignore and are never
             // added to the list.
-            DCDisplayDevice real = device as DCDisplayDevice;
+            DCDisplayDevice displayDevice = device as DCDisplayDevice;
 
-            if (real != null)
+            if (displayDevice != null)
             {
-                DCDisplayDeviceProxy wde = new DCDisplayDeviceProxy(real, _displayConfiguration);
+                DCDisplayDeviceProxy proxy = new DCDisplayDeviceProxy(displayDevice, _displayConfiguration);
                 // The proxy is added before pairing so that a partner arriving later can find this
                 // one through GetDisplayProxy.
-                _devices.Add(wde);
+                _devices.Add(proxy);
 
                 bool prim = false;
                 PhysicalAddress coupledAddress = GetCoupledSinkMacAddress(device.Address, out prim);
@@ -362,18 +362,18 @@ namespace DirectConnect
                     {
                         if (prim /* current device is primary */)
                         {
-                            wde.SecondaryDevice = secDevice;
+                            proxy.SecondaryDevice = secDevice;
                         }
                         else /* current device is secondary sink. */
                         {
-                            secDevice.SecondaryDevice = wde;
+                            secDevice.SecondaryDevice = proxy;
                         }
                     }
                 }
 
-                RaiseDevicesChanged(wde.MacAddress, DCDisplayContextDeviceChangedAction.Add);
+                RaiseDevicesChanged(proxy.MacAddress, DCDisplayContextDeviceChangedAction.Add);
 
-                Logging.Info("DCDisplayManager: The display device {0} added", wde.DeviceName);
+                Logging.Info("DCDisplayManager: The display device {0} added", proxy.DeviceName);
             }
             else
             {

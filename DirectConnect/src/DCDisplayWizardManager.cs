@@ -23,8 +23,8 @@ namespace DirectConnect
             service.SubscribeWizardEvent<DCWizardConnectSetupEvent>(OnWizardConnectSetup);
             service.SubscribeWizardEvent<NewDCWizardConnectCompletedEvent>(OnNewWizardConnectCompleted);
 
-            IDCDisplayContext irolDc = ServiceLocator.GetInstance<IDCDisplayContext>();
-            irolDc.DevicesChanged += DisplayContext_DevicesChanged;
+            IDCDisplayContext displayContext = ServiceLocator.GetInstance<IDCDisplayContext>();
+            displayContext.DevicesChanged += DisplayContext_DevicesChanged;
         }
 
         private bool OnWizardConnectStarted(object sender, object args)
@@ -205,7 +205,7 @@ namespace DirectConnect
         private void UpdateHistoryDevice(IDCDisplayDeviceProxy device)
         {
             IExperienceTracker expTracker = ServiceLocator.GetInstance<IExperienceTracker>();
-            HistoryDevice hvDevice = new HistoryDevice
+            HistoryDevice historyDevice = new HistoryDevice
             {
                 DeviceName = device.DeviceName,
                 FriendlyName = device.FriendlyName ?? device.DeviceName,
@@ -213,7 +213,7 @@ namespace DirectConnect
                 MacAddress = PhysicalAddressFormatter.ToFriendlyString(device.MacAddress),
                 P2PMacAddress = PhysicalAddressFormatter.ToFriendlyString(device.P2PMacAddress)
             };
-            expTracker.AddHistoryDevice(hvDevice);
+            expTracker.AddHistoryDevice(historyDevice);
         }
 
         private void DisplayContext_DevicesChanged(object sender, DCDisplayContextDeviceChangedEventArgs e)
@@ -231,18 +231,18 @@ namespace DirectConnect
             }
         }
 
-        private bool TryToStartDisplayWizard(IDCDisplayContext ddc, DCRawDevice device)
+        private bool TryToStartDisplayWizard(IDCDisplayContext displayContext, DCRawDevice device)
         {
             // A device that is not a DCDevice is passed on as null to GetDisplayProxy.
             DCDevice dcDevice = device as DCDevice;
-            var dd = ddc.GetDisplayProxy(dcDevice);
-            if (dd != null)
+            var displayDevice = displayContext.GetDisplayProxy(dcDevice);
+            if (displayDevice != null)
             {
                 // Dequeued before the wizard moves on, so later completions for this device take
                 // the non-queued path.
                 _queuedDisplayDevices.Remove(device);
 
-                Logging.Info("DCDisplayWizardManager: The display device {0} wizard to display.", dd.DeviceName);
+                Logging.Info("DCDisplayWizardManager: The display device {0} wizard to display.", displayDevice.DeviceName);
                 this.WizardService.GoTo("ConnectStartDisplayView", device);
                 return true;
             }

@@ -102,14 +102,14 @@ namespace DirectConnect
 
             // ConnectDisplay runs on its own thread so the caller, and the UI behind it, is not
             // blocked while the link comes up.
-            ParameterizedThreadStart ParStart = new ParameterizedThreadStart(ThreadMethod);
-            Thread t = new Thread(ParStart);
-            t.Start(dev);
+            ParameterizedThreadStart threadStart = new ParameterizedThreadStart(ThreadMethod);
+            Thread thread = new Thread(threadStart);
+            thread.Start(dev);
         }
 
-        void ThreadMethod(object ParObject)
+        void ThreadMethod(object parameter)
         {
-              var dev = ParObject as DCRawDevice;
+              var dev = parameter as DCRawDevice;
               if (dev != null)
               {
                   Context.WFDInterface.ConnectDisplay(dev);

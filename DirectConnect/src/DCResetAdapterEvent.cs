@@ -258,15 +258,15 @@ namespace DirectConnect
                     Context.FireEvent<DCP2PConnectionRequestEvent>(connectRequest);
                     break;
                 case DCEventType.DCE_P2P_INVITATION_RELAUNCH:
-                    var request2 = e.eventObj as DCP2PConnectionRequest;
-                    var inviteRequest = new DCP2PConnectionRequestArgs(request2, DCP2PConnectionRequestType.P2PJoin);
+                    var relaunchedInvitation = e.eventObj as DCP2PConnectionRequest;
+                    var inviteRequest = new DCP2PConnectionRequestArgs(relaunchedInvitation, DCP2PConnectionRequestType.P2PJoin);
 
                     Context.FireEvent<DCP2PConnectionRequestEvent>(inviteRequest);
                     break;
                 case DCEventType.DCE_P2P_INVITATION_RECEIVED:
-                    var request1 = e.eventObj as DCP2PConnectionRequest;
-                    var inviteRL = new DCP2PConnectionRequestArgs(request1, DCP2PConnectionRequestType.P2PJoin);
-                    Context.FireEvent<DCP2PConnectionRequestEvent>(inviteRL);
+                    var receivedInvitation = e.eventObj as DCP2PConnectionRequest;
+                    var receivedInviteRequest = new DCP2PConnectionRequestArgs(receivedInvitation, DCP2PConnectionRequestType.P2PJoin);
+                    Context.FireEvent<DCP2PConnectionRequestEvent>(receivedInviteRequest);
                     break;
                 case DCEventType.DCE_P2P_PERSISTENT_GROUP_RESULT:
                     Logging.Error("DCWlanInterface_ProcessEvent: {0} not handled.", e.type);
@@ -275,14 +275,14 @@ namespace DirectConnect
                     Logging.Warn("DCWlanInterface_ProcessEvent: {0} not handled.", e.type);
                     break;
                 case DCEventType.DCE_P2P_INVITATION_RESULT:
-                    var request3 = e.eventObj as DCP2PConnectionRequest;
-                    var inRequest = new DCP2PConnectionRequestArgs(request3, DCP2PConnectionRequestType.P2PInvite);
-                    Context.FireEvent<DCP2PConnectionRequestEvent>(inRequest);
+                    var invitationResult = e.eventObj as DCP2PConnectionRequest;
+                    var invitationResultRequest = new DCP2PConnectionRequestArgs(invitationResult, DCP2PConnectionRequestType.P2PInvite);
+                    Context.FireEvent<DCP2PConnectionRequestEvent>(invitationResultRequest);
                     Logging.Info("DCWlanInterface_ProcessEvent: {0} is handled.", e.type);
                     break;
                 case DCEventType.DCE_P2P_PERSISTED_GROUP_INVITATION_RESULT:
-                    var request4 = e.eventObj as DCP2PConnectionRequest;
-                    var persistedGroupRequest = new DCP2PConnectionRequestArgs(request4, DCP2PConnectionRequestType.P2PInvitePersistedGroup);
+                    var persistedGroupInvitation = e.eventObj as DCP2PConnectionRequest;
+                    var persistedGroupRequest = new DCP2PConnectionRequestArgs(persistedGroupInvitation, DCP2PConnectionRequestType.P2PInvitePersistedGroup);
                     Context.FireEvent<DCP2PConnectionRequestEvent>(persistedGroupRequest);
                     Logging.Info("DCWlanInterface_ProcessEvent: {0} is handled.", e.type);
                     break;
@@ -330,8 +330,8 @@ namespace DirectConnect
                         }
 
                         Context.GoTo(DCState.P2PEnabled);
-                        var connectResult1 = new NewDCP2PConnectResult(remoteRawDevice, DCP2PConnectResultState.Failed);
-                        Context.FireWizardEvent<NewDCWizardConnectCompletedEvent>(connectResult1);
+                        var reconnectResult = new NewDCP2PConnectResult(remoteRawDevice, DCP2PConnectResultState.Failed);
+                        Context.FireWizardEvent<NewDCWizardConnectCompletedEvent>(reconnectResult);
                         if (remoteRawDevice != null && remoteRawDevice.Address != null)
                         {
                             var pa = remoteRawDevice.Address;
@@ -359,8 +359,8 @@ namespace DirectConnect
             Context.FireWizardEvent<DCWizardDisplayEnabledEvent>();
 
             var wfdDevice = (DCDevice)obj;
-            var dev = Context.WFDInterface.GetDisplayDevices();
-            var result = dev.Where(d => d.Address.Equals(((DCRawDevice)wfdDevice).Address));
+            var displayDevices = Context.WFDInterface.GetDisplayDevices();
+            var result = displayDevices.Where(d => d.Address.Equals(((DCRawDevice)wfdDevice).Address));
             var rawDevice = result.FirstOrDefault();
             HistoryDevice historyDevice = new HistoryDevice();
             if (rawDevice != null)
@@ -385,14 +385,14 @@ namespace DirectConnect
             }
 #endif
 
-            ParameterizedThreadStart ParStart = new ParameterizedThreadStart(ThreadMethod);
-            Thread myThread = new Thread(ParStart);
-            myThread.Start(rawDevice);
+            ParameterizedThreadStart threadStart = new ParameterizedThreadStart(ThreadMethod);
+            Thread thread = new Thread(threadStart);
+            thread.Start(rawDevice);
         }
 
-        private void ThreadMethod(object ParObject)
+        private void ThreadMethod(object parameter)
         {
-            var device = ParObject as DCRawDevice;
+            var device = parameter as DCRawDevice;
             if (device != null)
             {
                 Context.WFDInterface.ConnectDisplay(device);

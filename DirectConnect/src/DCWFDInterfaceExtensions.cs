@@ -9,14 +9,14 @@ namespace DirectConnect
         /// Copies the settings into the Wi-Fi Display device info sub-element, then pushes the IEs
         /// to the interface.
         /// </summary>
-        public static void Configure(this DCWFDInterface _wfdInf, DCDisplayWFDDeviceInfo wfdInfo)
+        public static void Configure(this DCWFDInterface wfdInterface, DCDisplayWFDDeviceInfo wfdInfo)
         {
-            var displayIE = _wfdInf.displayIEs;
+            var displayIE = wfdInterface.displayIEs;
 
             ConfigureDCWFDSettingDeviceInfo(displayIE.DCWFDDeviceInfoSub, wfdInfo);               
 
-            _wfdInf.UpdateDisplayIEs();
-            _wfdInf.UpdateDisplayIEs();
+            wfdInterface.UpdateDisplayIEs();
+            wfdInterface.UpdateDisplayIEs();
         }
 
         public static void ConfigureDCWFDSettingDeviceInfo(DCWFDDeviceInfo ddInfo, DCDisplayWFDDeviceInfo wfdInfo)

@@ -81,16 +81,16 @@ namespace DirectConnect
             // context bounded by MAX_CONNECT_TIME, then the connect request and the view change
             // follow. The blocking ConnectDisplay call starts last.
             context.FireWizardEvent<DCWizardDisplayEnabledEvent>();
-            var newcontext = new NewDCP2PConnectingContext(_device, context, MAX_CONNECT_TIME);
-            context.GoTo(DCState.P2PConnecting, newcontext);
+            var connectingContext = new NewDCP2PConnectingContext(_device, context, MAX_CONNECT_TIME);
+            context.GoTo(DCState.P2PConnecting, connectingContext);
             context.WizardConnect(_device, true);
             service.GoTo("ConnectingView", device);
             // ConnectDisplay runs off the UI thread so the connecting view can render. As a
             // background thread it does not keep the process alive on exit.
-            ParameterizedThreadStart p = new ParameterizedThreadStart(ThreadMethod);
-            Thread t = new Thread(p);
-            t.IsBackground = true;
-            t.Start();
+            ParameterizedThreadStart threadStart = new ParameterizedThreadStart(ThreadMethod);
+            Thread thread = new Thread(threadStart);
+            thread.IsBackground = true;
+            thread.Start();
         }
 
         /// <summary>
@@ -109,7 +109,7 @@ namespace DirectConnect
         /// <summary>
         /// Only a failed connect is handled here. Success leaves the current view alone.
         /// </summary>
-        public void ThreadMethod(object ParObject)
+        public void ThreadMethod(object parameter)
         {
             var context = ServiceLocator.GetInstance<IDCContext>();
             if (!context.WFDInterface.ConnectDisplay(_device))

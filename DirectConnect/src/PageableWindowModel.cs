@@ -53,10 +53,10 @@ namespace DirectConnect
                     var element = page as FrameworkElement;
                     if (element != null)
                     {
-                        var ville = element.DataContext as IUnloadable;
+                        var viewModel = element.DataContext as IUnloadable;
                         element.DataContext = null;
-                        if (ville != null)
-                            ville.Unload();
+                        if (viewModel != null)
+                            viewModel.Unload();
                     }
                 }
                 _pages = null;

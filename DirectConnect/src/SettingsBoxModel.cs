@@ -188,10 +188,10 @@ namespace DirectConnect
                 // _strVideoType, or the lookup throws.
                 if (_selectedVideoType != value) {
                     _selectedVideoType = value;
-                    int Indexview = 0;
-                    Indexview = Convert.ToInt32(_ResolutionCollection[SelectedVideoType]);
+                    int videoTypeIndex = 0;
+                    videoTypeIndex = Convert.ToInt32(_ResolutionCollection[SelectedVideoType]);
                     //弹出新类型下的分辨率列表
-                    Resolutions = _VideoTypeResShowCollection[Indexview];
+                    Resolutions = _VideoTypeResShowCollection[videoTypeIndex];
                     //弹出第一个分辨率
                     SelectedRank = Resolutions[0];
                     RaisePropertyChanged("SelectedVideoType");
@@ -462,8 +462,8 @@ namespace DirectConnect
                         // Convert.ToBoolean.
                         SetXmlValue(Root, Setting, VideoEncoderHwAccelEnabled, IsHardwareEncoder.ToString(), _SettingXML, _SettingPath);
                     }
-                    var _resource = ServiceLocator.GetInstance<IResourceLoader>();
-                    var msgStr = _resource.GetLocalizationResource("DirectConnect")["SettingChannelFail"] as string;
+                    var resourceLoader = ServiceLocator.GetInstance<IResourceLoader>();
+                    var msgStr = resourceLoader.GetLocalizationResource("DirectConnect")["SettingChannelFail"] as string;
                     // Resolution and encoder values are already saved here even if the band call
                     // failed; only closing depends on rtValue.
                     if (isChannelChanged || isResolutionChanged || isHardwareEncoderChanged )

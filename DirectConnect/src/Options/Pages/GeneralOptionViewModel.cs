@@ -61,8 +61,8 @@ namespace DirectConnect.Options.Pages
             {
                 // Comparing with the stored value first means an unchanged value neither rewrites
                 // the cache nor raises PropertyChanged.
-                var value0 = _optionsCache.GetOption<int>("p2p", "go_intent", 0);
-                if (value0 != value)
+                var oldValue = _optionsCache.GetOption<int>("p2p", "go_intent", 0);
+                if (oldValue != value)
                 {
                     _optionsCache.SetOption("p2p", "go_intent", value);
                     RaisePropertyChanged("GoIntent");
@@ -83,8 +83,8 @@ namespace DirectConnect.Options.Pages
             get { return _optionsCache.GetOption<int>("p2p", "listen_channel", 0); }
             set
             {
-                var value0 = _optionsCache.GetOption<int>("p2p", "listen_channel", 0);
-                if (value0 != value)
+                var oldValue = _optionsCache.GetOption<int>("p2p", "listen_channel", 0);
+                if (oldValue != value)
                 {
                     _optionsCache.SetOption("p2p", "listen_channel", value);
                     RaisePropertyChanged("ListenChannel");
@@ -105,8 +105,8 @@ namespace DirectConnect.Options.Pages
             get { return _optionsCache.GetOption<int>("p2p", "op_channel", 0); }
             set
             {
-                var value0 = _optionsCache.GetOption<int>("p2p", "op_channel", 0);
-                if (value0 != value)
+                var oldValue = _optionsCache.GetOption<int>("p2p", "op_channel", 0);
+                if (oldValue != value)
                 {
                     _optionsCache.SetOption("p2p", "op_channel", value);
                     RaisePropertyChanged("OperationChannel");
@@ -120,8 +120,8 @@ namespace DirectConnect.Options.Pages
             get { return _optionsCache.GetOption<bool>("dhcp", "enabled", true); }
             set
             {
-                var value0 = _optionsCache.GetOption<bool>("dhcp", "enabled", true);
-                if (value0 != value)
+                var oldValue = _optionsCache.GetOption<bool>("dhcp", "enabled", true);
+                if (oldValue != value)
                 {
                     _optionsCache.SetOption("dhcp", "enabled", value);
                     RaisePropertyChanged("DhcpEnable");
@@ -134,8 +134,8 @@ namespace DirectConnect.Options.Pages
             get { return _optionsCache.GetOption<bool>("dhcp", "autoIPAddress", true); }
             set
             {
-                var value0 = _optionsCache.GetOption<bool>("dhcp", "autoIPAddress", true);
-                if (value0 != value)
+                var oldValue = _optionsCache.GetOption<bool>("dhcp", "autoIPAddress", true);
+                if (oldValue != value)
                 {
                     _optionsCache.SetOption("dhcp", "autoIPAddress", value);
                     RaisePropertyChanged("DhcpAutomaticSubnet");
@@ -149,10 +149,10 @@ namespace DirectConnect.Options.Pages
             get { return _optionsCache.GetOption<IPAddress>("dhcp", "gateway", IPAddress.None); }
             set
             {
-                var value0 = _optionsCache.GetOption<IPAddress>("dhcp", "gateway", IPAddress.None);
+                var oldValue = _optionsCache.GetOption<IPAddress>("dhcp", "gateway", IPAddress.None);
                 // IPAddress does not overload ==, so Equals is needed to compare the addresses and
                 // not the references. Equals(null) is false, so a null value is always written.
-                if (!value0.Equals(value))
+                if (!oldValue.Equals(value))
                 {
                     _optionsCache.SetOption("dhcp", "gateway", value);
                     RaisePropertyChanged("DhcpGateway");
@@ -173,8 +173,8 @@ namespace DirectConnect.Options.Pages
             get { return _optionsCache.GetOption<IPAddress>("dhcp", "mask", IPAddress.None); }
             set
             {
-                var value0 = _optionsCache.GetOption<IPAddress>("dhcp", "mask", IPAddress.None);
-                if (!value0.Equals(value))
+                var oldValue = _optionsCache.GetOption<IPAddress>("dhcp", "mask", IPAddress.None);
+                if (!oldValue.Equals(value))
                 {
                     _optionsCache.SetOption("dhcp", "mask", value);
                     RaisePropertyChanged("DhcpMask");
