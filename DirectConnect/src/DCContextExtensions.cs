@@ -132,7 +132,7 @@ namespace DirectConnect
         public static bool IsReconnectable(this IDCContext context, DCP2PDevice device)
         {
             if (context.P2PVInterface == null)
-                return false; ;
+                return false;
             var connectionKey = context.P2PVInterface.IsReconnectable(device);
             return !string.IsNullOrEmpty(connectionKey);
         }

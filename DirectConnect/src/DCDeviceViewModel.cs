@@ -204,11 +204,11 @@ namespace DirectConnect
                 if (_device != value)
                 {
                     if (_device != null)
-                        ((INotifyPropertyChanged)_device).PropertyChanged -= Device_PropertyChanged;
+                        _device.PropertyChanged -= Device_PropertyChanged;
                     _device = value;
 
                     if (_device != null)
-                        ((INotifyPropertyChanged)_device).PropertyChanged += Device_PropertyChanged;
+                        _device.PropertyChanged += Device_PropertyChanged;
 
                     // If the device reference is changed, then
                     // the other essential properties requires updates.

@@ -229,8 +229,7 @@ namespace DirectConnect
         {
             // Empty when the value is not in the file. GetConfiguratonInformation then uses the
             // configuration's value.
-            string HardwareEncoderType = GetXmlValue(Root, Setting, VideoEncoderHwAccelEnabled, _SourceXML);
-            return HardwareEncoderType;
+            return GetXmlValue(Root, Setting, VideoEncoderHwAccelEnabled, _SourceXML);
         }
 
         private void SetVideoMode()
@@ -273,14 +272,12 @@ namespace DirectConnect
 
         private string GetIndex(string type)
         {
-            string strPreIndex = GetXmlValue(Root, Setting, type, _SourceXML);
-            return strPreIndex;
+            return GetXmlValue(Root, Setting, type, _SourceXML);
         }
 
         private string GetVideoType()
         {
-            string strVideoType = GetXmlValue(Root, Setting, VideoType, _SourceXML);
-            return strVideoType;
+            return GetXmlValue(Root, Setting, VideoType, _SourceXML);
         }
 
         /// <summary>

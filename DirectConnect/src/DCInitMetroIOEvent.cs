@@ -92,15 +92,13 @@ namespace DirectConnect
 
         void OnDDEvent(DDEventArgs e)
         {
-            string log = "WI-FI Display event:" + e.Type.ToString();
-            Logging.Info(log);
+            Logging.Info("WI-FI Display event:" + e.Type.ToString());
 
             IDCContext context = this.Context;
             // Events always apply to the first proxy in the list; with several sinks the others
             // are not tracked.
             DCDisplayDeviceProxy device = GetDCDisplayDevice();
-            string logs = e.Data.GetType().ToString();
-                Logging.Info(logs);
+            Logging.Info(e.Data.GetType().ToString());
             // Throws if Data is not a boxed uint. The uint-to-int cast makes high-bit codes
             // negative, and those are skipped by the nErr < 0 checks.
             int nErr = (int)(uint)e.Data;

@@ -13,7 +13,7 @@ namespace DirectConnect
         public static DCHostProfile GetOrCreateHostProfile(this DCWlanVInterface wlanVInterface)
         {
             DCHostProfile profile = wlanVInterface.GetFirstHostProfile();
-            if (profile == null && profile == null)
+            if (profile == null)
             {
                 profile = new DCHostProfile();
                 profile.autoConnect = false;

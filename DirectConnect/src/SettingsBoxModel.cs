@@ -642,14 +642,12 @@ namespace DirectConnect
 
         private string GetIndex(string type)
         {
-            string rt = GetXmlValue(Root, Setting, type, _SettingXML);
-            return rt;
+            return GetXmlValue(Root, Setting, type, _SettingXML);
         }
 
         private string GetVideoType()
         {
-            string rt = GetXmlValue(Root, Setting, VideoType, _SettingXML);
-            return rt;
+            return GetXmlValue(Root, Setting, VideoType, _SettingXML);
         }
         private bool IsHardwareEncoderType()
         {

@@ -378,8 +378,7 @@ namespace DirectConnect
         /// </summary>
         public IEnumerable<object> GetPopup(string name)
         {
-            IEnumerable<object> popups = _popups.Where(p => p.Name == name).Select(p => (object)p);
-            return popups;
+            return _popups.Where(p => p.Name == name).Select(p => (object)p);
         }
 
         private void ShowPopup(string name, PopupDefine pd, object args)

@@ -67,9 +67,8 @@ namespace DCWPF
                     System.IO.Directory.CreateDirectory(logFilePath);
                 }
                 logFileName = logFilePath + @"\" + logName + ".log";
-                var tempType = typeof(DCTraceListener);
                 // Matched by full type name; listeners of other types keep their own output.
-                if (fileListener.GetType().FullName == tempType.FullName)
+                if (fileListener.GetType().FullName == typeof(DCTraceListener).FullName)
                 {
                     // Rollover is checked only here, once per Init, not while writing.
                     if (System.IO.File.Exists(logFileName))

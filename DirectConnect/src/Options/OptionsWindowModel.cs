@@ -286,7 +286,7 @@ namespace DirectConnect.Options
             // Only int values are accepted. Other types return false and record nothing.
             if (value is int)
             {
-                int storeValue = (Int32)Convert.ToInt32(value);
+                int storeValue = Convert.ToInt32(value);
 
                 // The new value is compared with the stored setting's text. A key never stored
                 // matches nothing, so the edit is kept.
