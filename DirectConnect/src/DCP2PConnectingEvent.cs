@@ -102,12 +102,12 @@ namespace DirectConnect
 
             // ConnectDisplay runs on its own thread so the caller, and the UI behind it, is not
             // blocked while the link comes up.
-            ParameterizedThreadStart threadStart = new ParameterizedThreadStart(ThreadMethod);
+            ParameterizedThreadStart threadStart = new ParameterizedThreadStart(ConnectDisplay);
             Thread thread = new Thread(threadStart);
             thread.Start(dev);
         }
 
-        void ThreadMethod(object parameter)
+        void ConnectDisplay(object parameter)
         {
               var dev = parameter as DCRawDevice;
               if (dev != null)

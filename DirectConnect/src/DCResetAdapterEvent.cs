@@ -385,12 +385,12 @@ namespace DirectConnect
             }
 #endif
 
-            ParameterizedThreadStart threadStart = new ParameterizedThreadStart(ThreadMethod);
+            ParameterizedThreadStart threadStart = new ParameterizedThreadStart(ConnectDisplay);
             Thread thread = new Thread(threadStart);
             thread.Start(rawDevice);
         }
 
-        private void ThreadMethod(object parameter)
+        private void ConnectDisplay(object parameter)
         {
             var device = parameter as DCRawDevice;
             if (device != null)

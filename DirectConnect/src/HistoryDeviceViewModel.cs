@@ -35,7 +35,7 @@ namespace DirectConnect
             this.RemoveHistoryDeviceCommand = new DelegateCommand<object>(this.RemoveHistoryDevice, CanRemoveHistoryDevice);
             this.CreateShortcutCommand = new DelegateCommand<object>(this.CreateShortcut);
 
-            // This is captured on the constructing thread. ThreadMethod posts its failure result
+            // This is captured on the constructing thread. ConnectDisplay posts its failure result
             // back through it, so if it is null a failed connection shows no result page.
             _sync = SynchronizationContext.Current;
         }
@@ -87,7 +87,7 @@ namespace DirectConnect
             service.GoTo("ConnectingView", device);
             // ConnectDisplay runs off the UI thread so the connecting view can render. As a
             // background thread it does not keep the process alive on exit.
-            ParameterizedThreadStart threadStart = new ParameterizedThreadStart(ThreadMethod);
+            ParameterizedThreadStart threadStart = new ParameterizedThreadStart(ConnectDisplay);
             Thread thread = new Thread(threadStart);
             thread.IsBackground = true;
             thread.Start();
@@ -109,7 +109,7 @@ namespace DirectConnect
         /// <summary>
         /// Only a failed connect is handled here. Success leaves the current view alone.
         /// </summary>
-        public void ThreadMethod(object parameter)
+        public void ConnectDisplay(object parameter)
         {
             var context = ServiceLocator.GetInstance<IDCContext>();
             if (!context.WFDInterface.ConnectDisplay(_device))
