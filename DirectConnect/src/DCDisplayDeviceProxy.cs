@@ -206,7 +206,7 @@ namespace DirectConnect
                 SetVideoMode();
 
             // add session first, then stream
-            var cfg = GetConfiguratonInformation();
+            var cfg = GetConfigurationInformation();
 
             var status = DDStatus.DDS_FAIL;
             // No configuration (as after Clear) is reported as a failed start.
@@ -227,7 +227,7 @@ namespace DirectConnect
         //for hardware encoder
         private string GetHardwareEncoderType()
         {
-            // Empty when the value is not in the file. GetConfiguratonInformation then uses the
+            // Empty when the value is not in the file. GetConfigurationInformation then uses the
             // configuration's value.
             return GetXmlValue(Root, Setting, VideoEncoderHwAccelEnabled, _SourceXML);
         }
@@ -463,7 +463,7 @@ namespace DirectConnect
 
         #endregion
 
-        private DCDisplayConfig GetConfiguratonInformation()
+        private DCDisplayConfig GetConfigurationInformation()
         {
             var source = _device.ipAddress;
             IDCContext context = ServiceLocator.GetInstance<IDCContext>();

@@ -58,7 +58,7 @@ namespace DirectConnect
         /// <summary>
         /// Text shown for a resolution; Index identifies it in the supported list.
         /// </summary>
-        public string Discription;
+        public string Description;
         public int Index;
         public bool IsSupport;
     }

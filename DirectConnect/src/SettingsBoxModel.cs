@@ -284,10 +284,10 @@ namespace DirectConnect
                 _SettingXML = XDocument.Load(_SettingPath);
             }
 
-            // Must run before InitialCompents, which indexes into the lists and maps built here.
+            // Must run before InitialComponents, which indexes into the lists and maps built here.
             AddComBoxSource();
 
-            InitialCompents();
+            InitialComponents();
         }
 
 
@@ -494,7 +494,7 @@ namespace DirectConnect
         /// <summary>
         /// 初始化界面（通过取得XML值）
         /// </summary>
-        private void InitialCompents()
+        private void InitialComponents()
         {
             int index = 0;
             // Defaults first: CEA and its first entry. These stay when the file has no VideoType.

@@ -45,7 +45,7 @@ namespace DirectConnect
             CloseApplicationCommand = new DelegateCommand<object>(CloseApplication, CanCloseApplication);
             ViewActivatedCommand = new DelegateCommand<object>(ViewActivated);
             ShowSettingsCommand = new DelegateCommand<object>(ShowSettings, CanShowSettings);
-            ctx.SubscribeWizardEvent<DCAppExitEvent>(onAppExitAfterConnection);
+            ctx.SubscribeWizardEvent<DCAppExitEvent>(OnAppExitAfterConnection);
         }
 
         /// <summary>
@@ -53,7 +53,7 @@ namespace DirectConnect
         /// connecting. The adapter reset skipped then is done now, and the StatusChanged handler
         /// shuts down once P2P reports disabled.
         /// </summary>
-        bool onAppExitAfterConnection(object sender, object args)
+        bool OnAppExitAfterConnection(object sender, object args)
         {
             IDCContext dc = ServiceLocator.GetInstance<IDCContext>();
             if (_closeApplicationCommand == null)
@@ -409,7 +409,7 @@ namespace DirectConnect
             _closeApplicationCommand = null;
 
             // A pending connection is cancelled instead of resetting the adapter. The reset then
-            // comes from onAppExitAfterConnection.
+            // comes from OnAppExitAfterConnection.
             if (ctx.State != DCState.P2PConnecting)
             {
                 ctx.FireEvent<DCResetAdapterEvent>();
@@ -451,8 +451,8 @@ namespace DirectConnect
 
         public DelegateCommand<object> ShowSettingsCommand
         {
-            get { return _ShowSettingsCommand; }
-            private set { if (_ShowSettingsCommand != value) { _ShowSettingsCommand = value; RaisePropertyChanged("ShowSettingsCommand"); } }
+            get { return _showSettingsCommand; }
+            private set { if (_showSettingsCommand != value) { _showSettingsCommand = value; RaisePropertyChanged("ShowSettingsCommand"); } }
         }
 
         private readonly WindowViewModelManager _settingsBoxManager = new WindowViewModelManager();
@@ -480,7 +480,7 @@ namespace DirectConnect
         private DelegateCommand<object> _showAboutCommand;
         private DelegateCommand<object> _closeApplicationCommand;
         private DelegateCommand<object> _viewActivatedCommand;
-        private DelegateCommand<object> _ShowSettingsCommand;
+        private DelegateCommand<object> _showSettingsCommand;
         #endregion
     }
 }

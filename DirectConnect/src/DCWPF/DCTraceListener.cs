@@ -102,7 +102,7 @@ namespace DCWPF
                 if (iLogFileSize >= maxlogFileSize)
                 {
                     //rename
-                    logFileInfo.MoveTo(BackFileName());
+                    logFileInfo.MoveTo(BackupFileName());
 
                 }
             }
@@ -111,7 +111,7 @@ namespace DCWPF
             }
         }
 
-        private static string BackFileName()
+        private static string BackupFileName()
         {
             DateTime now = DateTime.Now;
             // "HH" is the 24-hour clock, so morning and afternoon names differ. If the target name

@@ -28,7 +28,7 @@ namespace DirectConnect.Wizard.Pages
         /// </summary>
         private const double TIMER_INTERVAL = 60;
         private DispatcherTimer _timeoutTimer;
-        private IWizardService _Service;
+        private IWizardService _service;
         private bool _isCancelEnabled;
         private NewDCP2PConnectingContext _connectingContext;
         private DelegateCommand<object> _cancelConnectDisplayCommand;
@@ -81,7 +81,7 @@ namespace DirectConnect.Wizard.Pages
             ctx.StatusChanged += DCContext_StatusChanged;
             _isCancelEnabled = true;
             CancelConnectDisplayCommand = new DelegateCommand<object>(CancelConnectDisplay, CanCancelConnectDisplay);
-            _Service = service;
+            _service = service;
             TimeoutToCloseWizard();
            
         }
@@ -139,7 +139,7 @@ namespace DirectConnect.Wizard.Pages
             NewDCDisplayConnectResult result = new NewDCDisplayConnectResult(RemoteDevice, DCDisplayConnectResultState.Failed);
             // Returns the context to P2PEnabled before the result page is shown with Failed.
             ctx.GoTo(DCState.P2PEnabled);
-            _Service.GoTo(typeof(ConnectResultView).Name, result);
+            _service.GoTo(typeof(ConnectResultView).Name, result);
         }
 
         void DCContext_StatusChanged(object sender, DCStatusChangedEventArgs e)
