@@ -170,66 +170,52 @@ namespace DirectConnect
             {
                 XElement info = m_displayConfig.Element("WFDDeviceInfo");
 
-                XElement deviceInfo = info.Element("Type");
+                XElement typeElement = info.Element("Type");
                 // Absent numeric fields default to 0; a non-numeric value throws and leaves this
                 // and every later field at default.
-                int type = (deviceInfo == null) ? 0 : Convert.ToInt32(deviceInfo.Value);
-                wfdDeviceInfo.Type = type;
+                wfdDeviceInfo.Type = (typeElement == null) ? 0 : Convert.ToInt32(typeElement.Value);
 
                 XElement field = info.Element("CoupledSinkByWFDSink");
                 // Each flag is false when its element is absent, whatever default the struct
                 // comments mention.
-                bool coupledSinkByWFDSink = (field == null) ? false : Convert.ToBoolean(field.Value);
-                wfdDeviceInfo.CoupledSinkByWFDSink = coupledSinkByWFDSink;
+                wfdDeviceInfo.CoupledSinkByWFDSink = (field == null) ? false : Convert.ToBoolean(field.Value);
 
                 field = info.Element("CoupledSinkByWFDSource");
-                bool coupledSinkByWFDSource = (field == null) ? false : Convert.ToBoolean(field.Value);
-                wfdDeviceInfo.CoupledSinkByWFDSource = coupledSinkByWFDSource;
+                wfdDeviceInfo.CoupledSinkByWFDSource = (field == null) ? false : Convert.ToBoolean(field.Value);
 
                 field = info.Element("SessionAvailable");
-                bool sessionAvailable = (field == null) ? false : Convert.ToBoolean(field.Value);
-                wfdDeviceInfo.SessionAvailable = sessionAvailable;
+                wfdDeviceInfo.SessionAvailable = (field == null) ? false : Convert.ToBoolean(field.Value);
 
                 field = info.Element("SupportWSD");
-                bool supportWSD = (field == null) ? false : Convert.ToBoolean(field.Value);
-                wfdDeviceInfo.SupportWSD = supportWSD;
+                wfdDeviceInfo.SupportWSD = (field == null) ? false : Convert.ToBoolean(field.Value);
 
                 field = info.Element("PreferP2P");
-                bool preferP2P = (field == null) ? false : Convert.ToBoolean(field.Value);
-                wfdDeviceInfo.PreferP2P = preferP2P;
+                wfdDeviceInfo.PreferP2P = (field == null) ? false : Convert.ToBoolean(field.Value);
 
                 field = info.Element("SupportHDCP");
-                bool supportHDCP = (field == null) ? false : Convert.ToBoolean(field.Value);
-                wfdDeviceInfo.SupportHDCP = supportHDCP;
+                wfdDeviceInfo.SupportHDCP = (field == null) ? false : Convert.ToBoolean(field.Value);
 
                 field = info.Element("SupportSync");
-                bool supportSync = (field == null) ? false : Convert.ToBoolean(field.Value);
-                wfdDeviceInfo.SupportSync = supportSync;
+                wfdDeviceInfo.SupportSync = (field == null) ? false : Convert.ToBoolean(field.Value);
 
                 field = info.Element("PrimarySinkNoAudioSupport");
-                bool primarySinkNoAudioSupport = (field == null) ? false : Convert.ToBoolean(field.Value);
-                wfdDeviceInfo.PrimarySinkNoAudioSupport = primarySinkNoAudioSupport;
+                wfdDeviceInfo.PrimarySinkNoAudioSupport = (field == null) ? false : Convert.ToBoolean(field.Value);
 
                 field = info.Element("SourceAudioOnlySupport");
-                bool sourceAudioOnlySupport = (field == null) ? false : Convert.ToBoolean(field.Value);
-                wfdDeviceInfo.SourceAudioOnlySupport = sourceAudioOnlySupport;
+                wfdDeviceInfo.SourceAudioOnlySupport = (field == null) ? false : Convert.ToBoolean(field.Value);
 
                 field = info.Element("TDLSPersistentGroupIntended");
-                bool TDLSPersistentGroupIntended = (field == null) ? false : Convert.ToBoolean(field.Value);
-                wfdDeviceInfo.TDLSPersistentGroupIntended = TDLSPersistentGroupIntended;
+                wfdDeviceInfo.TDLSPersistentGroupIntended = (field == null) ? false : Convert.ToBoolean(field.Value);
 
                 field = info.Element("TDLSPersistentGroupRevoke");
-                bool TDLSPersistentGroupRevoke = (field == null) ? false : Convert.ToBoolean(field.Value);
-                wfdDeviceInfo.TDLSPersistentGroupRevoke = TDLSPersistentGroupRevoke;
+                wfdDeviceInfo.TDLSPersistentGroupRevoke = (field == null) ? false : Convert.ToBoolean(field.Value);
 
                 field = info.Element("TcpPortNumber");
                 // Parsed as decimal text, so a hex value like "0x1C44" fails to convert.
-                int tcpPortNumber = (field == null) ? 0 : Convert.ToInt32(field.Value);
-                wfdDeviceInfo.TcpPortNumber = tcpPortNumber;
+                wfdDeviceInfo.TcpPortNumber = (field == null) ? 0 : Convert.ToInt32(field.Value);
 
                 field = info.Element("MaxAverageThroughput");
-                int maxAverageThroughput = (field == null) ? 0 : Convert.ToInt32(field.Value);
-                wfdDeviceInfo.MaxAverageThroughput = maxAverageThroughput;
+                wfdDeviceInfo.MaxAverageThroughput = (field == null) ? 0 : Convert.ToInt32(field.Value);
             }
             catch (Exception ex)
             {
