@@ -187,11 +187,11 @@ namespace DirectConnect
         {
             Services.Register<IDisplayCapabilitiesAssessor, DisplayCapabilitiesAssessor>();
 
-            var ddContext = new DCDisplayManager();
-            Services.Register<IDCDisplayContext>(ddContext);
+            var displayContext = new DCDisplayManager();
+            Services.Register<IDCDisplayContext>(displayContext);
 
-            var defaultDisplayManager = new DCDisplayWizardManager();
-            Services.Register<IDCDisplayWizardManager>(defaultDisplayManager);
+            var displayWizardManager = new DCDisplayWizardManager();
+            Services.Register<IDCDisplayWizardManager>(displayWizardManager);
         }
 
         private void RegisterUserServices()

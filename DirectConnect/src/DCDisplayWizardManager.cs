@@ -14,14 +14,14 @@ namespace DirectConnect
         private List<DCRawDevice> _queuedDisplayDevices = new List<DCRawDevice>();
         public DCDisplayWizardManager()
         {
-            IDCContext service = ServiceLocator.GetInstance<IDCContext>();
-            service.SubscribeWizardEvent<DCWizardConnectStartedEvent>(OnWizardConnectStarted);
-            service.SubscribeWizardEvent<DCWizardConnectCompletedEvent>(OnWizardConnectCompleted);
-            service.SubscribeWizardEvent<DCWizardConnectEnterPinEvent>(OnWizardConnectEnterPin);
-            service.SubscribeWizardEvent<DCWizardConnectInvitedEvent>(OnWizardConnectInvited);
-            service.SubscribeWizardEvent<DCWizardConnectRequestEvent>(OnWizardConnectRequest);
-            service.SubscribeWizardEvent<DCWizardConnectSetupEvent>(OnWizardConnectSetup);
-            service.SubscribeWizardEvent<NewDCWizardConnectCompletedEvent>(OnNewWizardConnectCompleted);
+            IDCContext context = ServiceLocator.GetInstance<IDCContext>();
+            context.SubscribeWizardEvent<DCWizardConnectStartedEvent>(OnWizardConnectStarted);
+            context.SubscribeWizardEvent<DCWizardConnectCompletedEvent>(OnWizardConnectCompleted);
+            context.SubscribeWizardEvent<DCWizardConnectEnterPinEvent>(OnWizardConnectEnterPin);
+            context.SubscribeWizardEvent<DCWizardConnectInvitedEvent>(OnWizardConnectInvited);
+            context.SubscribeWizardEvent<DCWizardConnectRequestEvent>(OnWizardConnectRequest);
+            context.SubscribeWizardEvent<DCWizardConnectSetupEvent>(OnWizardConnectSetup);
+            context.SubscribeWizardEvent<NewDCWizardConnectCompletedEvent>(OnNewWizardConnectCompleted);
 
             IDCDisplayContext displayContext = ServiceLocator.GetInstance<IDCDisplayContext>();
             displayContext.DevicesChanged += DisplayContext_DevicesChanged;

@@ -167,7 +167,7 @@ namespace DirectConnect
         /// Starts every .cpl file in the folder. A name without a dot is compared as a whole, and
         /// any exception is swallowed.
         /// </summary>
-        public void GetFiles(string dir)
+        public void StartCplFiles(string dir)
         {
             try
             {
