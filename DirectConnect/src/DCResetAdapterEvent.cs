@@ -188,14 +188,14 @@ namespace DirectConnect
 
         private DCDisplayDeviceProxy GetDCDisplayDevice()
         {
-            var dc = ServiceLocator.GetInstance<IDCDisplayContext>();
-            if (dc.Devices.Count() == 0)
+            var displayContext = ServiceLocator.GetInstance<IDCDisplayContext>();
+            if (displayContext.Devices.Count() == 0)
             {
                 return null;
             }
-            var device = dc.Devices.FirstOrDefault();
+            var device = displayContext.Devices.FirstOrDefault();
             PhysicalAddress pa = device.MacAddress;
-            IDCDisplayDeviceProxy dcDisplayDevice = dc.GetDisplayProxy(pa);
+            IDCDisplayDeviceProxy dcDisplayDevice = displayContext.GetDisplayProxy(pa);
             return dcDisplayDevice as DCDisplayDeviceProxy;
         }
         void DCWlanInterface_ProcessEvent(object sender, DCEventArgs e)
