@@ -52,14 +52,14 @@ namespace DirectConnect
         DCState _state;
         IDCStateContext _stateContext;
         readonly DCAdaptersManager _adaptersManager = new DCAdaptersManager();
-        readonly DCStateAggregator _stateAggergator = new DCStateAggregator();
+        readonly DCStateAggregator _stateAggregator = new DCStateAggregator();
         readonly DCWizardEventAggregator _wizardEventAggregator = new DCWizardEventAggregator();
         readonly WeakDelegateManager _delegateManager = new WeakDelegateManager();
         List<Func<bool>> _pendingActions = new List<Func<bool>>();
 
         public DCManager()
         {
-            _stateAggergator.Build(this, Assembly.GetExecutingAssembly());
+            _stateAggregator.Build(this, Assembly.GetExecutingAssembly());
         }
 
         public DCAdaptersManager AdaptersManager
@@ -144,7 +144,7 @@ namespace DirectConnect
 
             DCState previousState = State;
             State = state;
-            PopupStateContext();
+            PopStateContext();
             RaiseStatusChanged(state, null, previousState);
 
             TriggerPendingActions();
@@ -159,10 +159,10 @@ namespace DirectConnect
         {
             if (_stateContext != stateContext)
             {
-                IDCStackedStateContext parentContext = stateContext as IDCStackedStateContext;
-                if (parentContext != null)
+                IDCStackedStateContext stackedContext = stateContext as IDCStackedStateContext;
+                if (stackedContext != null)
                 {
-                    parentContext.Push(_stateContext);
+                    stackedContext.Push(_stateContext);
                 }
                 else
                 {
@@ -179,7 +179,7 @@ namespace DirectConnect
         /// A stacked context hands back its parent before exiting; otherwise the context simply
         /// exits and is cleared.
         /// </summary>
-        void PopupStateContext()
+        void PopStateContext()
         {
             IDCStackedStateContext stackedContext = _stateContext as IDCStackedStateContext;
             if (stackedContext != null)
@@ -254,7 +254,7 @@ namespace DirectConnect
             where TEvent : IDCEvent
         {
             bool handled = false;
-            IDCStatePresentaion presentation = _stateAggergator.GetStatePresentation(State);
+            IDCStatePresentaion presentation = _stateAggregator.GetStatePresentation(State);
             if (presentation != null)
             {
                 handled = presentation.FireEvent<TEvent>(args);

@@ -81,13 +81,13 @@ namespace DirectConnect
         private XDocument _SourceXML;
         private void LoadConfigXML()
         {
-            string appPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-            string AppPath = Path.Combine(appPath, @"Pritebex\DirectConnect\DirectDisplaySetting.xml");
+            string localAppData = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+            string settingsPath = Path.Combine(localAppData, @"Pritebex\DirectConnect\DirectDisplaySetting.xml");
             // When the file is missing, _SourceXML stays null and every lookup returns an empty
             // string, so built-in defaults apply.
-            if (File.Exists(AppPath) == true)
+            if (File.Exists(settingsPath) == true)
             {
-                _SourceXML = XDocument.Load(AppPath);
+                _SourceXML = XDocument.Load(settingsPath);
             }
         }
 
@@ -206,7 +206,7 @@ namespace DirectConnect
                 SetVideoMode();
 
             // add session first, then stream
-            var cfg = GetConfiguratonInformation();
+            var cfg = GetConfigurationInformation();
 
             var status = DDStatus.DDS_FAIL;
             // No configuration (as after Clear) is reported as a failed start.
@@ -227,10 +227,9 @@ namespace DirectConnect
         //for hardware encoder
         private string GetHardwareEncoderType()
         {
-            // Empty when the value is not in the file. GetConfiguratonInformation then uses the
+            // Empty when the value is not in the file. GetConfigurationInformation then uses the
             // configuration's value.
-            string HardwareEncoderType = GetXmlValue(Root, Setting, VideoEncoderHwAccelEnabled, _SourceXML);
-            return HardwareEncoderType;
+            return GetXmlValue(Root, Setting, VideoEncoderHwAccelEnabled, _SourceXML);
         }
 
         private void SetVideoMode()
@@ -273,14 +272,12 @@ namespace DirectConnect
 
         private string GetIndex(string type)
         {
-            string strPreIndex = GetXmlValue(Root, Setting, type, _SourceXML);
-            return strPreIndex;
+            return GetXmlValue(Root, Setting, type, _SourceXML);
         }
 
         private string GetVideoType()
         {
-            string strVideoType = GetXmlValue(Root, Setting, VideoType, _SourceXML);
-            return strVideoType;
+            return GetXmlValue(Root, Setting, VideoType, _SourceXML);
         }
 
         /// <summary>
@@ -296,9 +293,9 @@ namespace DirectConnect
                 XElement top = xml.Element(root);
                 if (top == null || top.Element(itemsName) == null)
                     return string.Empty;
-                IEnumerable<XElement> _Items = xml.Element(root).Element(itemsName).Elements().Where(item => item.Name == itemName);
-                if (_Items.FirstOrDefault() != null)
-                { return _Items.FirstOrDefault().Value; }
+                IEnumerable<XElement> items = xml.Element(root).Element(itemsName).Elements().Where(item => item.Name == itemName);
+                if (items.FirstOrDefault() != null)
+                { return items.FirstOrDefault().Value; }
                 else
                     return string.Empty;
 
@@ -314,18 +311,18 @@ namespace DirectConnect
         {
             // Example: type 5 gives 2^5 = 32, and OR 1 gives 33. That is binary 100001,
             // left-padded with zeros to 32 characters.
-            int _index = (int)Math.Pow(2, resolutionType);
-            int _TmpInt = Convert.ToInt32(BasicResolution) | _index;
-            string _result = string.Format("{0}", Convert.ToString(_TmpInt, 2));
-            if (_result.Length < BasicResolution.Length)
+            int typeBit = (int)Math.Pow(2, resolutionType);
+            int value = Convert.ToInt32(BasicResolution) | typeBit;
+            string result = string.Format("{0}", Convert.ToString(value, 2));
+            if (result.Length < BasicResolution.Length)
             {
-                int _TmpLength = BasicResolution.Length - _result.Length;
-                for (int i = 0; i < _TmpLength; i++)
+                int padding = BasicResolution.Length - result.Length;
+                for (int i = 0; i < padding; i++)
                 {
-                    _result = "0" + _result;
+                    result = "0" + result;
                 }
             }
-            return _result;
+            return result;
         }
 
         public bool StopSession()
@@ -466,7 +463,7 @@ namespace DirectConnect
 
         #endregion
 
-        private DCDisplayConfig GetConfiguratonInformation()
+        private DCDisplayConfig GetConfigurationInformation()
         {
             var source = _device.ipAddress;
             IDCContext context = ServiceLocator.GetInstance<IDCContext>();

@@ -14,17 +14,17 @@ namespace DirectConnect
         private List<DCRawDevice> _queuedDisplayDevices = new List<DCRawDevice>();
         public DCDisplayWizardManager()
         {
-            IDCContext service = ServiceLocator.GetInstance<IDCContext>();
-            service.SubscribeWizardEvent<DCWizardConnectStartedEvent>(OnWizardConnectStarted);
-            service.SubscribeWizardEvent<DCWizardConnectCompletedEvent>(OnWizardConnectCompleted);
-            service.SubscribeWizardEvent<DCWizardConnectEnterPinEvent>(OnWizardConnectEnterPin);
-            service.SubscribeWizardEvent<DCWizardConnectInvitedEvent>(OnWizardConnectInvited);
-            service.SubscribeWizardEvent<DCWizardConnectRequestEvent>(OnWizardConnectRequest);
-            service.SubscribeWizardEvent<DCWizardConnectSetupEvent>(OnWizardConnectSetup);
-            service.SubscribeWizardEvent<NewDCWizardConnectCompletedEvent>(OnNewWizardConnectCompleted);
+            IDCContext context = ServiceLocator.GetInstance<IDCContext>();
+            context.SubscribeWizardEvent<DCWizardConnectStartedEvent>(OnWizardConnectStarted);
+            context.SubscribeWizardEvent<DCWizardConnectCompletedEvent>(OnWizardConnectCompleted);
+            context.SubscribeWizardEvent<DCWizardConnectEnterPinEvent>(OnWizardConnectEnterPin);
+            context.SubscribeWizardEvent<DCWizardConnectInvitedEvent>(OnWizardConnectInvited);
+            context.SubscribeWizardEvent<DCWizardConnectRequestEvent>(OnWizardConnectRequest);
+            context.SubscribeWizardEvent<DCWizardConnectSetupEvent>(OnWizardConnectSetup);
+            context.SubscribeWizardEvent<NewDCWizardConnectCompletedEvent>(OnNewWizardConnectCompleted);
 
-            IDCDisplayContext irolDc = ServiceLocator.GetInstance<IDCDisplayContext>();
-            irolDc.DevicesChanged += DisplayContext_DevicesChanged;
+            IDCDisplayContext displayContext = ServiceLocator.GetInstance<IDCDisplayContext>();
+            displayContext.DevicesChanged += DisplayContext_DevicesChanged;
         }
 
         private bool OnWizardConnectStarted(object sender, object args)
@@ -36,7 +36,7 @@ namespace DirectConnect
         /// <summary>
         /// Compares by address. An all-zero address also counts as queued.
         /// </summary>
-        private bool isInQueuedDisplayDevices(DCRawDevice device)
+        private bool IsInQueuedDisplayDevices(DCRawDevice device)
         {
             foreach(DCRawDevice d in _queuedDisplayDevices)
             {
@@ -60,7 +60,7 @@ namespace DirectConnect
             {
                 return false;
             }
-            if (!isInQueuedDisplayDevices(device))
+            if (!IsInQueuedDisplayDevices(device))
             {                
                 // The state is cast between enums, so DCP2PConnectResultState and
                 // DCDisplayConnectResultState must share numeric values.
@@ -205,7 +205,7 @@ namespace DirectConnect
         private void UpdateHistoryDevice(IDCDisplayDeviceProxy device)
         {
             IExperienceTracker expTracker = ServiceLocator.GetInstance<IExperienceTracker>();
-            HistoryDevice hvDevice = new HistoryDevice
+            HistoryDevice historyDevice = new HistoryDevice
             {
                 DeviceName = device.DeviceName,
                 FriendlyName = device.FriendlyName ?? device.DeviceName,
@@ -213,7 +213,7 @@ namespace DirectConnect
                 MacAddress = PhysicalAddressFormatter.ToFriendlyString(device.MacAddress),
                 P2PMacAddress = PhysicalAddressFormatter.ToFriendlyString(device.P2PMacAddress)
             };
-            expTracker.AddHistoryDevice(hvDevice);
+            expTracker.AddHistoryDevice(historyDevice);
         }
 
         private void DisplayContext_DevicesChanged(object sender, DCDisplayContextDeviceChangedEventArgs e)
@@ -231,18 +231,18 @@ namespace DirectConnect
             }
         }
 
-        private bool TryToStartDisplayWizard(IDCDisplayContext ddc, DCRawDevice device)
+        private bool TryToStartDisplayWizard(IDCDisplayContext displayContext, DCRawDevice device)
         {
             // A device that is not a DCDevice is passed on as null to GetDisplayProxy.
             DCDevice dcDevice = device as DCDevice;
-            var dd = ddc.GetDisplayProxy(dcDevice);
-            if (dd != null)
+            var displayDevice = displayContext.GetDisplayProxy(dcDevice);
+            if (displayDevice != null)
             {
                 // Dequeued before the wizard moves on, so later completions for this device take
                 // the non-queued path.
                 _queuedDisplayDevices.Remove(device);
 
-                Logging.Info("DCDisplayWizardManager: The display device {0} wizard to display.", dd.DeviceName);
+                Logging.Info("DCDisplayWizardManager: The display device {0} wizard to display.", displayDevice.DeviceName);
                 this.WizardService.GoTo("ConnectStartDisplayView", device);
                 return true;
             }

@@ -28,23 +28,23 @@ namespace DirectConnect
             if (state == DCState.P2PInviting)
             {
                 context.GoBack(DCState.P2PHosted);
-                context.ProcessConnetionRequest(args);
+                context.ProcessConnectionRequest(args);
             }
             else if (state == DCState.P2PHostedConnecting)
             {
                 // While connecting, only a request from the same device being connected interrupts
                 // the attempt; others are ignored.
-                var innerState = context.GetStateContext<DCP2PConnectingContext>();
-                if (innerState.RemoteDevice.Address.Equals(args.Request.deviceAddr))
+                var connectingContext = context.GetStateContext<DCP2PConnectingContext>();
+                if (connectingContext.RemoteDevice.Address.Equals(args.Request.deviceAddr))
                 {
                     context.GoBack(DCState.P2PHosted);
-                    context.ProcessConnetionRequest(args);
+                    context.ProcessConnectionRequest(args);
                 }
             }
             else if (args.RequestType == DCP2PConnectionRequestType.P2PInvitePersistedGroup)
             {
                 // Auto accept
-                context.ProcessConnetionRequest(args);
+                context.ProcessConnectionRequest(args);
             }
             else
             {

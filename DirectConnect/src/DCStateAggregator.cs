@@ -9,7 +9,7 @@ namespace DirectConnect
     /// </summary>
     public class DCStateAggregator
     {
-        private readonly Dictionary<DCState, IDCStatePresentaion> _transform = new Dictionary<DCState, IDCStatePresentaion>();
+        private readonly Dictionary<DCState, IDCStatePresentaion> _presentations = new Dictionary<DCState, IDCStatePresentaion>();
 
         public void Build(IDCContext context, Assembly assembly)
         {
@@ -24,13 +24,13 @@ namespace DirectConnect
                     DCState state = s.State;
 
                     // A presentation is created the first time a state is seen.
-                    IDCStatePresentaion presentaion = GetStatePresentation(state);
-                    if (presentaion == null)
+                    IDCStatePresentaion presentation = GetStatePresentation(state);
+                    if (presentation == null)
                     {
-                        presentaion = new DCStatePresentaion();
-                        _transform.Add(state, presentaion);
+                        presentation = new DCStatePresentaion();
+                        _presentations.Add(state, presentation);
                     }
-                    presentaion.AddEvent(reg.Type, ev);
+                    presentation.AddEvent(reg.Type, ev);
                 }
             }
         }
@@ -46,10 +46,10 @@ namespace DirectConnect
 
         public IDCStatePresentaion GetStatePresentation(DCState state)
         {
-            IDCStatePresentaion presentaion = null;
-            if (_transform.TryGetValue(state, out presentaion))
+            IDCStatePresentaion presentation = null;
+            if (_presentations.TryGetValue(state, out presentation))
             {
-                return presentaion;
+                return presentation;
             }
             return null;
         }

@@ -35,7 +35,7 @@ namespace DirectConnect
             this.RemoveHistoryDeviceCommand = new DelegateCommand<object>(this.RemoveHistoryDevice, CanRemoveHistoryDevice);
             this.CreateShortcutCommand = new DelegateCommand<object>(this.CreateShortcut);
 
-            // This is captured on the constructing thread. ThreadMethod posts its failure result
+            // This is captured on the constructing thread. ConnectDisplay posts its failure result
             // back through it, so if it is null a failed connection shows no result page.
             _sync = SynchronizationContext.Current;
         }
@@ -81,16 +81,16 @@ namespace DirectConnect
             // context bounded by MAX_CONNECT_TIME, then the connect request and the view change
             // follow. The blocking ConnectDisplay call starts last.
             context.FireWizardEvent<DCWizardDisplayEnabledEvent>();
-            var newcontext = new NewDCP2PConnectingContext(_device, context, MAX_CONNECT_TIME);
-            context.GoTo(DCState.P2PConnecting, newcontext);
+            var connectingContext = new NewDCP2PConnectingContext(_device, context, MAX_CONNECT_TIME);
+            context.GoTo(DCState.P2PConnecting, connectingContext);
             context.WizardConnect(_device, true);
             service.GoTo("ConnectingView", device);
             // ConnectDisplay runs off the UI thread so the connecting view can render. As a
             // background thread it does not keep the process alive on exit.
-            ParameterizedThreadStart p = new ParameterizedThreadStart(ThreadMethod);
-            Thread t = new Thread(p);
-            t.IsBackground = true;
-            t.Start();
+            ParameterizedThreadStart threadStart = new ParameterizedThreadStart(ConnectDisplay);
+            Thread thread = new Thread(threadStart);
+            thread.IsBackground = true;
+            thread.Start();
         }
 
         /// <summary>
@@ -109,7 +109,7 @@ namespace DirectConnect
         /// <summary>
         /// Only a failed connect is handled here. Success leaves the current view alone.
         /// </summary>
-        public void ThreadMethod(object ParObject)
+        public void ConnectDisplay(object parameter)
         {
             var context = ServiceLocator.GetInstance<IDCContext>();
             if (!context.WFDInterface.ConnectDisplay(_device))
@@ -167,7 +167,7 @@ namespace DirectConnect
         /// Starts every .cpl file in the folder. A name without a dot is compared as a whole, and
         /// any exception is swallowed.
         /// </summary>
-        public void GetFiles(string dir)
+        public void StartCplFiles(string dir)
         {
             try
             {
@@ -237,126 +237,5 @@ namespace DirectConnect
         }
 
         #endregion
-    }
-
-    /// <summary>
-    /// Pages are built on the first read of Pages, and the first page becomes active. Unload drops
-    /// them, so the next read imports a fresh set.
-    /// </summary>
-    public abstract class PageableWindowModel : ObservableObject, IUnloadable
-    {
-        object[] _pages;
-        object _activePage;
-
-        protected abstract object[] ImportPages();
-
-        public object[] Pages
-        {
-            get
-            {
-                if (_pages == null)
-                {
-                    _pages = ImportPages();
-                    RaisePropertyChanged("Pages");
-                    ActivePage = _pages.FirstOrDefault();
-                }
-                return _pages;
-            }
-        }
-
-        public object ActivePage
-        {
-            get { return _activePage; }
-            set
-            {
-                if (_activePage != value)
-                {
-                    _activePage = value;
-                    RaisePropertyChanged("ActivePage");
-                }
-            }
-        }
-
-        public void Unload()
-        {
-            if (_pages != null)
-            {
-                foreach (var page in _pages)
-                {
-                    // Only FrameworkElement pages are unloaded. Their DataContext is cleared
-                    // before the view model's Unload so bindings detach first.
-                    var element = page as FrameworkElement;
-                    if (element != null)
-                    {
-                        var ville = element.DataContext as IUnloadable;
-                        element.DataContext = null;
-                        if (ville != null)
-                            ville.Unload();
-                    }
-                }
-                _pages = null;
-            }
-        }
-    }
-
-    /// <summary>
-    /// Manages at most one window at a time. Build throws until the current one has closed.
-    /// </summary>
-    public class WindowViewModelManager
-    {
-        public void Build<TWindow, TViewModel>(params object[] args)
-            where TWindow : Window
-        {
-            if (View != null)
-                throw new InvalidOperationException("There is a window be managed already.");
-
-            var newView = Activator.CreateInstance<TWindow>();
-            // The constructor is chosen to match args. A MissingMethodException is thrown if none
-            // fits.
-            var newViewModel = Activator.CreateInstance(typeof(TViewModel), args);
-            newView.DataContext = newViewModel;
-            View = newView;
-            View.Closed += Window_Closed;
-        }
-
-        /// <summary>
-        /// Clearing View lets Build run again. The handler is removed so the closed window holds no
-        /// reference back to this manager.
-        /// </summary>
-        private void Window_Closed(object sender, EventArgs e)
-        {
-            var viewModel = View.DataContext as IUnloadable;
-            View.Closed -= Window_Closed;
-            View.DataContext = null;
-            if (viewModel != null)
-                viewModel.Unload();
-            View = null;
-            EfficientGC.Collect();
-        }
-
-        public Window View
-        {
-            get;
-            private set;
-        }
-
-        public bool IsInvalid { get { return View == null; } }
-
-        public bool Show()
-        {
-            if (View == null)
-                return false;
-            View.Show();
-            View.Activate();
-            return true;
-        }
-
-        public bool Close()
-        {
-            if (View == null)
-                return false;
-            View.Close();
-            return true;
-        }
     }
 }

@@ -188,10 +188,10 @@ namespace DirectConnect
                 // _strVideoType, or the lookup throws.
                 if (_selectedVideoType != value) {
                     _selectedVideoType = value;
-                    int Indexview = 0;
-                    Indexview = Convert.ToInt32(_ResolutionCollection[SelectedVideoType]);
+                    int videoTypeIndex = 0;
+                    videoTypeIndex = Convert.ToInt32(_ResolutionCollection[SelectedVideoType]);
                     //弹出新类型下的分辨率列表
-                    Resolutions = _VideoTypeResShowCollection[Indexview];
+                    Resolutions = _VideoTypeResShowCollection[videoTypeIndex];
                     //弹出第一个分辨率
                     SelectedRank = Resolutions[0];
                     RaisePropertyChanged("SelectedVideoType");
@@ -284,10 +284,10 @@ namespace DirectConnect
                 _SettingXML = XDocument.Load(_SettingPath);
             }
 
-            // Must run before InitialCompents, which indexes into the lists and maps built here.
+            // Must run before InitialComponents, which indexes into the lists and maps built here.
             AddComBoxSource();
 
-            InitialCompents();
+            InitialComponents();
         }
 
 
@@ -409,10 +409,10 @@ namespace DirectConnect
                     // catch shows it.
                     if (!string.IsNullOrEmpty(_ResolutionCollection[SelectedRank]))
                     {
-                        int strResolutionTypeIndex = 0;
+                        int resolutionTypeIndex = 0;
                         if (!string.IsNullOrEmpty(_ResolutionCollection[SelectedVideoType]))
                         {
-                            strResolutionTypeIndex = Convert.ToInt32(_ResolutionCollection[SelectedVideoType]);
+                            resolutionTypeIndex = Convert.ToInt32(_ResolutionCollection[SelectedVideoType]);
                             // A type change counts as a resolution change even when the index
                             // within the family is unchanged.
                             isVideoTypeChanged = IsResolutionChange(SelectedVideoType, VideoType);
@@ -424,7 +424,7 @@ namespace DirectConnect
                         }
                         if (!string.IsNullOrEmpty(_ResolutionCollection[SelectedRank]))
                         {
-                            if (strResolutionTypeIndex == Convert.ToInt32(tag_dds_videoDisplay.DDS_cea))
+                            if (resolutionTypeIndex == Convert.ToInt32(tag_dds_videoDisplay.DDS_cea))
                             {
                                 // isVideoTypeChanged is reused here for the index within the
                                 // family. Only the index key of the chosen family is compared and
@@ -435,7 +435,7 @@ namespace DirectConnect
                                     SetXmlValue(Root, Setting, CeaIndex, _ResolutionCollection[SelectedRank], _SettingXML, _SettingPath);
                                 }
                             }
-                            else if (strResolutionTypeIndex == Convert.ToInt32(tag_dds_videoDisplay.DDS_vesa))
+                            else if (resolutionTypeIndex == Convert.ToInt32(tag_dds_videoDisplay.DDS_vesa))
                             {
                                 isVideoTypeChanged = IsResolutionChange(SelectedRank, VesaIndex);
                                 if (isVideoTypeChanged)
@@ -443,7 +443,7 @@ namespace DirectConnect
                                     SetXmlValue(Root, Setting, VesaIndex, _ResolutionCollection[SelectedRank], _SettingXML, _SettingPath);
                                 }
                             }
-                            else if (strResolutionTypeIndex == Convert.ToInt32(tag_dds_videoDisplay.DDS_hh))
+                            else if (resolutionTypeIndex == Convert.ToInt32(tag_dds_videoDisplay.DDS_hh))
                             {
                                 isVideoTypeChanged = IsResolutionChange(SelectedRank, HHIndex);
                                 if (isVideoTypeChanged)
@@ -462,8 +462,8 @@ namespace DirectConnect
                         // Convert.ToBoolean.
                         SetXmlValue(Root, Setting, VideoEncoderHwAccelEnabled, IsHardwareEncoder.ToString(), _SettingXML, _SettingPath);
                     }
-                    var _resource = ServiceLocator.GetInstance<IResourceLoader>();
-                    var msgStr = _resource.GetLocalizationResource("DirectConnect")["SettingChannelFail"] as string;
+                    var resourceLoader = ServiceLocator.GetInstance<IResourceLoader>();
+                    var msgStr = resourceLoader.GetLocalizationResource("DirectConnect")["SettingChannelFail"] as string;
                     // Resolution and encoder values are already saved here even if the band call
                     // failed; only closing depends on rtValue.
                     if (isChannelChanged || isResolutionChanged || isHardwareEncoderChanged )
@@ -494,7 +494,7 @@ namespace DirectConnect
         /// <summary>
         /// 初始化界面（通过取得XML值）
         /// </summary>
-        private void InitialCompents()
+        private void InitialComponents()
         {
             int index = 0;
             // Defaults first: CEA and its first entry. These stay when the file has no VideoType.
@@ -642,14 +642,12 @@ namespace DirectConnect
 
         private string GetIndex(string type)
         {
-            string rt = GetXmlValue(Root, Setting, type, _SettingXML);
-            return rt;
+            return GetXmlValue(Root, Setting, type, _SettingXML);
         }
 
         private string GetVideoType()
         {
-            string rt = GetXmlValue(Root, Setting, VideoType, _SettingXML);
-            return rt;
+            return GetXmlValue(Root, Setting, VideoType, _SettingXML);
         }
         private bool IsHardwareEncoderType()
         {

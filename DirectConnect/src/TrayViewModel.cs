@@ -45,7 +45,7 @@ namespace DirectConnect
             CloseApplicationCommand = new DelegateCommand<object>(CloseApplication, CanCloseApplication);
             ViewActivatedCommand = new DelegateCommand<object>(ViewActivated);
             ShowSettingsCommand = new DelegateCommand<object>(ShowSettings, CanShowSettings);
-            ctx.SubscribeWizardEvent<DCAppExitEvent>(onAppExitAfterConnection);
+            ctx.SubscribeWizardEvent<DCAppExitEvent>(OnAppExitAfterConnection);
         }
 
         /// <summary>
@@ -53,7 +53,7 @@ namespace DirectConnect
         /// connecting. The adapter reset skipped then is done now, and the StatusChanged handler
         /// shuts down once P2P reports disabled.
         /// </summary>
-        bool onAppExitAfterConnection(object sender, object args)
+        bool OnAppExitAfterConnection(object sender, object args)
         {
             IDCContext dc = ServiceLocator.GetInstance<IDCContext>();
             if (_closeApplicationCommand == null)
@@ -305,10 +305,10 @@ namespace DirectConnect
             // file ends in a message box rather than an unhandled exception.
             try
             {
-                string fullPath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
+                string appFolder = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
                 string helpFileName = GetHelpFileName();
                 // Example: the help file is expected at <assembly folder>\Help\ADDHelp.fr-FR.chm.
-                string strHelpFileFullName = System.IO.Path.Combine(fullPath, "Help\\" + helpFileName);
+                string strHelpFileFullName = System.IO.Path.Combine(appFolder, "Help\\" + helpFileName);
                 _helpProc = System.Diagnostics.Process.Start(strHelpFileFullName);
             }
             catch (Exception e)
@@ -409,7 +409,7 @@ namespace DirectConnect
             _closeApplicationCommand = null;
 
             // A pending connection is cancelled instead of resetting the adapter. The reset then
-            // comes from onAppExitAfterConnection.
+            // comes from OnAppExitAfterConnection.
             if (ctx.State != DCState.P2PConnecting)
             {
                 ctx.FireEvent<DCResetAdapterEvent>();
@@ -451,18 +451,18 @@ namespace DirectConnect
 
         public DelegateCommand<object> ShowSettingsCommand
         {
-            get { return _ShowSettingsCommand; }
-            private set { if (_ShowSettingsCommand != value) { _ShowSettingsCommand = value; RaisePropertyChanged("ShowSettingsCommand"); } }
+            get { return _showSettingsCommand; }
+            private set { if (_showSettingsCommand != value) { _showSettingsCommand = value; RaisePropertyChanged("ShowSettingsCommand"); } }
         }
 
-        private readonly WindowViewModelManager _settingsBox = new WindowViewModelManager();
+        private readonly WindowViewModelManager _settingsBoxManager = new WindowViewModelManager();
 
         private void ShowSettings(object parameter)
         {
             // Same reuse rule as the about box.
-            if (_settingsBox.IsInvalid)
-                _settingsBox.Build<SettingsBox, SettingsBoxModel>();
-            _settingsBox.Show();
+            if (_settingsBoxManager.IsInvalid)
+                _settingsBoxManager.Build<SettingsBox, SettingsBoxModel>();
+            _settingsBoxManager.Show();
         }
         private bool CanShowSettings(object parameter)
         {
@@ -480,7 +480,7 @@ namespace DirectConnect
         private DelegateCommand<object> _showAboutCommand;
         private DelegateCommand<object> _closeApplicationCommand;
         private DelegateCommand<object> _viewActivatedCommand;
-        private DelegateCommand<object> _ShowSettingsCommand;
+        private DelegateCommand<object> _showSettingsCommand;
         #endregion
     }
 }

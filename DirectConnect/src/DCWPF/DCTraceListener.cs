@@ -67,9 +67,8 @@ namespace DCWPF
                     System.IO.Directory.CreateDirectory(logFilePath);
                 }
                 logFileName = logFilePath + @"\" + logName + ".log";
-                var tempType = typeof(DCTraceListener);
                 // Matched by full type name; listeners of other types keep their own output.
-                if (fileListener.GetType().FullName == tempType.FullName)
+                if (fileListener.GetType().FullName == typeof(DCTraceListener).FullName)
                 {
                     // Rollover is checked only here, once per Init, not while writing.
                     if (System.IO.File.Exists(logFileName))
@@ -103,7 +102,7 @@ namespace DCWPF
                 if (iLogFileSize >= maxlogFileSize)
                 {
                     //rename
-                    logFileInfo.MoveTo(BackFileName());
+                    logFileInfo.MoveTo(BackupFileName());
 
                 }
             }
@@ -112,7 +111,7 @@ namespace DCWPF
             }
         }
 
-        private static string BackFileName()
+        private static string BackupFileName()
         {
             DateTime now = DateTime.Now;
             // "HH" is the 24-hour clock, so morning and afternoon names differ. If the target name
