@@ -7,7 +7,6 @@ using System.Linq;
 using System.Net;
 using System.Net.NetworkInformation;
 using Pritebex.DCWlan;
-using Pritebex.DIoHelper;
 using Pritebex.Hardware;
 using Pritebex.Toolkit;
 

@@ -7,14 +7,11 @@ using System.Net.NetworkInformation;
 using Pritebex.Toolkit;
 using Pritebex.DCWiFiDisplay;
 using System.Configuration;
-using DirectConnect.ViewModels;
-using Pritebex.DCWlan.Helpers;
 using System.Xml.Linq;
 using System.IO;
 using Microsoft.Win32;
 using System.Security.Principal;
 using System.Threading;
-using Display;
 using DMIoComm;
 
 namespace DirectConnect

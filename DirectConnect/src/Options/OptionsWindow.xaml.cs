@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Pritebex.Logging;
 
 namespace DirectConnect.Options
 {
