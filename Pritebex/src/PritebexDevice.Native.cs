@@ -27,11 +27,3 @@ namespace AR_NDUIO
         internal static extern bool CloseHandle(IntPtr hObject);
     }
 }
-
-namespace ARPHelper
-{
-}
-
-namespace Pritebex.DCWlan.Diagnostics
-{
-}

@@ -3,7 +3,6 @@ using System.Net.NetworkInformation;
 using System.Net;
 using Pritebex.DCWlan;
 using DirectDisplayServerLib;
-using Pritebex.DCWlan.Diagnostics;
 using Microsoft.Win32;
 using DirectDisplayAdapter = Pritebex.DCWiFiDisplay;
 

@@ -1,5 +1,4 @@
 using System;
-using ARPHelper;
 using System.Management;
 using Microsoft.Win32;
 using System.ServiceProcess;
