@@ -106,9 +106,9 @@ namespace DirectConnect
                 return DisplayMode.Primary;
             else if (allScreens.Count() >= 2)
                 return DisplayMode.Extended;
-            // Zero screens gives a value outside the enum, which matches neither mode, so both
-            // switch commands see "not already in this mode".
-            return (DisplayMode)(-1);
+            // Zero screens gives Unknow, which matches neither mode, so both switch commands see
+            // "not already in this mode".
+            return DisplayMode.Unknow;
         }
 
         // [former] event handler
