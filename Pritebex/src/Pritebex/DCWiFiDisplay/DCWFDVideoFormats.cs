@@ -759,9 +759,6 @@ namespace Pritebex.DCWiFiDisplay
         // operations with 2 byte bitmaps get formatted big endian then copied to byte array.
         internal override Byte[] ToByteArray()
         {
-            // This is always true, so comparing a flag with it is the same as testing the flag
-            // itself.
-            bool allowedResolution = true;
             UInt32 ceaTemp;
             UInt32 vesaTemp;
             UInt32 hhTemp;
@@ -771,26 +768,25 @@ namespace Pritebex.DCWiFiDisplay
 
             // CEA values are ORed together for support of multiple resolutions
             ceaTemp = 0x00000000;
-            // Each true flag ORs in the same bit that the matching CEABitMaps member reads, which
-            // keeps the reader and writer in step. For example, only 640x480P60 and 1920x1080P60
-            // set gives 0x101.
-            ceaTemp = (CEAResolutionRefreshRate640x480P60 == allowedResolution) ? (ceaTemp |= (0x00000001)) : (ceaTemp |= (0x00000000));
-            ceaTemp = (CEAResolutionRefreshRate720x480P60 == allowedResolution) ? (ceaTemp |= (0x00000002)) : (ceaTemp |= (0x00000000));
-            ceaTemp = (CEAResolutionRefreshRate720x480I60 == allowedResolution) ? (ceaTemp |= (0x00000004)) : (ceaTemp |= (0x00000000));
-            ceaTemp = (CEAResolutionRefreshRate720x576P50 == allowedResolution) ? (ceaTemp |= (0x00000008)) : (ceaTemp |= (0x00000000));
-            ceaTemp = (CEAResolutionRefreshRate720x576I50 == allowedResolution) ? (ceaTemp |= (0x00000010)) : (ceaTemp |= (0x00000000));
-            ceaTemp = (CEAResolutionRefreshRate1280x720P30 == allowedResolution) ? (ceaTemp |= (0x00000020)) : (ceaTemp |= (0x00000000));
-            ceaTemp = (CEAResolutionRefreshRate1280x720P60 == allowedResolution) ? (ceaTemp |= (0x00000040)) : (ceaTemp |= (0x00000000));
-            ceaTemp = (CEAResolutionRefreshRate1920x1080P30 == allowedResolution) ? (ceaTemp |= (0x00000080)) : (ceaTemp |= (0x00000000));
-            ceaTemp = (CEAResolutionRefreshRate1920x1080P60 == allowedResolution) ? (ceaTemp |= (0x00000100)) : (ceaTemp |= (0x00000000));
-            ceaTemp = (CEAResolutionRefreshRate1920x1080I60 == allowedResolution) ? (ceaTemp |= (0x00000200)) : (ceaTemp |= (0x00000000));
-            ceaTemp = (CEAResolutionRefreshRate1280x720P25 == allowedResolution) ? (ceaTemp |= (0x00000400)) : (ceaTemp |= (0x00000000));
-            ceaTemp = (CEAResolutionRefreshRate1280x720P50 == allowedResolution) ? (ceaTemp |= (0x00000800)) : (ceaTemp |= (0x00000000));
-            ceaTemp = (CEAResolutionRefreshRate1920x1080P25 == allowedResolution) ? (ceaTemp |= (0x00001000)) : (ceaTemp |= (0x00000000));
-            ceaTemp = (CEAResolutionRefreshRate1920x1080P50 == allowedResolution) ? (ceaTemp |= (0x00002000)) : (ceaTemp |= (0x00000000));
-            ceaTemp = (CEAResolutionRefreshRate1920x1080I50 == allowedResolution) ? (ceaTemp |= (0x00004000)) : (ceaTemp |= (0x00000000));
-            ceaTemp = (CEAResolutionRefreshRate1280x720P24 == allowedResolution) ? (ceaTemp |= (0x00008000)) : (ceaTemp |= (0x00000000));
-            ceaTemp = (CEAResolutionRefreshRate1920x1080P24 == allowedResolution) ? (ceaTemp |= (0x00010000)) : (ceaTemp |= (0x00000000));
+            // Each true flag ORs in the bit of its CEABitMaps member, the mask the reader tests.
+            // For example, only 640x480P60 and 1920x1080P60 set gives 0x101.
+            if (CEAResolutionRefreshRate640x480P60) ceaTemp |= (UInt32)CEABitMaps.CEAResolutionRefreshRate640x480P60;
+            if (CEAResolutionRefreshRate720x480P60) ceaTemp |= (UInt32)CEABitMaps.CEAResolutionRefreshRate720x480P60;
+            if (CEAResolutionRefreshRate720x480I60) ceaTemp |= (UInt32)CEABitMaps.CEAResolutionRefreshRate720x480I60;
+            if (CEAResolutionRefreshRate720x576P50) ceaTemp |= (UInt32)CEABitMaps.CEAResolutionRefreshRate720x576P50;
+            if (CEAResolutionRefreshRate720x576I50) ceaTemp |= (UInt32)CEABitMaps.CEAResolutionRefreshRate720x576I50;
+            if (CEAResolutionRefreshRate1280x720P30) ceaTemp |= (UInt32)CEABitMaps.CEAResolutionRefreshRate1280x720P30;
+            if (CEAResolutionRefreshRate1280x720P60) ceaTemp |= (UInt32)CEABitMaps.CEAResolutionRefreshRate1280x720P60;
+            if (CEAResolutionRefreshRate1920x1080P30) ceaTemp |= (UInt32)CEABitMaps.CEAResolutionRefreshRate1920x1080P30;
+            if (CEAResolutionRefreshRate1920x1080P60) ceaTemp |= (UInt32)CEABitMaps.CEAResolutionRefreshRate1920x1080P60;
+            if (CEAResolutionRefreshRate1920x1080I60) ceaTemp |= (UInt32)CEABitMaps.CEAResolutionRefreshRate1920x1080I60;
+            if (CEAResolutionRefreshRate1280x720P25) ceaTemp |= (UInt32)CEABitMaps.CEAResolutionRefreshRate1280x720P25;
+            if (CEAResolutionRefreshRate1280x720P50) ceaTemp |= (UInt32)CEABitMaps.CEAResolutionRefreshRate1280x720P50;
+            if (CEAResolutionRefreshRate1920x1080P25) ceaTemp |= (UInt32)CEABitMaps.CEAResolutionRefreshRate1920x1080P25;
+            if (CEAResolutionRefreshRate1920x1080P50) ceaTemp |= (UInt32)CEABitMaps.CEAResolutionRefreshRate1920x1080P50;
+            if (CEAResolutionRefreshRate1920x1080I50) ceaTemp |= (UInt32)CEABitMaps.CEAResolutionRefreshRate1920x1080I50;
+            if (CEAResolutionRefreshRate1280x720P24) ceaTemp |= (UInt32)CEABitMaps.CEAResolutionRefreshRate1280x720P24;
+            if (CEAResolutionRefreshRate1920x1080P24) ceaTemp |= (UInt32)CEABitMaps.CEAResolutionRefreshRate1920x1080P24;
 
             // The reader treats value byte 0 as the most significant byte, so GetByteOf index 0
             // must yield bits 24 to 31 for a written block to parse back to the same flags.
@@ -802,36 +798,36 @@ namespace Pritebex.DCWiFiDisplay
             // vesa values are ORed together for support of multiple resolutions
             vesaTemp = 0x00000000;
             // The bit values here must stay equal to the VESABitMaps members used by the reader.
-            vesaTemp = (VESAResolutionRefreshRate800x600P30 == true) ? (vesaTemp |= (0x00000001)) : (vesaTemp |= (0x00000000));
-            vesaTemp = (VESAResolutionRefreshRate800x600P60 == true) ? (vesaTemp |= (0x00000002)) : (vesaTemp |= (0x00000000));
-            vesaTemp = (VESAResolutionRefreshRate1024x768P30 == true) ? (vesaTemp |= (0x00000004)) : (vesaTemp |= (0x00000000));
-            vesaTemp = (VESAResolutionRefreshRate1024x768P60 == true) ? (vesaTemp |= (0x00000008)) : (vesaTemp |= (0x00000000));
-            vesaTemp = (VESAResolutionRefreshRate1152x864P30 == true) ? (vesaTemp |= (0x00000010)) : (vesaTemp |= (0x00000000));
-            vesaTemp = (VESAResolutionRefreshRate1152x864P60 == true) ? (vesaTemp |= (0x00000020)) : (vesaTemp |= (0x00000000));
-            vesaTemp = (VESAResolutionRefreshRate1280x768P30 == true) ? (vesaTemp |= (0x00000040)) : (vesaTemp |= (0x00000000));
-            vesaTemp = (VESAResolutionRefreshRate1280x768P60 == true) ? (vesaTemp |= (0x00000080)) : (vesaTemp |= (0x00000000));
-            vesaTemp = (VESAResolutionRefreshRate1280x800P30 == true) ? (vesaTemp |= (0x00000100)) : (vesaTemp |= (0x00000000));
-            vesaTemp = (VESAResolutionRefreshRate1280x800P60 == true) ? (vesaTemp |= (0x00000200)) : (vesaTemp |= (0x00000000));
-            vesaTemp = (VESAResolutionRefreshRate1360x768P30 == true) ? (vesaTemp |= (0x00000400)) : (vesaTemp |= (0x00000000));
-            vesaTemp = (VESAResolutionRefreshRate1360x768P60 == true) ? (vesaTemp |= (0x00000800)) : (vesaTemp |= (0x00000000));
-            vesaTemp = (VESAResolutionRefreshRate1366x768P30 == true) ? (vesaTemp |= (0x00001000)) : (vesaTemp |= (0x00000000));
-            vesaTemp = (VESAResolutionRefreshRate1366x768P60 == true) ? (vesaTemp |= (0x00002000)) : (vesaTemp |= (0x00000000));
-            vesaTemp = (VESAResolutionRefreshRate1280x1024P30 == true) ? (vesaTemp |= (0x00004000)) : (vesaTemp |= (0x00000000));
-            vesaTemp = (VESAResolutionRefreshRate1280x1024P60 == true) ? (vesaTemp |= (0x00008000)) : (vesaTemp |= (0x00000000));
-            vesaTemp = (VESAResolutionRefreshRate1400x1050P30 == true) ? (vesaTemp |= (0x00010000)) : (vesaTemp |= (0x00000000));
-            vesaTemp = (VESAResolutionRefreshRate1400x1050P60 == true) ? (vesaTemp |= (0x00020000)) : (vesaTemp |= (0x00000000));
-            vesaTemp = (VESAResolutionRefreshRate1440x900P30 == true) ? (vesaTemp |= (0x00040000)) : (vesaTemp |= (0x00000000));
-            vesaTemp = (VESAResolutionRefreshRate1440x900P60 == true) ? (vesaTemp |= (0x00080000)) : (vesaTemp |= (0x00000000));
-            vesaTemp = (VESAResolutionRefreshRate1600x900P30 == true) ? (vesaTemp |= (0x00100000)) : (vesaTemp |= (0x00000000));
-            vesaTemp = (VESAResolutionRefreshRate1600x900P60 == true) ? (vesaTemp |= (0x00200000)) : (vesaTemp |= (0x00000000));
-            vesaTemp = (VESAResolutionRefreshRate1600x1200P30 == true) ? (vesaTemp |= (0x00400000)) : (vesaTemp |= (0x00000000));
-            vesaTemp = (VESAResolutionRefreshRate1600x1200P60 == true) ? (vesaTemp |= (0x00800000)) : (vesaTemp |= (0x00000000));
-            vesaTemp = (VESAResolutionRefreshRate1680x1024P30 == true) ? (vesaTemp |= (0x01000000)) : (vesaTemp |= (0x00000000));
-            vesaTemp = (VESAResolutionRefreshRate1680x1024P60 == true) ? (vesaTemp |= (0x02000000)) : (vesaTemp |= (0x00000000));
-            vesaTemp = (VESAResolutionRefreshRate1680x1050P30 == true) ? (vesaTemp |= (0x04000000)) : (vesaTemp |= (0x00000000));
-            vesaTemp = (VESAResolutionRefreshRate1680x1050P60 == true) ? (vesaTemp |= (0x08000000)) : (vesaTemp |= (0x00000000));
-            vesaTemp = (VESAResolutionRefreshRate1920x1200P30 == true) ? (vesaTemp |= (0x10000000)) : (vesaTemp |= (0x00000000));
-            vesaTemp = (VESAResolutionRefreshRate1920x1200P60 == true) ? (vesaTemp |= (0x20000000)) : (vesaTemp |= (0x00000000));
+            if (VESAResolutionRefreshRate800x600P30) vesaTemp |= (UInt32)VESABitMaps.VESAResolutionRefreshRate800x600P30;
+            if (VESAResolutionRefreshRate800x600P60) vesaTemp |= (UInt32)VESABitMaps.VESAResolutionRefreshRate800x600P60;
+            if (VESAResolutionRefreshRate1024x768P30) vesaTemp |= (UInt32)VESABitMaps.VESAResolutionRefreshRate1024x768P30;
+            if (VESAResolutionRefreshRate1024x768P60) vesaTemp |= (UInt32)VESABitMaps.VESAResolutionRefreshRate1024x768P60;
+            if (VESAResolutionRefreshRate1152x864P30) vesaTemp |= (UInt32)VESABitMaps.VESAResolutionRefreshRate1152x864P30;
+            if (VESAResolutionRefreshRate1152x864P60) vesaTemp |= (UInt32)VESABitMaps.VESAResolutionRefreshRate1152x864P60;
+            if (VESAResolutionRefreshRate1280x768P30) vesaTemp |= (UInt32)VESABitMaps.VESAResolutionRefreshRate1280x768P30;
+            if (VESAResolutionRefreshRate1280x768P60) vesaTemp |= (UInt32)VESABitMaps.VESAResolutionRefreshRate1280x768P60;
+            if (VESAResolutionRefreshRate1280x800P30) vesaTemp |= (UInt32)VESABitMaps.VESAResolutionRefreshRate1280x800P30;
+            if (VESAResolutionRefreshRate1280x800P60) vesaTemp |= (UInt32)VESABitMaps.VESAResolutionRefreshRate1280x800P60;
+            if (VESAResolutionRefreshRate1360x768P30) vesaTemp |= (UInt32)VESABitMaps.VESAResolutionRefreshRate1360x768P30;
+            if (VESAResolutionRefreshRate1360x768P60) vesaTemp |= (UInt32)VESABitMaps.VESAResolutionRefreshRate1360x768P60;
+            if (VESAResolutionRefreshRate1366x768P30) vesaTemp |= (UInt32)VESABitMaps.VESAResolutionRefreshRate1366x768P30;
+            if (VESAResolutionRefreshRate1366x768P60) vesaTemp |= (UInt32)VESABitMaps.VESAResolutionRefreshRate1366x768P60;
+            if (VESAResolutionRefreshRate1280x1024P30) vesaTemp |= (UInt32)VESABitMaps.VESAResolutionRefreshRate1280x1024P30;
+            if (VESAResolutionRefreshRate1280x1024P60) vesaTemp |= (UInt32)VESABitMaps.VESAResolutionRefreshRate1280x1024P60;
+            if (VESAResolutionRefreshRate1400x1050P30) vesaTemp |= (UInt32)VESABitMaps.VESAResolutionRefreshRate1400x1050P30;
+            if (VESAResolutionRefreshRate1400x1050P60) vesaTemp |= (UInt32)VESABitMaps.VESAResolutionRefreshRate1400x1050P60;
+            if (VESAResolutionRefreshRate1440x900P30) vesaTemp |= (UInt32)VESABitMaps.VESAResolutionRefreshRate1440x900P30;
+            if (VESAResolutionRefreshRate1440x900P60) vesaTemp |= (UInt32)VESABitMaps.VESAResolutionRefreshRate1440x900P60;
+            if (VESAResolutionRefreshRate1600x900P30) vesaTemp |= (UInt32)VESABitMaps.VESAResolutionRefreshRate1600x900P30;
+            if (VESAResolutionRefreshRate1600x900P60) vesaTemp |= (UInt32)VESABitMaps.VESAResolutionRefreshRate1600x900P60;
+            if (VESAResolutionRefreshRate1600x1200P30) vesaTemp |= (UInt32)VESABitMaps.VESAResolutionRefreshRate1600x1200P30;
+            if (VESAResolutionRefreshRate1600x1200P60) vesaTemp |= (UInt32)VESABitMaps.VESAResolutionRefreshRate1600x1200P60;
+            if (VESAResolutionRefreshRate1680x1024P30) vesaTemp |= (UInt32)VESABitMaps.VESAResolutionRefreshRate1680x1024P30;
+            if (VESAResolutionRefreshRate1680x1024P60) vesaTemp |= (UInt32)VESABitMaps.VESAResolutionRefreshRate1680x1024P60;
+            if (VESAResolutionRefreshRate1680x1050P30) vesaTemp |= (UInt32)VESABitMaps.VESAResolutionRefreshRate1680x1050P30;
+            if (VESAResolutionRefreshRate1680x1050P60) vesaTemp |= (UInt32)VESABitMaps.VESAResolutionRefreshRate1680x1050P60;
+            if (VESAResolutionRefreshRate1920x1200P30) vesaTemp |= (UInt32)VESABitMaps.VESAResolutionRefreshRate1920x1200P30;
+            if (VESAResolutionRefreshRate1920x1200P60) vesaTemp |= (UInt32)VESABitMaps.VESAResolutionRefreshRate1920x1200P60;
             
             // VESA occupies offsets 4 to 7, directly after the CEA bitmap, as the reader expects.
             totalBuffer[4] = DCWFDInfoSubElement.GetByteOf(vesaTemp, 0);
@@ -842,18 +838,18 @@ namespace Pritebex.DCWiFiDisplay
             // HH values are ORed together for support of multiple resolutions
             hhTemp = 0x00000000;
             // The bit values here must stay equal to the HHBitMaps members used by the reader.
-            hhTemp = (HHResolutionRefreshRate800x480P30 == true) ? (hhTemp |= (0x00000001)) : (hhTemp |= (0x00000000));
-            hhTemp = (HHResolutionRefreshRate800x480P60 == true) ? (hhTemp |= (0x00000002)) : (hhTemp |= (0x00000000));
-            hhTemp = (HHResolutionRefreshRate854x480P30 == true) ? (hhTemp |= (0x00000004)) : (hhTemp |= (0x00000000));
-            hhTemp = (HHResolutionRefreshRate854x480P60 == true) ? (hhTemp |= (0x00000008)) : (hhTemp |= (0x00000000));
-            hhTemp = (HHResolutionRefreshRate864x480P30 == true) ? (hhTemp |= (0x00000010)) : (hhTemp |= (0x00000000));
-            hhTemp = (HHResolutionRefreshRate864x480P60 == true) ? (hhTemp |= (0x00000020)) : (hhTemp |= (0x00000000));
-            hhTemp = (HHResolutionRefreshRate640x360P30 == true) ? (hhTemp |= (0x00000040)) : (hhTemp |= (0x00000000));
-            hhTemp = (HHResolutionRefreshRate640x360P60 == true) ? (hhTemp |= (0x00000080)) : (hhTemp |= (0x00000000));
-            hhTemp = (HHResolutionRefreshRate960x540P30 == true) ? (hhTemp |= (0x00000100)) : (hhTemp |= (0x00000000));
-            hhTemp = (HHResolutionRefreshRate960x540P60 == true) ? (hhTemp |= (0x00000200)) : (hhTemp |= (0x00000000));
-            hhTemp = (HHResolutionRefreshRate848x480P30 == true) ? (hhTemp |= (0x00000400)) : (hhTemp |= (0x00000000));
-            hhTemp = (HHResolutionRefreshRate848x480P60 == true) ? (hhTemp |= (0x00000800)) : (hhTemp |= (0x00000000));
+            if (HHResolutionRefreshRate800x480P30) hhTemp |= (UInt32)HHBitMaps.HHResolutionRefreshRate800x480P30;
+            if (HHResolutionRefreshRate800x480P60) hhTemp |= (UInt32)HHBitMaps.HHResolutionRefreshRate800x480P60;
+            if (HHResolutionRefreshRate854x480P30) hhTemp |= (UInt32)HHBitMaps.HHResolutionRefreshRate854x480P30;
+            if (HHResolutionRefreshRate854x480P60) hhTemp |= (UInt32)HHBitMaps.HHResolutionRefreshRate854x480P60;
+            if (HHResolutionRefreshRate864x480P30) hhTemp |= (UInt32)HHBitMaps.HHResolutionRefreshRate864x480P30;
+            if (HHResolutionRefreshRate864x480P60) hhTemp |= (UInt32)HHBitMaps.HHResolutionRefreshRate864x480P60;
+            if (HHResolutionRefreshRate640x360P30) hhTemp |= (UInt32)HHBitMaps.HHResolutionRefreshRate640x360P30;
+            if (HHResolutionRefreshRate640x360P60) hhTemp |= (UInt32)HHBitMaps.HHResolutionRefreshRate640x360P60;
+            if (HHResolutionRefreshRate960x540P30) hhTemp |= (UInt32)HHBitMaps.HHResolutionRefreshRate960x540P30;
+            if (HHResolutionRefreshRate960x540P60) hhTemp |= (UInt32)HHBitMaps.HHResolutionRefreshRate960x540P60;
+            if (HHResolutionRefreshRate848x480P30) hhTemp |= (UInt32)HHBitMaps.HHResolutionRefreshRate848x480P30;
+            if (HHResolutionRefreshRate848x480P60) hhTemp |= (UInt32)HHBitMaps.HHResolutionRefreshRate848x480P60;
             
             // HH occupies offsets 8 to 11; the bits above 0x800 are always zero.
             totalBuffer[8] = DCWFDInfoSubElement.GetByteOf(hhTemp, 0);
@@ -891,8 +887,8 @@ namespace Pritebex.DCWiFiDisplay
             // is 0x03.
             threeBits = 0x00;
             // process profile and advance start pointer
-            threeBits = (this.profileCBP != true) ? (byte)(threeBits | (byte)0x00) : (byte)(threeBits | 0x01);
-            threeBits = (this.profileCHP != true) ? (byte)(threeBits | (byte)0x00) : (byte)(threeBits | 0x02);
+            if (this.profileCBP) threeBits |= (byte)ProfileBitMaps.ProfileCBP;
+            if (this.profileCHP) threeBits |= (byte)ProfileBitMaps.ProfileCHP;
 
             // processed in byte 13
             totalBuffer[13] = threeBits;
@@ -901,11 +897,11 @@ namespace Pritebex.DCWiFiDisplay
             byte fiveBits = 0x00;
             // process levels
 
-            fiveBits = (LevelsH264L3_1 != true) ? (byte)(fiveBits | (byte)0x00) : (byte)(fiveBits | (byte)0x01);
-            fiveBits = (LevelsH264L3_2 != true) ? (byte)(fiveBits | (byte)0x00) : (byte)(fiveBits | (byte)0x02);
-            fiveBits = (LevelsH264L4 != true) ? (byte)(fiveBits | (byte)0x00) : (byte)(fiveBits | (byte)0x04);
-            fiveBits = (LevelsH264L4_1 != true) ? (byte)(fiveBits | (byte)0x00) : (byte)(fiveBits | (byte)0x08);
-            fiveBits = (LevelsH264L4_2 != true) ? (byte)(fiveBits | (byte)0x00) : (byte)(fiveBits | (byte)0x010);
+            if (LevelsH264L3_1) fiveBits |= (byte)LevelBitMaps.Level3_1;
+            if (LevelsH264L3_2) fiveBits |= (byte)LevelBitMaps.level3_2;
+            if (LevelsH264L4) fiveBits |= (byte)LevelBitMaps.Level4;
+            if (LevelsH264L4_1) fiveBits |= (byte)LevelBitMaps.Level4_1;
+            if (LevelsH264L4_2) fiveBits |= (byte)LevelBitMaps.Level4_2;
 
             // processed in byte 14
             totalBuffer[14] = fiveBits;
