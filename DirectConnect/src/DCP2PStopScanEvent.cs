@@ -16,7 +16,7 @@ namespace DirectConnect
         {
             var context = Context;
             var state = context.State;
-            var innerState = context.GetStateContext<DCP2PScanningContext>();
+            var scanningContext = context.GetStateContext<DCP2PScanningContext>();
             context.P2PVInterface.StopDiscovery();
 
             if (state == DCState.P2PConnectedScanning)
