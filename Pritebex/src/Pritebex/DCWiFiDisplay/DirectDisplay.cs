@@ -126,15 +126,15 @@ namespace Pritebex.DCWiFiDisplay
         /// Nothing is attached when no source interface instance exists yet, so a handler
         /// registered before then never fires.
         /// </summary>
-        public static void RegisterDisplayEventHandler(DDEventHandler hdl)
+        public static void RegisterDisplayEventHandler(DDEventHandler handler)
         {
             if (DirectDisplayAdapter.DDSourceVInterface.Instance != null)
-                DirectDisplayAdapter.DDSourceVInterface.Instance.ProcessDDEvent += hdl;
+                DirectDisplayAdapter.DDSourceVInterface.Instance.ProcessDDEvent += handler;
         }
-        public static void UnRegisterDisplayEventHandler(DDEventHandler hdl)
+        public static void UnRegisterDisplayEventHandler(DDEventHandler handler)
         {
             if (DirectDisplayAdapter.DDSourceVInterface.Instance != null)
-                DirectDisplayAdapter.DDSourceVInterface.Instance.ProcessDDEvent -= hdl;
+                DirectDisplayAdapter.DDSourceVInterface.Instance.ProcessDDEvent -= handler;
         }
 
         /// <summary>
